@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace UICommons.CustomControl
+{
+    /// <summary>
+    /// Button that shows an image.
+    /// </summary>
+    public class ImageButton : Button
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace UICommons.CustomControl
+{
+    /// <summary>
+    /// Loading indicator.
+    /// </summary>
+    public class LoadingUC : UserControl
+    {
+    }
+}
