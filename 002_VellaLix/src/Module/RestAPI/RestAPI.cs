@@ -7,7 +7,6 @@ using VellaLix.Utils;
 using VellaLix.Utils.http;
 using VellaLix.Utils.Common;
 using VellaLix.Module.DataCenter;
-using VellaLix.Module.Service;
 using VellaLix.Service.Types;
 
 namespace VellaLix.Module.RestAPI
@@ -175,7 +174,7 @@ namespace VellaLix.Module.RestAPI
 				mProvision.id = result;
 			}
 
-			mCallbacks.onRestGalvelioNumberChanged(result, responseResult);
+			mCallbacks.onRestNemoNumberChanged(result, responseResult);
 		}
 
 		public void getDeviceList()

@@ -1,0 +1,12 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class CallUrlInfoResponse
+    {
+        public string callUrl { get; set; }
+        public string deviceType { get; set; }
+        public string displayName { get; set; }
+        public string number { get; set; }
+        public string callNumber { get; set; }
+        public string numberType { get; set; }
+    }
+}

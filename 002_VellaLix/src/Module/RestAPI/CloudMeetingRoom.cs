@@ -1,0 +1,8 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class CloudMeetingRoom
+    {
+        public string meetingNumber { get; set; }
+        public string meetingRoomName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class EntContResponse
+    {
+        public long vs { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class RecordAuthor
+    {
+        public bool recordAuth { get; set; }
+    }
+}
