@@ -1,11 +1,9 @@
-using Newtonsoft.Json;
-
 namespace VellaLix.Module.RestAPI
 {
     public class ChargeStorage
     {
+        public bool available { get; set; }
         public string owner { get; set; }
-        [JsonIgnore]
         public RestAPIExecptionResponse APIExecption { get; set; }
     }
 }

@@ -3,6 +3,6 @@ namespace VellaLix.Module.RestAPI
     public class CloudMeetingRoom
     {
         public string meetingNumber { get; set; }
-        public string meetingRoomName { get; set; }
+        public string displayName { get; set; }
     }
 }

@@ -2,6 +2,7 @@ namespace VellaLix.Module.RestAPI
 {
     public class RecordAuthor
     {
-        public bool recordAuth { get; set; }
+        public bool authorize { get; set; }
+        public string recordingUrl { get; set; }
     }
 }

@@ -2,7 +2,7 @@ namespace VellaLix.Module.RestAPI
 {
     public class ShareConferenceInfoResponse
     {
+        public string number { get; set; }
         public string shareUrl { get; set; }
-        public string content { get; set; }
     }
 }

@@ -2,7 +2,8 @@ namespace VellaLix.Module.RestAPI
 {
     public class VersionResponse
     {
-        public string version { get; set; }
-        public string downloadUrl { get; set; }
+        public string versionName { get; set; }
+        public string displayVersion { get; set; }
+        public string appUrl { get; set; }
     }
 }
