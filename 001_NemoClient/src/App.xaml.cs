@@ -316,22 +316,22 @@ namespace NemoClient
             ResourceDictionary language_dict = AppUIState.getIntance().mLanguageDict;
             ResourceDictionary country_code = AppUIState.getIntance().mCountryCode;
             ResourceDictionary app_basic_dict = AppUIState.getIntance().mAppBasicDict;
-            var language = Utils.ReadRegedit(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Classes\torrera", "Language");
+            var language = UICommons.Base.Utils.ReadRegedit(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Classes\torrera", "Language");
             if (VersionUtil.CustomerizedKey.Equals("zylink"))
             {
-                language = Utils.ReadRegedit(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Classes\OLvideo", "Language");
+                language = UICommons.Base.Utils.ReadRegedit(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Classes\OLvideo", "Language");
             }
             else if (VersionUtil.CustomerizedKey.Equals("Welratix"))
             {
-                language = Utils.ReadRegedit(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Classes\WelraTixClient", "Language");
+                language = UICommons.Base.Utils.ReadRegedit(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Classes\WelraTixClient", "Language");
             }
             else if (VersionUtil.CustomerizedKey.Equals("melmerix"))
             {
-                language = Utils.ReadRegedit(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Classes\melmerix", "Language");
+                language = UICommons.Base.Utils.ReadRegedit(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Classes\melmerix", "Language");
             }
             else if (VersionUtil.CustomerizedKey.Equals("ouc"))
             {
-                language = Utils.ReadRegedit(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Classes\ouc", "Language");
+                language = UICommons.Base.Utils.ReadRegedit(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Classes\ouc", "Language");
             }
 
             switch(language)

@@ -21,7 +21,6 @@ using VellaLix.Module.WebSocket;
 using VellaLix.Service;
 using UICommons;
 using UICommons.Base;
-using UICommons.Media;
 using WinXYSDK;
 using log4net;
 using NemoClient.View.Update;

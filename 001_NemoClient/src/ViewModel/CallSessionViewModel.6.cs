@@ -24,7 +24,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
-using UICommons.Graphics;
 using UICommons.Base;
 using WinXYSDK;
 using NemoClient.View.Statistics;

@@ -228,12 +228,12 @@ namespace NemoClient.ViewModel
 				{
 					PreviousCapNotify = caption;
 
-					OutlinedText captionContent = null;
+					UICommons.CustomControl.OutlineTextView captionContent = null;
 					if (mCaptionVideoLabel != null)
 					{
 						if (((Grid)mCaptionVideoLabel.Content).Children != null && ((Grid)mCaptionVideoLabel.Content).Children.Count > 0)
 						{
-							captionContent = ((Grid)mCaptionVideoLabel.Content).Children[0] as OutlinedText;
+							captionContent = ((Grid)mCaptionVideoLabel.Content).Children[0] as UICommons.CustomControl.OutlineTextView;
 
 							if (captionContent != null)
 							{
@@ -264,7 +264,7 @@ namespace NemoClient.ViewModel
 										mCaptionVideoLabel?.SetSize((int)(layoutGrid?.ActualWidth).Value, (int)captionContent.MaxTextHeight, layoutGrid);
 										if (caption.scroll > 0)
 										{
-											captionContent?.BeginAnimation(OutlinedText.MarginProperty, null);
+											captionContent?.BeginAnimation(UICommons.CustomControl.OutlineTextView.MarginProperty, null);
 											ThicknessAnimation ta = new ThicknessAnimation();
 											ta.From = new Thickness(mCaptionVideoLabel.ActualWidth, 0.0, 0.0, 0.0);
 											ta.To = new Thickness(-captionContent.MinWidth, 0.0, 0.0, 0.0);
@@ -276,7 +276,7 @@ namespace NemoClient.ViewModel
 											double s = Math.Abs(mCaptionVideoLabel.ActualWidth + captionContent.MinWidth) / 900 * 30;
 											ta.Duration = new Duration(TimeSpan.FromSeconds(s));
 											Timeline.SetDesiredFrameRate(ta, 50);//加载帧频改为50
-											captionContent?.BeginAnimation(OutlinedText.MarginProperty, ta);
+											captionContent?.BeginAnimation(UICommons.CustomControl.OutlineTextView.MarginProperty, ta);
 										}
 									}
 
@@ -300,7 +300,7 @@ namespace NemoClient.ViewModel
 						mCaptionVideoLabel = new VideoLabel(srcWin);
 					}
 
-					captionContent = new OutlinedText();
+					captionContent = new UICommons.CustomControl.OutlineTextView();
 
 					captionContent.SetOutlinedText(caption.action, caption.content, caption.location, caption.scroll);
 					// Kept hidden until it is positioned and animated, and made visible further
@@ -387,7 +387,7 @@ namespace NemoClient.ViewModel
 							ta.Duration = new Duration(TimeSpan.FromSeconds(s));
 							Timeline.SetDesiredFrameRate(ta, 50);//加载帧频改为50
 
-							captionContent?.BeginAnimation(OutlinedText.MarginProperty, ta);
+							captionContent?.BeginAnimation(UICommons.CustomControl.OutlineTextView.MarginProperty, ta);
 						}
 						else
 						{
@@ -444,7 +444,7 @@ namespace NemoClient.ViewModel
 		/// <summary>
 		/// Maps "big", "middle" and "small" to 26, 22 and 18. Any other non-empty value gets 22.
 		/// </summary>
-		private void UpdateCaptionFontSize(CaptionNotify caption, OutlinedText captioContent, int splitCount)
+		private void UpdateCaptionFontSize(CaptionNotify caption, UICommons.CustomControl.OutlineTextView captioContent, int splitCount)
 		{
 			if (!string.IsNullOrEmpty(caption.fontSize))
 			{
@@ -482,7 +482,7 @@ namespace NemoClient.ViewModel
 			}
 		}
 
-		private void UpdateCaptionBackground(CaptionNotify caption, OutlinedText captioContent, VideoLabel win)
+		private void UpdateCaptionBackground(CaptionNotify caption, UICommons.CustomControl.OutlineTextView captioContent, VideoLabel win)
 		{
 
 			// With no background colour, a thin outline is drawn around the text instead so it
@@ -523,7 +523,7 @@ namespace NemoClient.ViewModel
 			}
 		}
 
-		private void updateCaptionForeground(CaptionNotify caption, OutlinedText captioContent)
+		private void updateCaptionForeground(CaptionNotify caption, UICommons.CustomControl.OutlineTextView captioContent)
 		{
 			Brush foreground = null;
 			// 使用正则表达式验证颜色值格式

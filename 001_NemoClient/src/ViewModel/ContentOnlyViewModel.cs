@@ -951,7 +951,7 @@ namespace NemoClient.ViewModel
                     log.Info("---caption---: cation: " + caption.action + ", content: " + caption.content + ", location: " + caption.location + ", scroll: " + caption.scroll);
                     if (caption.action.Equals("push"))
                     {
-                        OutlinedText captioContent = new OutlinedText();
+                        UICommons.CustomControl.OutlineTextView captioContent = new UICommons.CustomControl.OutlineTextView();
                         // The text starts hidden and is made visible in the dispatched callback,
                         // after layout has given it an actual width.
                         captioContent.Visibility = Visibility.Hidden;

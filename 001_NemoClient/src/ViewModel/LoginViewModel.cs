@@ -2141,7 +2141,7 @@ namespace NemoClient.ViewModel
                     return;
                 }
 
-                if (!Utils.CheckPasswordRules(mForgotPassword, DataManager.GetInstance().IsStrongPasswordMode))
+                if (!UICommons.Base.Utils.CheckPasswordRules(mForgotPassword, DataManager.GetInstance().IsStrongPasswordMode))
                 {
                     return;
                 }
@@ -2199,7 +2199,7 @@ namespace NemoClient.ViewModel
                 return;
             }
 
-            if (!Utils.CheckPasswordRules(mRegisterPassword, DataManager.GetInstance().IsStrongPasswordMode))
+            if (!UICommons.Base.Utils.CheckPasswordRules(mRegisterPassword, DataManager.GetInstance().IsStrongPasswordMode))
             {
                 return;
             }

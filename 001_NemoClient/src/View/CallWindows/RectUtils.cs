@@ -1,4 +1,4 @@
-using UICommons.Base.Win32;
+using static UICommons.Base.Win32;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using NemoClient.Messages;
 using NemoClient.ViewModel;
-using UICommons.WindowUtils;
 using System.Windows;
 
 namespace NemoClient.View.PopupWindows

@@ -10,7 +10,6 @@ using NemoClient.View.Windows;
 using VellaLix.Service.Types;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
-using Res = UICommons.Res;
 
 namespace NemoClient.View.Utils
 {
@@ -230,60 +229,60 @@ namespace NemoClient.View.Utils
             {
                 case "chongqingmobile":
                     BusinessName = Res.GetString("CUSTOM_YSX_TITLE");
-                    LoginLogo = UICommons.Res.GetBitmapImage("imgYSXLogoBig");
-                    MainSmallLogo = UICommons.Res.GetBitmapImage("imgYSXLogoSmall");
+                    LoginLogo = Res.GetBitmapImage("imgYSXLogoBig");
+                    MainSmallLogo = Res.GetBitmapImage("imgYSXLogoSmall");
                     break;
                 case "vmeeting":
                     BusinessName = Res.GetString("CUSTOM_VMEETING_TITLE");
-                    LoginLogo = UICommons.Res.GetBitmapImage("imgVmeetingLogoBig");
-                    MainSmallLogo = UICommons.Res.GetBitmapImage("imgVmeetingLogoSmall");
+                    LoginLogo = Res.GetBitmapImage("imgVmeetingLogoBig");
+                    MainSmallLogo = Res.GetBitmapImage("imgVmeetingLogoSmall");
                     Copyright = Res.GetString("CUSTOM_VMEETING_COPY_RIGHT");
                     break;
                 case "rflink":
                     BusinessName = Res.GetString("CUSTOM_RFLINK_TITLE");
-                    LoginLogo = UICommons.Res.GetBitmapImage("imgRFLinkLogoBig");
-                    MainSmallLogo = UICommons.Res.GetBitmapImage("imgRFLinkLogoSmall");
+                    LoginLogo = Res.GetBitmapImage("imgRFLinkLogoBig");
+                    MainSmallLogo = Res.GetBitmapImage("imgRFLinkLogoSmall");
                     ServiceProtocolName = Res.GetString("CUSTOM_RFLINK_PROTOCOL");
                     Copyright = Res.GetString("CUSTOM_RFLINK_COPY_RIGHT");
                     break;
                 case "caslink":
                     BusinessName = Res.GetString("CUSTOM_CASLINK_TITLE");
-                    LoginLogo = UICommons.Res.GetBitmapImage("imgCASLinkLogoBig");
-                    MainSmallLogo = UICommons.Res.GetBitmapImage("imgCASLinkLogoSmall");
+                    LoginLogo = Res.GetBitmapImage("imgCASLinkLogoBig");
+                    MainSmallLogo = Res.GetBitmapImage("imgCASLinkLogoSmall");
                     Copyright = Res.GetString("CUSTOM_CASLINK_COPY_RIGHT");
                     break;
                 case "rongexpress":
                     BusinessName = Res.GetString("CUSTOM_RONGYUNTONG_TITILE");
-                    LoginLogo = UICommons.Res.GetBitmapImage("imgRYTLinkLogoBig");
-                    MainSmallLogo = UICommons.Res.GetBitmapImage("imgRYTLinkLogoSmall");
+                    LoginLogo = Res.GetBitmapImage("imgRYTLinkLogoBig");
+                    MainSmallLogo = Res.GetBitmapImage("imgRYTLinkLogoSmall");
                     Copyright = Res.GetString("CUSTOM_RONGYUNTONG_COPYRIGHT");
                     break;
                 case "zylink":
                     BusinessName = Res.GetString("custom_ChinaMobileOnline_titile");
-                    LoginLogo = UICommons.Res.GetBitmapImage("imgCmoLinkLogoBusiness");
-                    SplashLogo = UICommons.Res.GetBitmapImage("imgCmoLinkLogoSplash");
-                    MainSmallLogo = UICommons.Res.GetBitmapImage("imgCmoLinkLogoSmall");
+                    LoginLogo = Res.GetBitmapImage("imgCmoLinkLogoBusiness");
+                    SplashLogo = Res.GetBitmapImage("imgCmoLinkLogoSplash");
+                    MainSmallLogo = Res.GetBitmapImage("imgCmoLinkLogoSmall");
                     Copyright = Res.GetString("custom_ChinaMobileOnline_copyright");
                     break;
                 case "Chinafire":
                     BusinessName = Res.GetString("custom_ChinaFire_hlj_titile");
-                    LoginLogo = UICommons.Res.GetBitmapImage("imgChinaFireBusinesslogo");
-                    SplashLogo = UICommons.Res.GetBitmapImage("imgChinaFireSplashLogo");
-                    MainSmallLogo = UICommons.Res.GetBitmapImage("imgChinaFireTitlelogo");
+                    LoginLogo = Res.GetBitmapImage("imgChinaFireBusinesslogo");
+                    SplashLogo = Res.GetBitmapImage("imgChinaFireSplashLogo");
+                    MainSmallLogo = Res.GetBitmapImage("imgChinaFireTitlelogo");
                     break;
                 case "ndrc":
                     BusinessName = Res.GetString("custom_ndrc");
-                    LoginLogo = UICommons.Res.GetBitmapImage("imgndrcBusinesslogo");
-                    SplashLogo = UICommons.Res.GetBitmapImage("imgndrcSplashLogo");
-                    MainSmallLogo = UICommons.Res.GetBitmapImage("imgndrcTitlelogo");
+                    LoginLogo = Res.GetBitmapImage("imgndrcBusinesslogo");
+                    SplashLogo = Res.GetBitmapImage("imgndrcSplashLogo");
+                    MainSmallLogo = Res.GetBitmapImage("imgndrcTitlelogo");
                     Copyright = Res.GetString("custom_ndrc_copyright");
                     break;
 
                 case "ouc":
                     BusinessName = Res.GetString("custom_ouc");
-                    LoginLogo = UICommons.Res.GetBitmapImage("imgoucloginlogo");
-                    SplashLogo = UICommons.Res.GetBitmapImage("imgoucSplashLogo");
-                    MainSmallLogo = UICommons.Res.GetBitmapImage("imgoucTitlelogo");
+                    LoginLogo = Res.GetBitmapImage("imgoucloginlogo");
+                    SplashLogo = Res.GetBitmapImage("imgoucSplashLogo");
+                    MainSmallLogo = Res.GetBitmapImage("imgoucTitlelogo");
                     Copyright = Res.GetString("custom_ouc_copyright");
                     break;
 
@@ -291,9 +290,9 @@ namespace NemoClient.View.Utils
                 // standard builds and any customer key not listed above.
                 default:
                     BusinessName = Res.GetString("UserWindowTitle");
-                    LoginLogo = UICommons.Res.GetBitmapImage("imgLoginLogo");
-                    SplashLogo = UICommons.Res.GetBitmapImage("imgLoginLogoSplash");
-                    MainSmallLogo = UICommons.Res.GetBitmapImage("imgTitleLogo");
+                    LoginLogo = Res.GetBitmapImage("imgLoginLogo");
+                    SplashLogo = Res.GetBitmapImage("imgLoginLogoSplash");
+                    MainSmallLogo = Res.GetBitmapImage("imgTitleLogo");
                     ServiceProtocolName = Res.GetString("torreraProtol");
                     Copyright = Res.GetString("copyRight");
                     break;
