@@ -71,9 +71,10 @@ namespace VellaLix.Module.RestAPI
 
         /// <summary>
         /// A 2xx status is NoError; no reply (connection failed or timed out, which HttpConnector gives as 504 or
-        /// no response) is NoResponse; any other status is RequestFailed.
+        /// no response) is NoResponse; any other status is RequestFailed. A 401 while signed in (the session key
+        /// is no longer valid) is reported as such too.
         /// </summary>
-        private static RestAPIResults GetRestResponseStatusCode(HttpResponse httpResponse)
+        private RestAPIResults GetRestResponseStatusCode(HttpResponse httpResponse)
         {
             if (httpResponse == null || httpResponse.Code == 0 || httpResponse.Code == 504)
             {
@@ -82,6 +83,11 @@ namespace VellaLix.Module.RestAPI
             if (httpResponse.Code >= 200 && httpResponse.Code < 300)
             {
                 return RestAPIResults.NoError;
+            }
+            if (httpResponse.Code == 401 && !string.IsNullOrEmpty(mUris.securityKey))
+            {
+                log.Info("GetRestResponseStatusCode, 401 while signed in");
+                mCallbacks.onRestResponseWith401Error();
             }
             return RestAPIResults.RequestFailed;
         }

@@ -144,14 +144,229 @@ namespace VellaLix.Module.RestAPI
             return build("/conference/endSpeaking", "conferenceNumber", conferenceNo);
         }
 
+        public Uri getLoginUrl()
+        {
+            return build("/login");
+        }
+
+        public Uri getAnonymousLoginUrl()
+        {
+            return build("/login/anonymous");
+        }
+
+        public Uri getVerifyCodeLoginUrl()
+        {
+            return build("/login/verifyCode");
+        }
+
+        public Uri getThirdLoginUrl()
+        {
+            return build("/login/third");
+        }
+
+        /// <summary>
+        /// A link login posts its token to the path the link names, on the server set here.
+        /// </summary>
+        public Uri getTokenLoginUrl(string loginPath)
+        {
+            return ResourceHelper.CreateUri(serverUrl() + "/" + (loginPath ?? string.Empty).TrimStart('/'));
+        }
+
+        public Uri getLoginQRCodeUrl()
+        {
+            return build("/login/qrcode");
+        }
+
+        public Uri getLoginQRCodeStatusUrl(string id)
+        {
+            return build("/login/qrcode/status", "id", id);
+        }
+
+        public Uri getQRLoginUrl(string id)
+        {
+            return build("/login/qrcode/login", "id", id);
+        }
+
+        public Uri getQRLoginRefreshUrl()
+        {
+            return build("/login/qrcode/refresh");
+        }
+
+        public Uri getLogoutUrl()
+        {
+            return build("/logout");
+        }
+
+        public Uri getRegisterInfoUrl()
+        {
+            return build("/user/registerInfo");
+        }
+
+        public Uri getServerConfigUrl()
+        {
+            return build("/serverConfig");
+        }
+
+        public Uri getHtml5UrlsUrl()
+        {
+            return build("/html5Urls");
+        }
+
+        public Uri getDeviceConfigUrl()
+        {
+            return build("/device/config");
+        }
+
+        public Uri getCustomConfigUrl()
+        {
+            return build("/customConfig");
+        }
+
+        public Uri getServerTimeUrl()
+        {
+            return build("/time");
+        }
+
+        /// <summary>
+        /// The zone lookup goes to the zone host when one is given, else to the server set here.
+        /// </summary>
+        public Uri getZoneDomainUrl(string zoneHost)
+        {
+            return string.IsNullOrEmpty(zoneHost) ? build("/zone/domain") : ResourceHelper.CreateUri(serverUrl(zoneHost) + API_PATH + "/zone/domain");
+        }
+
+        public Uri getAnonymousVerificationCodeUrl()
+        {
+            return build("/verificationCode/anonymous");
+        }
+
+        public Uri getVerificationCodeUrl()
+        {
+            return build("/verificationCode");
+        }
+
+        public Uri getVerifyVerificationCodeUrl()
+        {
+            return build("/verificationCode/verify");
+        }
+
+        public Uri getRegisterUrl()
+        {
+            return build("/register");
+        }
+
+        public Uri getCheckRegisterFormatUrl(int type, string value)
+        {
+            return build("/register/check", "type", type.ToString(), "value", Uri.EscapeDataString(value ?? string.Empty));
+        }
+
+        public Uri getModifyPasswordUrl()
+        {
+            return build("/user/password");
+        }
+
+        public Uri getBindEmailUrl()
+        {
+            return build("/user/email");
+        }
+
+        public Uri getPasswordConfigUrl(string account)
+        {
+            return build("/password/config", "account", Uri.EscapeDataString(account ?? string.Empty));
+        }
+
+        public Uri getMultiConfigUrl(string identity, long timestamp, string type)
+        {
+            return build("/multiConfig", "identity", identity, "timestamp", timestamp.ToString(), "type", type);
+        }
+
+        public Uri getMakeCallBaseInfoUrl()
+        {
+            return build("/user/makeCallBaseInfo");
+        }
+
+        public Uri getDefaultSiteUrl(string deviceId)
+        {
+            return build("/site/default", "deviceId", Uri.EscapeDataString(deviceId ?? string.Empty));
+        }
+
+        public Uri getRouteOptionsUrl()
+        {
+            return build("/route/options");
+        }
+
+        public Uri getRouteSelectedUrl()
+        {
+            return build("/route/selected");
+        }
+
+        public Uri getFaceDetectAbilityUrl(string enterpriseId)
+        {
+            return build("/ai/faceDetect", "enterpriseId", enterpriseId);
+        }
+
+        public Uri getAiUserInfoUrl(int faceId)
+        {
+            return build("/ai/user", "faceId", faceId.ToString());
+        }
+
+        public Uri getCallHistoryUrl()
+        {
+            return build("/callHistory");
+        }
+
+        public Uri getCloudMeetingResourceUrl(string meetingNumber)
+        {
+            return build("/cloudMeetingRooms/resource", "number", meetingNumber);
+        }
+
+        public Uri getModifyCloudMeetingUrl()
+        {
+            return build("/cloudMeetingRooms");
+        }
+
+        public Uri getScheduledCallUrl(string meetingNumber)
+        {
+            return build("/cloudMeetingRooms/scheduledCall", "number", meetingNumber);
+        }
+
+        public Uri getScheduleUrl(double time)
+        {
+            return build("/schedule", "time", ((long)time).ToString());
+        }
+
+        public Uri getShareCodeUrl(string number)
+        {
+            return build("/shareCode", "number", Uri.EscapeDataString(number ?? string.Empty));
+        }
+
+        public Uri getVodFolderUrl()
+        {
+            return build("/vod/folder");
+        }
+
+        public Uri getThirdPlatformUrl()
+        {
+            return build("/thirdPlatforms");
+        }
+
+        public Uri getLdapDomainUrl(string domain)
+        {
+            return build("/enterprise/ldap", "domain", Uri.EscapeDataString(domain ?? string.Empty));
+        }
+
+        public Uri getSoftSignUrl()
+        {
+            return build("/vote/sign");
+        }
+
         /// <summary>
         /// Server address + API path + path, then the name/value pairs that have a value. Values go in as the
         /// callers give them: a caller encodes what needs it (getCallUrlInfo its number).
         /// </summary>
         private Uri build(string path, params string[] query)
         {
-            string server = mServerAddress.Contains("://") ? mServerAddress : "https://" + mServerAddress;
-            StringBuilder url = new StringBuilder(server).Append(API_PATH).Append(path);
+            StringBuilder url = new StringBuilder(serverUrl()).Append(API_PATH).Append(path);
             char sep = '?';
             for (int i = 0; i + 1 < query.Length; i += 2)
             {
@@ -168,6 +383,12 @@ namespace VellaLix.Module.RestAPI
                 url.Append(sep).Append("securityKey=").Append(Uri.EscapeDataString(securityKey));
             }
             return ResourceHelper.CreateUri(url.ToString());
+        }
+
+        private string serverUrl(string address = null)
+        {
+            address = address ?? mServerAddress;
+            return address.Contains("://") ? address : "https://" + address;
         }
     }
 }

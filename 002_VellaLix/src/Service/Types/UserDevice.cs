@@ -5,5 +5,6 @@ namespace VellaLix.Service.Types
     /// </summary>
     public class UserDevice
     {
+        public long id { get; set; }
     }
 }

@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class AiUserProfileResponse
+    {
+        public AiUserInfoResponse data { get; set; }
+    }
+}

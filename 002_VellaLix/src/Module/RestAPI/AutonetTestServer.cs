@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class AutonetTestServer
+    {
+        public string netTestServer { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class ConfMgmtVoteSignatureUser
+    {
+        public string conferenceNo { get; set; }
+    }
+}

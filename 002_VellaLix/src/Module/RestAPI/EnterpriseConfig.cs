@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class EnterpriseConfig
+    {
+        public bool enableApplySpeak { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class EnterpriseInfo
+    {
+        public string enterpriseName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class InDRCNotify
+    {
+        public int gain { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class LoginQRstatus
+    {
+        public int code { get; set; }
+    }
+}

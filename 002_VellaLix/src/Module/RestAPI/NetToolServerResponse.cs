@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class NetToolServerResponse
+    {
+        public string netTestServer { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class SignResponse
+    {
+        public string status { get; set; }
+    }
+}

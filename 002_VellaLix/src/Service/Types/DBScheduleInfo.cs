@@ -1,0 +1,6 @@
+namespace VellaLix.Service.Types
+{
+    public class DBScheduleInfo
+    {
+    }
+}
