@@ -16,15 +16,12 @@ using VellaLix.Service.NetTool.Callback;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
 using System.Windows.Controls;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using System.Runtime.InteropServices;
 using VellaLix.Service.Native.Callback;
 using System.Security.Cryptography;
 using VellaLix.Module.Log;
 using System.Windows.Threading;
 using VellaLix.Service.Native;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
-using Microsoft.WindowsAPICodePack.Shell;
 using NemoClient.View.PopupWindows;
 using VellaLix.Service.Types;
 

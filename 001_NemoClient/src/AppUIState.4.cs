@@ -27,7 +27,6 @@ using VellaLix.Module.WebSocket;
 using NemoClient.ViewModel.Converts;
 using System.Windows.Resources;
 using System.Windows.Controls.Primitives;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using WinXinManaged;
 using System.Web.Script.Serialization;
 using NemoClient.Locator;

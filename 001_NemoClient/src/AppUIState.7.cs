@@ -17,7 +17,6 @@ using Newtonsoft.Json.Linq;
 using NemoClient.View.Utils;
 using UICommons.AppCommon;
 using UICommons.Utility;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using Newtonsoft.Json;
 using NemoClient.Commands;
 using Microsoft.Win32;

@@ -28,7 +28,6 @@ using NemoClient.Controls;
 using System.IO.Pipes;
 using NemoClient.View.Utils;
 using VellaLix.Utils.Common;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using VellaLix.Service.Types;
 using LogType = VellaLix.Module.Log.LogType;
 using log4net;
@@ -192,7 +191,7 @@ namespace NemoClient
                     // instance is selected. This only happens during a call.
                     if (mCallSessionWindow != null && evtParam.devEvent == MediaDevEventManaged.MediaDevEvenIDevEnumComplention && evtParam.devType == MediaDevTypeManaged.MediaDevVideoCapture)
                     {
-                        MediaDevInfoManaged[] VideoCaptureInfos = WinXYSDK.NemoServiceFactory.getNemoService()?.GetMediaDevList(MediaDevTypeManaged.MediaDevVideoCapture);
+                        MediaDevInfoManaged[] VideoCaptureInfos = VellaLix.Service.NemoServiceFactory.getNemoService()?.GetMediaDevList(MediaDevTypeManaged.MediaDevVideoCapture);
                         ChooseDevParamManaged chooseParam = new ChooseDevParamManaged();
                         if (VideoCaptureInfos == null || VideoCaptureInfos.Length == 0)
                         {
@@ -204,7 +203,7 @@ namespace NemoClient
                         chooseParam.devType = MediaDevTypeManaged.MediaDevVideoCapture;
                         chooseParam.symbolicLink = AppSettingsInfo.videoInID;
                         chooseParam.vidCapOrdinal = VideoCaptureOrdinalManaged.VideoCaptureMain;
-                        WinXYSDK.NemoServiceFactory.getNemoService()?.ChooseMediaDev(chooseParam);
+                        VellaLix.Service.NemoServiceFactory.getNemoService()?.ChooseMediaDev(chooseParam);
                         log.Info(" call ChooseMediaDev when onMediaDeviceChanged");
                         // This self-assignment goes through the property setter, so the changed
                         // videoInID is applied or saved. Writing to the field alone would not be
@@ -214,7 +213,7 @@ namespace NemoClient
                     }
                     else if (mCallSessionWindow != null && evtParam.devEvent == MediaDevEventManaged.MediaDevEvenIDevRemove && evtParam.devType == MediaDevTypeManaged.MediaDevVideoCapture)
                     {
-                        MediaDevInfoManaged[] VideoCaptureInfos = WinXYSDK.NemoServiceFactory.getNemoService()?.GetMediaDevList(MediaDevTypeManaged.MediaDevVideoCapture);
+                        MediaDevInfoManaged[] VideoCaptureInfos = VellaLix.Service.NemoServiceFactory.getNemoService()?.GetMediaDevList(MediaDevTypeManaged.MediaDevVideoCapture);
                         ChooseDevParamManaged chooseParam = new ChooseDevParamManaged();
                         if (VideoCaptureInfos == null || VideoCaptureInfos.Length == 0)
                         {
@@ -229,8 +228,8 @@ namespace NemoClient
                             chooseParam.devType = MediaDevTypeManaged.MediaDevVideoCapture;
                             chooseParam.symbolicLink = AppSettingsInfo.videoInID;
                             chooseParam.vidCapOrdinal = VideoCaptureOrdinalManaged.VideoCaptureMain;
-                            WinXYSDK.NemoServiceFactory.getNemoService()?.ChooseMediaDev(chooseParam);
-                            WinXYSDK.NemoServiceFactory.getNemoService()?.StartCamera(VideoCaptureOrdinalManaged.VideoCaptureMain);
+                            VellaLix.Service.NemoServiceFactory.getNemoService()?.ChooseMediaDev(chooseParam);
+                            VellaLix.Service.NemoServiceFactory.getNemoService()?.StartCamera(VideoCaptureOrdinalManaged.VideoCaptureMain);
                             AppSettingsInfo = AppSettingsInfo;
                         }
 

@@ -15,7 +15,6 @@ using NemoClient.View.Utils;
 using System.Windows.Media;
 using UICommons.CustomControl;
 using log4net;
-using Microsoft.WindowsAPICodePack.Shell;
 using NemoClient.Locator;
 using log4net.Repository.Hierarchy;
 

@@ -1,6 +1,4 @@
 using log4net;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using NemoClient.View.Controls;
 using NemoClient.View.PopupWindows;
 using NemoClient.View.Utils;

@@ -1,5 +1,4 @@
 using log4net;
-using mshtml;
 using NemoClient.View.Common;
 using NemoClient.ViewModel;
 using System;

@@ -1,5 +1,4 @@
 using log4net;
-using mshtml;
 using NemoClient.View.Common;
 using NemoClient.ViewModel;
 using System;
@@ -17,7 +16,6 @@ using NemoClient.View.Utils;
 using VellaLix.Utils;
 using NemVideo.Common;
 using System.Windows.Threading;
-using enums = WinXYSDK.Common.Calendar.API.Enums;
 
 namespace NemoClient.View
 {

@@ -31,7 +31,6 @@ using CreateAppointment;
 using VellaLix.Push;
 using NemoClient.ViewModel.Message;
 using NemoClient.View.CustomSelectedLayout;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using static VellaLix.Utils.Common.NemoLog;
 using NemoClient.View.MeetingControl;
 using VellaLix.Model.Entity;

@@ -18,7 +18,6 @@ using NemoClient.View.Utils;
 using log4net;
 using NemoClient.ViewModel.Call;
 using NemoClient.ViewModel.Util;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using System.Linq;
 using NemoClient.View.PopupNotify;
 using NemoClient.Exceptions;

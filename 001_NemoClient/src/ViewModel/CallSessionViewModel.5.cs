@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Command;
 using log4net;
-using Microsoft.WindowsAPICodePack.Shell;
 using NemoClient.CustomException;
 using NemoClient.Utils;
 using NemoClient.Utils.Utils_3rdparty.stunlib;

@@ -23,10 +23,8 @@ using System.Diagnostics;
 using NemoClient.View.Common;
 using NemoClient.View.Dialog.Conference;
 using NemoClient.MsgDefine;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using NemoClient.Modules;
 using System.Windows.Threading;
-using Microsoft.WindowsAPICodePack.Shell;
 
 namespace NemoClient.ViewModel
 {

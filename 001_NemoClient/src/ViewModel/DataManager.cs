@@ -27,8 +27,6 @@ using NemoClient.Common;
 using VellaLix.Service;
 using QRCoder;
 using System.IO;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Threading;
 
