@@ -117,14 +117,6 @@ namespace WinXYSDK
             }
         }
 
-        public CallModeManaged? GetCallMode(int callIndex)
-        {
-            lock (mLock)
-            {
-                return mCalls.TryGetValue(callIndex, out Call call) ? call.Mode : (CallModeManaged?)null;
-            }
-        }
-
         public void changeCallMode(int callIndex, CallModeManaged callMode, bool audioMute, bool byServerRequest)
         {
             lock (mLock)
@@ -489,14 +481,6 @@ namespace WinXYSDK
             if (stopped.HasValue)
             {
                 mCallbacks?.onDualStreamStateChanged(callIndex, DualStreamStateManaged.DS_DISCONNECT, stopped.Value, string.Empty);
-            }
-        }
-
-        public bool IsSendingContent(int callIndex)
-        {
-            lock (mLock)
-            {
-                return mCalls.TryGetValue(callIndex, out Call call) && call.SharingMode.HasValue;
             }
         }
 
