@@ -15,7 +15,6 @@ using NemoClient.View;
 using NemoClient.ViewModel;
 using Newtonsoft.Json.Linq;
 using NemoClient.View.Utils;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using Newtonsoft.Json;
 using NemoClient.Commands;
 using Microsoft.Win32;
