@@ -1,17 +1,30 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using VellaLix.Module.RestAPI;
-using VellaLix.Service.Types;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using Xunit;
 
 namespace VellaLix.Tests
 {
     /// <summary>
-    /// Test helper: an IRestAPICallBacks that records each call with its arguments.
+    /// Test helper: an object that can be cast to any callback interface (IRestAPICallBacks, INemoServiceObserver,
+    /// ...) and records each call with its arguments.
     /// </summary>
-    public class RecordingCallbacks : IRestAPICallBacks
+    public class RecordingCallbacks : RealProxy, IRemotingTypeInfo
     {
         private readonly BlockingCollection<KeyValuePair<string, object[]>> mCalls = new BlockingCollection<KeyValuePair<string, object[]>>();
+
+        public RecordingCallbacks() : base(typeof(IDisposable))
+        {
+        }
+
+        public T As<T>()
+        {
+            return (T)GetTransparentProxy();
+        }
 
         /// <summary>The arguments of the next call, which must be the named one.</summary>
         public object[] Next(string name)
@@ -28,24 +41,20 @@ namespace VellaLix.Tests
             return mCalls.TryTake(out call, waitMs);
         }
 
-        private void Add(string name, params object[] args)
+        public override IMessage Invoke(IMessage msg)
         {
-            mCalls.Add(new KeyValuePair<string, object[]>(name, args));
+            IMethodCallMessage call = (IMethodCallMessage)msg;
+            mCalls.Add(new KeyValuePair<string, object[]>(call.MethodName, call.Args));
+            Type returnType = ((MethodInfo)call.MethodBase).ReturnType;
+            object result = returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
+            return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
         }
 
-        public void onRestCallUrlInfo(CallInfoType type, CallUrlInfoResponse urlInfo, RestAPIResults result) { Add("onRestCallUrlInfo", type, urlInfo, result); }
-        public void onRestMeetingUserUrlInfo(CallUrlInfoResponse urlInfo, RestAPIResults result) { Add("onRestMeetingUserUrlInfo", urlInfo, result); }
-        public void onRestShareConferenceInfo(ShareConferenceInfoResponse result) { Add("onRestShareConferenceInfo", result); }
-        public void onRestValidatePasswordResult(RestAPIResults result) { Add("onRestValidatePasswordResult", result); }
-        public void onRestNemoNumberChanged(string number, RestAPIResults result) { Add("onRestNemoNumberChanged", number, result); }
-        public void onRestUserDeviceListChanged(List<UserDevice> devices, RestAPIResults result) { Add("onRestUserDeviceListChanged", devices, result); }
-        public void onRestCloudMeetingListChanged(List<CloudMeetingRoom> rooms, RestAPIResults result) { Add("onRestCloudMeetingListChanged", rooms, result); }
-        public void onRestCloudMeetingConfigResult(CloudMeetingRoom config, RestAPIResults result) { Add("onRestCloudMeetingConfigResult", config, result); }
-        public void onRestUpgradeEvent(VersionResponse version, RestAPIResults result) { Add("onRestUpgradeEvent", version, result); }
-        public void onRestEnterpriseContactsResult(EntContResponse enterpriseContacts, RestAPIResults result) { Add("onRestEnterpriseContactsResult", enterpriseContacts, result); }
-        public void onRestRecordAuthResult(RecordAuthor recordAuthor, RestAPIResults result) { Add("onRestRecordAuthResult", recordAuthor, result); }
-        public void onRestChargeStorageResult(ChargeStorage chargeStorage, RestAPIResults result) { Add("onRestChargeStorageResult", chargeStorage, result); }
-        public void onRestSaveDisplayName(RestAPIResults result, bool isManualSet) { Add("onRestSaveDisplayName", result, isManualSet); }
-        public void onRestReportConnectionTestResponse(RestAPIResults result) { Add("onRestReportConnectionTestResponse", result); }
+        public string TypeName { get; set; }
+
+        public bool CanCastTo(Type fromType, object o)
+        {
+            return fromType.IsInterface;
+        }
     }
 }

@@ -25,7 +25,7 @@ namespace VellaLix.Tests
         private void Start(Func<TestHttpServer.Request, (int, string)> reply)
         {
             mServer = new TestHttpServer(reply);
-            mRest = new RestAPI(mCallbacks, new DatabaseMgr(mDataPath));
+            mRest = new RestAPI(mCallbacks.As<IRestAPICallBacks>(), new DatabaseMgr(mDataPath));
             mRest.getRestUris().setServerAddress(mServer.BaseUrl);
         }
 

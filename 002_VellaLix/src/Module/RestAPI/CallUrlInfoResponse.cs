@@ -8,5 +8,9 @@ namespace VellaLix.Module.RestAPI
         public string number { get; set; }
         public string callNumber { get; set; }
         public string numberType { get; set; }
+        public long deviceId { get; set; }
+        public string avatar { get; set; }
+        public bool enablePwd { get; set; }
+        public string[] alias { get; set; }
     }
 }

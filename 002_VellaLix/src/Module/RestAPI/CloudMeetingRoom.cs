@@ -31,6 +31,8 @@ namespace VellaLix.Module.RestAPI
             public bool allowSeparateRecord { get; set; }
             public bool separateRecordAudio { get; set; }
             public bool forceRecord { get; set; }
+            public bool translate { get; set; }
+            public bool hideWatermark { get; set; }
         }
 
         public string meetingNumber { get; set; }

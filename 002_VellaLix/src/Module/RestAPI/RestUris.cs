@@ -16,6 +16,7 @@ namespace VellaLix.Module.RestAPI
         private string mServerAddress = string.Empty;
 
         public string securityKey { get; set; }
+        public string customerKey { get; set; }
         public int userid { get; set; } = -1;
         public ServerConfigResponse mServerCofig { get; set; }
 
@@ -106,7 +107,7 @@ namespace VellaLix.Module.RestAPI
 
         public Uri getVersion(string platform, string sn)
         {
-            return build("/version", "platform", platform, "sn", sn);
+            return build("/version", "platform", platform, "sn", sn, "customerKey", customerKey);
         }
 
         public Uri getEnterContactUrl()

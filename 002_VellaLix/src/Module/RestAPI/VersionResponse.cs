@@ -5,5 +5,7 @@ namespace VellaLix.Module.RestAPI
         public string versionName { get; set; }
         public string displayVersion { get; set; }
         public string appUrl { get; set; }
+        public int minSupportVersion { get; set; }
+        public string releaseNote { get; set; }
     }
 }

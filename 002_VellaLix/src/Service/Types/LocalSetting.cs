@@ -12,5 +12,13 @@ namespace VellaLix.Service.Types
         public bool isPasswordWillExpireHinted { get; set; }
         public long lastCheckPwdWillExpireTime { get; set; }
         public long LastUpdateMakeCallBaseInfoTime { get; set; }
+
+        /// <summary>
+        /// The setting of an account that has none stored.
+        /// </summary>
+        public static LocalSetting DefaultSetting()
+        {
+            return new LocalSetting();
+        }
     }
 }

@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class NotificationUserinfo
+    {
+        public string displayName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaLix.Service.Types
+{
+    public class DbAnnotateInfo
+    {
+        public bool ForbidOthersAnnotate { get; set; }
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using VellaLix.Module.RestAPI;
+using VellaLix.Service;
+using VellaLix.Service.Types;
+using VellaLix.Utils.Common;
+using VellaLix.Utils.http;
+using Xunit;
+
+namespace VellaLix.Tests
+{
+    /// <summary>
+    /// The facade as the client starts it: NemoServiceFactory.createNemoService with one observer, the server
+    /// address pointed at the test's server.
+    /// </summary>
+    public class NemoServiceTests : IDisposable
+    {
+        private const string API = "/api/rest/v3";
+        private const string LOGIN_REPLY = "{\"securityKey\":\"sk-1\",\"indentity\":\"id-1\",\"userInEnterprise\":true,"
+            + "\"userProfile\":{\"id\":42,\"userId\":\"u42\",\"displayName\":\"Alice\"},\"userDevice\":{\"id\":7}}";
+
+        private readonly RecordingCallbacks mObserver = new RecordingCallbacks();
+        private readonly string mDataPath = Path.Combine(Path.GetTempPath(), "vellalix-service-" + Guid.NewGuid().ToString("N"));
+        private TestHttpServer mServer;
+
+        private NemoService Start(Func<TestHttpServer.Request, (int, string)> reply)
+        {
+            mServer = new TestHttpServer(reply);
+            NemoService service = NemoServiceFactory.createNemoService(mObserver.As<INemoServiceObserver>(), mDataPath, false);
+            service.setServerAddress(new DBAddressInfo { mServerAddress = mServer.BaseUrl });
+            return service;
+        }
+
+        public void Dispose()
+        {
+            mServer?.Dispose();
+            if (Directory.Exists(mDataPath))
+            {
+                Directory.Delete(mDataPath, true);
+            }
+        }
+
+        // Password login: the profile, then the parsed reply.
+        [Fact]
+        public void RestLogin_ReportsTheProfileAndTheParsedReply()
+        {
+            NemoService service = Start(r => r.Path == API + "/login" ? (200, LOGIN_REPLY) : (404, string.Empty));
+
+            service.restLogin("alice", "secret", null);
+
+            TestHttpServer.Request login = mServer.Next();
+            Assert.Equal("POST", login.Method);
+            Assert.Equal("alice", (string)JObject.Parse(login.Body)["account"]);
+            Assert.Equal("secret", (string)JObject.Parse(login.Body)["password"]);
+            object[] profile = mObserver.Next("onRestUserProfileChanged");
+            Assert.Equal("u42", ((UserProfile)profile[0]).userId);
+            Assert.Equal(true, profile[1]);
+            Assert.Equal("sk-1", profile[3]);
+            object[] result = mObserver.Next("onRestLoginResult");
+            Assert.Equal("id-1", ((LoginResponse)result[0]).indentity);
+            Assert.Equal(RestAPIResults.NoError, result[1]);
+        }
+
+        // A refused login hands on the reply with its result: a 401 is a wrong password, a numbered error code its
+        // own result.
+        [Theory]
+        [InlineData(401, "{\"errorCode\":1}", RestAPIResults.E_RESULT_USER_PASSWORD_ERROR)]
+        [InlineData(403, "{\"errorCode\":2018}", RestAPIResults.E_RESULT_ERROR_2018)]
+        public void RestLogin_Refused_ReportsTheResultWithTheReply(int status, string body, RestAPIResults expected)
+        {
+            NemoService service = Start(r => (status, body));
+
+            service.restLogin("alice", "wrong", null);
+
+            object[] result = mObserver.Next("onRestLoginResult");
+            Assert.Equal(body, System.Text.Encoding.UTF8.GetString(((HttpResponse)result[0]).Data));
+            Assert.Equal(expected, result[1]);
+            Assert.False(mObserver.HasMore(300));
+        }
+
+        // A session taken from a cached reply makes no login request; its key signs the session's requests, and a
+        // 401 to one of them reports the session as gone.
+        [Fact]
+        public void CachedLogin_ThenA401_ReportsTheSessionAsGone()
+        {
+            NemoService service = Start(r => (401, string.Empty));
+
+            service.restLogin("alice", "secret", JsonUtil.toObject<LoginResponse>(LOGIN_REPLY));
+
+            mObserver.Next("onRestUserProfileChanged");
+            Assert.Equal(RestAPIResults.NoError, mObserver.Next("onRestLoginResult")[1]);
+            TestHttpServer.Request first = mServer.Next();
+            Assert.Equal(API + "/serverConfig", first.Path);
+            Assert.Equal("sk-1", first.Query["securityKey"]);
+            mObserver.Next("onRestResponseWith401Error");
+        }
+
+        // A remembered account and the server address are in the store of the next service instance: its REST jobs
+        // go to that server, and the asynchronous account list answers through IDatabaseMgrCallbacks.
+        [Fact]
+        public void StoredAccountAndServerAddress_SurviveANewServiceInstance()
+        {
+            NemoService service = Start(r => (200, "{\"callUrl\":\"9001@CONFNO\",\"deviceType\":\"CONFNO\"}"));
+            service.dbUpdateLoginUser(new DBLoginUserInfo { userID = "alice", password = PasswordProtection.protect("secret"), storePassword = true });
+            service.dbUpdateServerAddress(new DBAddressInfo { mServerAddress = mServer.BaseUrl });
+
+            NemoService restarted = NemoServiceFactory.createNemoService(mObserver.As<INemoServiceObserver>(), mDataPath, false);
+            restarted.dbGetLoginUserList();
+            restarted.restGetCallUrlInfo("9001");
+
+            List<DBLoginUserInfo> users = (List<DBLoginUserInfo>)mObserver.Next("onDBGetLoginUserListResult")[0];
+            Assert.Equal("alice", users[0].userID);
+            Assert.Equal("secret", PasswordProtection.unprotect(users[0].password));
+            Assert.Equal(API + "/callUrlInfo", mServer.Next().Path);
+            Assert.Equal("9001@CONFNO", ((CallUrlInfoResponse)mObserver.Next("onRestCallUrlInfo")[1]).callUrl);
+        }
+    }
+}
