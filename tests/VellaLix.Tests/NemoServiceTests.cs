@@ -63,16 +63,17 @@ namespace VellaLix.Tests
             Assert.Equal(RestAPIResults.NoError, result[1]);
         }
 
-        // A refused login hands on the reply with its result: a 401 is a wrong password, a numbered error code its
-        // own result.
+        // A refused login hands on the reply with its result: a 401 is a wrong password (an expired session for a
+        // cached one), a numbered error code its own result.
         [Theory]
-        [InlineData(401, "{\"errorCode\":1}", RestAPIResults.E_RESULT_USER_PASSWORD_ERROR)]
-        [InlineData(403, "{\"errorCode\":2018}", RestAPIResults.E_RESULT_ERROR_2018)]
-        public void RestLogin_Refused_ReportsTheResultWithTheReply(int status, string body, RestAPIResults expected)
+        [InlineData(401, "{\"errorCode\":1}", false, RestAPIResults.E_RESULT_USER_PASSWORD_ERROR)]
+        [InlineData(403, "{\"errorCode\":2018}", false, RestAPIResults.E_RESULT_ERROR_2018)]
+        [InlineData(401, "{\"errorCode\":1}", true, RestAPIResults.E_RESULT_TOKEN_EXPIRED)]
+        public void RestLogin_Refused_ReportsTheResultWithTheReply(int status, string body, bool cached, RestAPIResults expected)
         {
             NemoService service = Start(r => (status, body));
 
-            service.restLogin("alice", "wrong", null);
+            service.restLogin("alice", "wrong", cached ? JsonUtil.toObject<LoginResponse>(LOGIN_REPLY) : null);
 
             object[] result = mObserver.Next("onRestLoginResult");
             Assert.Equal(body, System.Text.Encoding.UTF8.GetString(((HttpResponse)result[0]).Data));
@@ -80,20 +81,22 @@ namespace VellaLix.Tests
             Assert.False(mObserver.HasMore(300));
         }
 
-        // A session taken from a cached reply makes no login request; its key signs the session's requests, and a
-        // 401 to one of them reports the session as gone.
+        // A cached session is taken again once the server takes its key (the reply is the session's server config);
+        // a later 401 reports the session as gone.
         [Fact]
         public void CachedLogin_ThenA401_ReportsTheSessionAsGone()
         {
-            NemoService service = Start(r => (401, string.Empty));
+            int requests = 0;
+            NemoService service = Start(r => ++requests == 1 ? (200, "{}") : (401, string.Empty));
 
             service.restLogin("alice", "secret", JsonUtil.toObject<LoginResponse>(LOGIN_REPLY));
 
+            TestHttpServer.Request check = mServer.Next();
+            Assert.Equal(API + "/serverConfig", check.Path);
+            Assert.Equal("sk-1", check.Query["securityKey"]);
             mObserver.Next("onRestUserProfileChanged");
             Assert.Equal(RestAPIResults.NoError, mObserver.Next("onRestLoginResult")[1]);
-            TestHttpServer.Request first = mServer.Next();
-            Assert.Equal(API + "/serverConfig", first.Path);
-            Assert.Equal("sk-1", first.Query["securityKey"]);
+            mObserver.Next("onRestServerConfigChanged");
             mObserver.Next("onRestResponseWith401Error");
         }
 

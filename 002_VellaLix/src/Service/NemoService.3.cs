@@ -7,7 +7,8 @@ namespace VellaLix.Service
 {
     /// <summary>
     /// The store's members. The Sync and plain reads return; dbGetLoginUserList, dbGetLoginUser and
-    /// dbGetCallRecordInfoList answer through IDatabaseMgrCallbacks on the service's worker thread.
+    /// dbGetCallRecordInfoList answer through IDatabaseMgrCallbacks on the service's worker thread. A stored
+    /// password is kept as the caller gives it, protected by PasswordProtection.protect.
     /// </summary>
     public partial class NemoService
     {
@@ -21,9 +22,19 @@ namespace VellaLix.Service
             mHandler.postAction(() => mDbCallbacks?.onDBGetLoginUserListResult(dbSyncGetLoginUserList()));
         }
 
+        /// <summary>
+        /// Answers with the stored account of that userID, when there is one.
+        /// </summary>
         public void dbGetLoginUser(string userID)
         {
-            mHandler.postAction(() => mDbCallbacks?.onDBGetLoginUserResult(mDbMgr.read(d => d.loginUsers.Find(u => u.userID == userID))));
+            mHandler.postAction(() =>
+            {
+                DBLoginUserInfo userInfo = mDbMgr.read(d => d.loginUsers.Find(u => u.userID == userID));
+                if (userInfo != null)
+                {
+                    mDbCallbacks?.onDBGetLoginUserResult(userInfo);
+                }
+            });
         }
 
         /// <summary>

@@ -18,14 +18,25 @@ namespace VellaLix.Module.RestAPI
 
         /// <summary>
         /// Password login. A cached response from an earlier session of this account (auto-login) is taken as the
-        /// session again without a request; the next request made with its key tells whether it still holds.
+        /// session again only while the server still takes its key; a 401 to that check is an expired session.
         /// </summary>
         public void login(string account, string password, LoginResponse cachedResponse)
         {
             log.Info("<--login--> account: " + LogUtil.Base64Log(account) + ", cached: " + (cachedResponse != null));
             if (cachedResponse != null)
             {
-                HttpConnector.postRunAction(() => onLoginSucceeded(cachedResponse));
+                mUris.securityKey = cachedResponse.securityKey;
+                HttpRequest check = new HttpGet(mUris.getServerConfigUrl());
+                mUris.securityKey = null;
+                HttpConnector.postExecute(check, httpResponse =>
+                {
+                    if (httpResponse == null || httpResponse.Code < 200 || httpResponse.Code >= 300)
+                    {
+                        mCallbacks.onRestLoginResult(httpResponse, httpResponse?.Code == 401 ? RestAPIResults.E_RESULT_TOKEN_EXPIRED : GetRestResponseStatusCode(httpResponse));
+                        return;
+                    }
+                    onLoginSucceeded(cachedResponse, httpResponse);
+                });
                 return;
             }
             HttpRequest req = new HttpPost(mUris.getLoginUrl());
@@ -88,7 +99,7 @@ namespace VellaLix.Module.RestAPI
                 mUris.securityKey = resp.data.securityKey;
                 mCallbacks.onRestUserProfileChanged(resp.data.userProfile, resp.data.userInEnterprise, resp.data.userDevice, resp.data.securityKey, false, true);
                 mCallbacks.onRestLoginResult(resp, RestAPIResults.NoError);
-                getSessionConfig();
+                getSessionConfig(null);
             });
         }
 
@@ -206,27 +217,26 @@ namespace VellaLix.Module.RestAPI
 
         /// <summary>
         /// The session key goes with every later request; the profile is reported before the login result, then
-        /// the session's configuration is fetched.
+        /// the session's configuration is fetched (the server config only when no reply of it is at hand).
         /// </summary>
-        private void onLoginSucceeded(LoginResponse resp)
+        private void onLoginSucceeded(LoginResponse resp, HttpResponse serverConfigReply = null)
         {
             mUris.securityKey = resp.securityKey;
             mCallbacks.onRestUserProfileChanged(resp.userProfile, resp.userInEnterprise, resp.userDevice, resp.securityKey, resp.enterpriseAdmin);
             mCallbacks.onRestLoginResult(resp, RestAPIResults.NoError);
-            getSessionConfig();
+            getSessionConfig(serverConfigReply);
         }
 
-        private void getSessionConfig()
+        private void getSessionConfig(HttpResponse serverConfigReply)
         {
-            HttpConnector.postExecute(new HttpGet(mUris.getServerConfigUrl()), httpResponse =>
+            if (serverConfigReply != null)
             {
-                ServerConfigResponse config = parseResponse<ServerConfigResponse>(httpResponse, GetRestResponseStatusCode(httpResponse));
-                if (config != null)
-                {
-                    mUris.mServerCofig = config;
-                    mCallbacks.onRestServerConfigChanged(config);
-                }
-            });
+                handleServerConfigResponse(serverConfigReply);
+            }
+            else
+            {
+                HttpConnector.postExecute(new HttpGet(mUris.getServerConfigUrl()), handleServerConfigResponse);
+            }
             HttpConnector.postExecute(new HttpGet(mUris.getHtml5UrlsUrl()), httpResponse =>
             {
                 Html5Urls urls = parseResponse<Html5Urls>(httpResponse, GetRestResponseStatusCode(httpResponse));
@@ -243,6 +253,16 @@ namespace VellaLix.Module.RestAPI
                     mCallbacks.onRestDeviceConfigResponse(config);
                 }
             });
+        }
+
+        private void handleServerConfigResponse(HttpResponse httpResponse)
+        {
+            ServerConfigResponse config = parseResponse<ServerConfigResponse>(httpResponse, GetRestResponseStatusCode(httpResponse));
+            if (config != null)
+            {
+                mUris.mServerCofig = config;
+                mCallbacks.onRestServerConfigChanged(config);
+            }
         }
 
         /// <summary>
