@@ -358,7 +358,7 @@ namespace NemoClient
                 IsScheduledMeeetingControl = false;
                 // The session mode is reset only when no call is active, so an ongoing call keeps
                 // its mode.
-                CallSessionMode =  DataManager.GetInstance().ActiveCallSession != null?CallSessionMode:UICallSessionMode.Normal;
+                CallSessionMode =  DataManager.GetInstance().ActiveCallSession != null?CallSessionMode:UICallSessionMode.CallOnly;
                 // The session is stored before the lookup because the url-info callback shows the
                 // prompt for it.
                 DataManager.GetInstance().IncomingCallSession = callSession;

@@ -104,7 +104,7 @@ namespace NemoClient
                             Win32.SetActiveWindow(ShareAppSelectedItem.HAppMainWnd);
                         }
 
-                        if (CallType != UIDialType.UI_DIALTYPE_CONTENT_ONLY)
+                        if (CallType != UIDialType.ContentOnly)
                         {
                             mContentOnlyWindow?.Hide();
                             mCallSessionWindow?.MinimizeWindow();
@@ -233,7 +233,7 @@ namespace NemoClient
 
                         if (state == DualStreamStateManaged.DS_DISCONNECT)
                         {
-                            if (CallType != UIDialType.UI_DIALTYPE_CONTENT_ONLY)
+                            if (CallType != UIDialType.ContentOnly)
                             {
                                 mContentOnlyWindow?.Hide();
                             }
@@ -551,9 +551,9 @@ namespace NemoClient
                     String text = HttpUtility.UrlEncode(mAutoRecallInfo.mVcNumber, System.Text.Encoding.GetEncoding("GB2312"));
                     DataManager.GetInstance().callNumber = mAutoRecallInfo.mVcNumber;
                     CallSessionMode = (string.IsNullOrEmpty(mAutoRecallInfo.mLiveInfoJson)) ?
-                        UICallSessionMode.AstroMeeting : UICallSessionMode.NemoLive;
+                        UICallSessionMode.CallOnly : UICallSessionMode.NemoLive;
                     CallType = mAutoRecallInfo.mCallType > -1 ?
-                        (UIDialType)mAutoRecallInfo.mCallType : UIDialType.UI_DIALTYPE_NORMAL;
+                        (UIDialType)mAutoRecallInfo.mCallType : UIDialType.AudioVideo;
                     IsScheduledMeeetingControl = false;
                     mAnonymousCall = false;
                     PrepareToMakeCall(text, false, true);
@@ -707,7 +707,7 @@ namespace NemoClient
                     return;
                 }
                 confnotifyPop.IsOpen = false;
-                if (ViewModelLocator.Instance.CallSessionVM.WindowShowMode != CallSessionWindowMode.Normal)
+                if (ViewModelLocator.Instance.CallSessionVM.WindowShowMode != WindowMode.NormalWindow)
                     return;
                 confnotifyPop = new PopupNotify();
                 var broadcastStr = (string)Application.Current.FindResource("confunMute");

@@ -118,7 +118,7 @@ namespace NemoClient
                     {				
                         // The new-meeting badge is skipped when the user is already on the home
                         // page's meeting list, because they can see the change there.
-                        if (MainWindowLabel != MainWindowRoute.HomePage ||
+                        if (MainWindowLabel != MainWindowRoute.ConferencesPage ||
                             ConfPageLabel != ConfPageRoute.ConfMeetingPage)
                         {
                             DataManager.GetInstance().HaveNewConf = true;
@@ -675,7 +675,7 @@ namespace NemoClient
             // When a single window is shared, the annotation area follows that app's visible area
             // instead of the stored rectangle. It is sized as right minus left and bottom minus
             // top.
-            if (currentShareCategory == (int)ShareContentTpye.Windows)
+            if (currentShareCategory == (int)NemoDualStreamShareCategory.CATEGORY_APP)
             {
                 var selectedApp = ShareAppSelectedItem.HAppMainWnd;
                 System.Drawing.Rectangle shareArea = new System.Drawing.Rectangle();

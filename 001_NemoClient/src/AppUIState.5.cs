@@ -797,7 +797,7 @@ namespace NemoClient
                         // A send window is created only while a call window is loaded and the call
                         // is not content-only. Otherwise it is created only while a content-only
                         // window is loaded. Otherwise it stays null, and callers get null.
-                        if (mCallSessionWindow != null && mCallSessionWindow.IsLoaded && CallType!=UIDialType.Content)
+                        if (mCallSessionWindow != null && mCallSessionWindow.IsLoaded && CallType!=UIDialType.ContentOnly)
                         {
                             // The creation stack is logged so that an unexpected creation can be
                             // traced.

@@ -631,7 +631,7 @@ namespace NemoClient
             p.IsTopmost = false;
             if (parentWin != null)
             {
-                if (ViewModelLocator.Instance.CallSessionVM.WindowShowMode != UIWindowShowMode.NormalWindow)
+                if (ViewModelLocator.Instance.CallSessionVM.WindowShowMode != WindowMode.NormalWindow)
                 {
                     log.Warn("popupNotify: WindowShowMode is Not normalWindow");
                 }

@@ -91,7 +91,7 @@ namespace NemoClient
                 {
                     // The occlusion warning only applies to app-window sharing. Not being occluded
                     // restores the normal title and colour for any share type.
-                    if (currentShareCategory == (int)ShareType.ShareTypeAppWindow)
+                    if (currentShareCategory == (int)NemoDualStreamShareCategory.CATEGORY_APP)
                     {
                         if (mCallSessionWindow != null)
                         {
@@ -128,7 +128,7 @@ namespace NemoClient
                         ViewModelLocator.Instance.ContentRecvVM.UpdateStatus(isPaused);
                     }
                 }
-                if (currentShareCategory == (int)ShareType.ShareTypeAppWindow)
+                if (currentShareCategory == (int)NemoDualStreamShareCategory.CATEGORY_APP)
                 {
                     if (mAnnotationWindow != null)
                     {

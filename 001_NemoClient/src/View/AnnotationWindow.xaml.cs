@@ -109,15 +109,15 @@ namespace NemoClient.View
             Closing += WhiteboardWindow_Closing;
             InitializeColorDictionary();
             mDpi = GetCurrentDPI();
-            if (!Common.VersionUtil.CustomerizedKey.Equals("torrera"))
+            if (!VellaLix.Utils.Common.VersionUtil.CustomerizedKey.Equals("torrera"))
             {
-                if (Common.VersionUtil.CustomerizedKey.Equals("lanvonor"))
+                if (VellaLix.Utils.Common.VersionUtil.CustomerizedKey.Equals("lanvonor"))
                     Title = (string) Application.Current.FindResource("CUSTOM_YSX_TITLE");
-                else if (Common.VersionUtil.CustomerizedKey.Equals("lorlelia"))
+                else if (VellaLix.Utils.Common.VersionUtil.CustomerizedKey.Equals("lorlelia"))
                     Title = (string) Application.Current.FindResource("CUSTOM_LORLELIA_TITLE");
-                else if (Common.VersionUtil.CustomerizedKey.Equals("valsaza"))
+                else if (VellaLix.Utils.Common.VersionUtil.CustomerizedKey.Equals("valsaza"))
                     Title = (string) Application.Current.FindResource("CUSTOM_VALSAZA_TITLE");
-                else if (Common.VersionUtil.CustomerizedKey.Equals("mitaro"))
+                else if (VellaLix.Utils.Common.VersionUtil.CustomerizedKey.Equals("mitaro"))
                     Title = (string) Application.Current.FindResource("CUSTOM_MITARO_TITLE");
             }
 

@@ -143,7 +143,7 @@ namespace NemoClient.View
             // DataManager setting chooses between strong and normal rules.
             if (VellaLix.Utils.Common.VersionUtil.PasswordEnhancementMode)
             {
-                if (!Utils.CheckPasswordRules(tbNewPassword.Password, true))
+                if (!UICommons.Base.Utils.CheckPasswordRules(tbNewPassword.Password, true))
                 {
                     mNewPasswordCorrect = false;
                     newPasswdHint.Visibility = Visibility.Visible;
@@ -156,7 +156,7 @@ namespace NemoClient.View
             }
             else
             {
-                if (Utils.CheckPasswordRules(tbNewPassword.Password,DataManager.GetInstance().IsStrongPasswordMode))
+                if (UICommons.Base.Utils.CheckPasswordRules(tbNewPassword.Password,DataManager.GetInstance().IsStrongPasswordMode))
                 {
                     mNewPasswordCorrect = true;
                     newPasswdHint.Visibility = Visibility.Collapsed;

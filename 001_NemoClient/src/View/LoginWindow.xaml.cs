@@ -46,7 +46,7 @@ namespace NemoClient.View
         public bool JumpOverVerify { get; set; } = false;
 
         // login
-        private Utils.ValidCode mValidCode;
+        private UICommons.Base.Utils.ValidCode mValidCode;
         private static System.Windows.Threading.DispatcherTimer timer;
         private Popup myPopup = null;
         private NameValueCollection nvc = null;
@@ -134,7 +134,7 @@ namespace NemoClient.View
                 tbRegisterPasswordEnhansmentHint.Visibility = Visibility.Visible;
                 tbResetPasswordEnhansmentHint.Visibility = Visibility.Visible;
             }
-            mValidCode = new Utils.ValidCode(4, Utils.ValidCode.CodeType.Alphas);
+            mValidCode = new UICommons.Base.Utils.ValidCode(4, UICommons.Base.Utils.ValidCode.CodeType.Alphas);
             ValidCodeImage.Source = BitmapFrame.Create(mValidCode.CreateCheckCodeImage());
         }
         protected void OnLoaded(object sender, RoutedEventArgs e)
@@ -388,7 +388,7 @@ namespace NemoClient.View
         }
         private void ValidCodeImage_MouseLeftButtonUp(object sender, EventArgs e)
         {
-            mValidCode = new Utils.ValidCode(4, Utils.ValidCode.CodeType.Alphas);
+            mValidCode = new UICommons.Base.Utils.ValidCode(4, UICommons.Base.Utils.ValidCode.CodeType.Alphas);
             ValidCodeImage.Source = BitmapFrame.Create(mValidCode.CreateCheckCodeImage());
         }
 
@@ -1420,7 +1420,7 @@ namespace NemoClient.View
             {
                 return;
             }
-            loginVM.RealVerifyCodeSource = AppUIState.getIntance().AnonymousPhoneCall ? VerifyCodeSource.AnonymousVerfy : VerifyCodeSource.PhoneVerifyCodeLogin;
+            loginVM.RealVerifyCodeSource = AppUIState.getIntance().AnonymousPhoneCall ? VerifyCodeSource.AnonymousLogin : VerifyCodeSource.VerifyCodeLogin;
             INemoService _nemoService = NemoServiceFactory.getNemoService();
             _nemoService?.restAnonymousVerficationCode(phone);
         }
@@ -1714,7 +1714,7 @@ namespace NemoClient.View
                 pwd = viewModel.TwoStepVerifyPassword;
                 account = viewModel.TwoStepVerifyPhoneWithCountryCode;
             }
-            ResetPasswordMode mode = enhacnePwd ? ResetPasswordMode.Enhacement : ResetPasswordMode.PasswordExpired;
+            ResetPasswordMode mode = enhacnePwd ? ResetPasswordMode.Strong : ResetPasswordMode.Normal;
             mResetPasswordWindow = new ResetPasswordWindow(mode, viewModel.RealLoginMode, account, pwd, isPwdExpired)
             {
                 Owner = this,

@@ -347,7 +347,7 @@ namespace NemoClient.ViewModel
                
                 // The call is placed again with the accepted password. The live id is passed only
                 // in NemoLive mode.
-                AppUIState.getIntance().MakeCall(mCallUrl, CallMode.AS_MODE_VIDEO, "", liveId, "", "", Password, UserNumber);
+                AppUIState.getIntance().MakeCall(mCallUrl, CallModeManaged.kAudioVideo, "", liveId, "", "", Password, UserNumber);
                 ShowToolBar();
 
                 if (mVideoMuteState)

@@ -66,7 +66,7 @@ namespace NemoClient.ViewModel
                 {
                     SetHoldHeaderImage(user.profilePicture);
                     // The small video window is told about the hold only outside full screen.
-                    if (WindowShowMode != WindowingMode.Fullscreen)
+                    if (!mFullScreenState)
                     {
                         updateSmallVideo?.Invoke(null, this.mIsOnholdState);
                     }

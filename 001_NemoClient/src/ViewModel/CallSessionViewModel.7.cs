@@ -52,7 +52,7 @@ namespace NemoClient.ViewModel
 
                 // UNINIT is laid out the same as active-priority. GetLayoutMode names both
                 // "LecturerMode_…", with C for UNINIT and A for active.
-                if (ContentMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY || ContentMode == UILayoutContentRecvMode.UNINIT)
+                if (ContentMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY || ContentMode == UILayoutContentRecvMode.UNKNOWN)
                 {//Multi_Pic_Active_High_priority
                     switch (mLayoutNumber)
                     {
@@ -576,7 +576,7 @@ namespace NemoClient.ViewModel
             {//ContentRecv Mode
                 name = "ContentRecv_";
                 var ContentMode = DataManager.GetInstance().ContentRecvLayoutMode;
-                if (ContentMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY || ContentMode == UILayoutContentRecvMode.UNINIT)//UILayoutContentRecvMode.MULTI_PIC
+                if (ContentMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY || ContentMode == UILayoutContentRecvMode.UNKNOWN)//UILayoutContentRecvMode.MULTI_PIC
                 {
                     name = "LecturerMode_C_";
                     if (ContentMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY)

@@ -16,5 +16,6 @@ namespace NemoClient.ViewModel
         AnonymousVerifyCodeLogin,               // 匿名验证码登入，刷新匿名账户密码
         AnonymousLogin,                         // 匿名账户登入
         LinkTokenLogin,                         // TOKEN 登录
+        CasLogin,                               // CAS 单点登录
     }
 }

@@ -126,7 +126,7 @@ namespace NemoClient.View.CallWindows {
                 AppUIState.getIntance().CloseRegistrationWindow();
             }
             else {
-                VoteEndTime = Utils.FormatPeroid(mDuration);
+                VoteEndTime = UICommons.Base.Utils.FormatPeroid(mDuration);
                 deadline.Text = VoteEndTime;
             }
         }
