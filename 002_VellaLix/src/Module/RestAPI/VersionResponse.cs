@@ -1,0 +1,9 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class VersionResponse
+    {
+        public string versionName { get; set; }
+        public string displayVersion { get; set; }
+        public string appUrl { get; set; }
+    }
+}
