@@ -14,7 +14,6 @@ using NemoClient.VirtualBackground;
 using VellaLix.Module.RestAPI;
 using VellaLix.Utils.Common;
 using UICommons.Base;
-using OutlinedText = UICommons.CustomControl.OutlineTextView;
 using WinXYSDK;
 using XYSDKWrapper;
 using XYSDKWrapper.Protocol;

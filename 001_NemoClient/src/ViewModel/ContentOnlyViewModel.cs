@@ -26,7 +26,6 @@ using CaptionNotify = VellaLix.Module.RestAPI.CaptionNotify;
 using ConfMgmtAnswerPublish = VellaLix.Module.RestAPI.ConfMgmtAnswerPublish;
 using ConfMgmtVoteSignature = VellaLix.Module.RestAPI.ConfMgmtVoteSignature;
 using ConfMgmtVoteSignatureUser = VellaLix.Module.RestAPI.ConfMgmtVoteSignatureUser;
-using OutlinedText = UICommons.CustomControl.OutlineTextView;
 
 namespace NemoClient.ViewModel
 {
