@@ -1,4 +1,5 @@
 using VellaLix.Service.Types;
+using NemoClient.ViewModel;
 using System;
 using System.Windows;
 using System.Windows.Controls;
