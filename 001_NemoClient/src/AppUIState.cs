@@ -90,7 +90,7 @@ namespace NemoClient
                 {
                     // The occlusion warning only applies to app-window sharing. Not being occluded
                     // restores the normal title and colour for any share type.
-                    if (currentShareCategory == (int)ShareType.ShareTypeAppWindow)
+                    if (currentShareCategory == (int)NemoDualStreamShareCategory.CATEGORY_APP)
                     {
                         if (mCallSessionWindow != null)
                         {
@@ -127,7 +127,7 @@ namespace NemoClient
                         ViewModelLocator.Instance.ContentRecvVM.UpdateStatus(isPaused);
                     }
                 }
-                if (currentShareCategory == (int)ShareType.ShareTypeAppWindow)
+                if (currentShareCategory == (int)NemoDualStreamShareCategory.CATEGORY_APP)
                 {
                     if (mAnnotationWindow != null)
                     {
