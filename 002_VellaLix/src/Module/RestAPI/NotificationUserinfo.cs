@@ -1,7 +1,0 @@
-namespace VellaLix.Module.RestAPI
-{
-    public class NotificationUserinfo
-    {
-        public string displayName { get; set; }
-    }
-}
