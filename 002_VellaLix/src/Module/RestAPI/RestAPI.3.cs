@@ -25,6 +25,7 @@ namespace VellaLix.Module.RestAPI
             log.Info("<--login--> account: " + LogUtil.Base64Log(account) + ", cached: " + (cachedResponse != null));
             if (cachedResponse != null)
             {
+                // the check goes with the cached key, which becomes the session's only once the server takes it
                 mUris.securityKey = cachedResponse.securityKey;
                 HttpRequest check = new HttpGet(mUris.getServerConfigUrl());
                 mUris.securityKey = null;
