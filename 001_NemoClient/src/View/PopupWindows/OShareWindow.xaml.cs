@@ -8,7 +8,7 @@ using VellaLix.Service;
 
 namespace NemoClient.View.PopupWindows
 {
-    public class OShareWindow : Window
+    public partial class OShareWindow : Window
     {
 
         /// <summary>

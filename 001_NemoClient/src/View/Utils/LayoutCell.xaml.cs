@@ -18,7 +18,7 @@ namespace NemoClient.View.Utils
     /// Video tile for one participant. It shows the video or a placeholder, along with the name,
     /// mute state, mic volume and an optional watermark.
     /// </summary>
-    public class LayoutCell : CommonLayoutCell
+    public partial class LayoutCell : CommonLayoutCell
     {
         /// <summary>
         /// All cells share this single tip window. The base constructor receives whatever value it
