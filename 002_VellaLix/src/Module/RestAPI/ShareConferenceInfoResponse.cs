@@ -1,0 +1,8 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class ShareConferenceInfoResponse
+    {
+        public string number { get; set; }
+        public string shareUrl { get; set; }
+    }
+}
