@@ -1420,7 +1420,7 @@ namespace NemoClient.View
             {
                 return;
             }
-            loginVM.RealVerifyCodeSource = AppUIState.getIntance().AnonymousPhoneCall ? VerifyCodeSource.AnonymousVerfy : VerifyCodeSource.PhoneVerifyCodeLogin;
+            loginVM.RealVerifyCodeSource = AppUIState.getIntance().AnonymousPhoneCall ? VerifyCodeSource.AnonymousLogin : VerifyCodeSource.VerifyCodeLogin;
             INemoService _nemoService = NemoServiceFactory.getNemoService();
             _nemoService?.restAnonymousVerficationCode(phone);
         }
@@ -1714,7 +1714,7 @@ namespace NemoClient.View
                 pwd = viewModel.TwoStepVerifyPassword;
                 account = viewModel.TwoStepVerifyPhoneWithCountryCode;
             }
-            ResetPasswordMode mode = enhacnePwd ? ResetPasswordMode.Enhacement : ResetPasswordMode.PasswordExpired;
+            ResetPasswordMode mode = enhacnePwd ? ResetPasswordMode.Strong : ResetPasswordMode.Normal;
             mResetPasswordWindow = new ResetPasswordWindow(mode, viewModel.RealLoginMode, account, pwd, isPwdExpired)
             {
                 Owner = this,
