@@ -10,33 +10,13 @@ using System.Timers;
 using System.ComponentModel;
 using GalaSoft.MvvmLight.Command;
 
-using VellaLix.Model.Common;
-using NemoClient.Resources;
-using NemoClient.Utility;
 using VellaLix.Service;
-using VellaLix.Model.Callbacks;
-using VellaLix.Model.Contact;
 using VellaLix.Utils.Common;
 
-using VellaLix.Model.Messages;
-using VellaLix.Model.Request;
-using VellaLix.Model.Response;
-using NemoClient.View.PopupNotify;
-using NemoClient.Utility.Common;
 using NemoClient.View;
 using VellaLix;
 
 using WinXYSDK;
-using CreateAppointment;
-using VellaLix.Push;
-using NemoClient.ViewModel.Message;
-using NemoClient.View.CustomSelectedLayout;
-using static VellaLix.Utils.Common.NemoLog;
-using NemoClient.View.MeetingControl;
-using VellaLix.Model.Entity;
-using NemoClient.NemoAi;
-using NemoClient.ViewModel.ConferenceManagement;
-using NewWhiteboard;
 
 namespace NemoClient.ViewModel
 {

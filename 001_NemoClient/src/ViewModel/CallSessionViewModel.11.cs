@@ -1,9 +1,7 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using log4net;
-using NemoClient.MVVM;
 using NemoClient.View;
-using NemoClient.View.Account;
 using NemoClient.View.PopupWindows;
 using NemoClient.View.Utils;
 using NemoClient.Util;
@@ -24,19 +22,9 @@ using WinXYSDK;
 using POINT = UICommons.Base.Win32.POINT;
 using System.Security.Cryptography;
 using System.Windows.Forms.Integration;
-using NemoClient.View.Utils.DoubleStreanHelper;
 using System.Windows.Media.Imaging;
-using NemoClient.View.Utils.JoinConferenceOriginity;
-using NemoClient.Utils;
-using NemoClient.ViewMgr;
 using VellaLix.Service;
-using VellaLix.Utils.Account;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Conference;
-using VellaLix.Utils.IO;
-using VellaLix.Utils.Log;
-using VellaLix.Module.Conference.Service;
-using VellaLix.Module.Account.RestAPI;
 using VellaLix.Module.RestAPI;
 
 namespace NemoClient.ViewModel

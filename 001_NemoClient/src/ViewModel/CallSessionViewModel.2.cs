@@ -2,11 +2,7 @@ using GalaSoft.MvvmLight.Command;
 using log4net;
 using NemoClient.Locator;
 using NemoClient.View.CallWindows;
-using NemoClient.View.MeetingMgrWindow;
-using VellaLix.Models.Chat;
-using VellaLix.Module.CallStandard;
 using VellaLix.Module.RestAPI;
-using VellaLix.Module.SeamlessMigration;
 using VellaLix.Service;
 using System;
 using System.Collections.Generic;
@@ -20,17 +16,13 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Shell;
 using WinXYSDK;
-using NemoClient.ViewModel.Meetingchat_Model;
 using GalaSoft.MvvmLight.Messaging;
 using System.Collections.Concurrent;
-using NemoClient.ViewModel.NemoLive;
 using UICommons.Base;
 using VellaLix.Utils.Common;
 using NemoClient.View.Utils;
 using Microsoft.Win32;
-using NemoClient.View.Camera;
 using System.Windows.Threading;
-using static NemoClient.ViewModel.WinXYServiceVM;
 
 namespace NemoClient.ViewModel
 {

@@ -10,63 +10,23 @@ using System.Windows.Threading;
 using VideoOrder = System.Int32;
 using Ordinal = System.Int32;
 using Win32UI = UICommons.Base.Win32;
-using NemoClient.Util.TrafficMonitor;
 using NemoClient.View;
-using NemoClient.ViewModel.Call.RoleController;
 using NemoClient.View.Utils;
 using log4net;
-using NemoClient.ViewModel.Call;
-using NemoClient.ViewModel.Util;
 using System.Linq;
-using NemoClient.View.PopupNotify;
-using NemoClient.Exceptions;
-using NemoClient.ViewModel.Call.StateModel;
 using System.Windows.Media.Animation;
 using NemoClient.View.CallWindows;
-using NemoClient.Common.Persistence;
 using GalaSoft.MvvmLight.Command;
 using System.Windows.Forms.Integration;
-using NemoClient.View.AnswerSignResultWindow;
-using VellaLix.Module.UIData;
-using VellaLix.Common.Constants;
 using VellaLix.Service;
-using NemoClient.View.WatermarkWindow;
-using NemoClient.ViewModel.ConfNotify;
 using System.Windows.Forms;
-using NemoClient.Component.Watermark;
 using WinXYSDK;
-using NemoClient.ViewModel.Util.Media;
-using NemoClient.ViewModel.Call.OverlayMsgModel;
-using VellaLix.Component.NemoSystemTime;
-using PowerPointLib;
-using NemoClient.View.EventControl;
-using NemoClient.Datacontext.LiveStream.Model;
-using NemoClient.ViewModel.Component;
-using NemoClient.View.AlertWindow;
-using NemoClient.Util.Media;
-using SurfaceAppControlLibrary;
-using WebShareLib;
 
 using GalaSoft.MvvmLight.Messaging;
 using NemoClient.View.PopupWindows;
 using UICommons.Base;
-using NemoClient.View.BillboardEvent;
 using NemoClient.Util;
-using NemoClient.Component.LiveStream;
-using NemoClient.View.CallWindows.LiveStream;
-using NemoClient.View.BaseControls;
 using System.Net.NetworkInformation;
-using NemoClient.ViewModel.NemoLive;
-using NemoClient.View.BaseControls.NemoLive;
-using NemoClient.View.MainWindow;
-using NemoClient.ViewModel.MainWindow;
-using NemoClient.ViewModel.Messager;
-using NemoClient.View.AIWindow;
-using NemoClient.ViewModel.Ai.AiUtils;
-using NemoClient.Component.Ai;
-using NemoClient.View.BaseControls.Ai;
-using NemoClient.ViewModel.Ai;
-using NemoClient.ViewModel.Update;
 namespace NemoClient.ViewModel
 {
     public partial class CallSessionViewModel : CommonViewModel
@@ -245,27 +205,27 @@ namespace NemoClient.ViewModel
             // still in progress is left open.
             switch (AppUIState.getIntance().voteQuizStatus)
             {
-                case VellaLix.Module.RestAPI.VoteQuizStatus.VoteStatusStart:
+                case VellaLix.Module.RestAPI.VoteQuizStatus.sign:
 
                     break;
-                case VellaLix.Module.RestAPI.VoteQuizStatus.VoteStatusEnd:
+                case VellaLix.Module.RestAPI.VoteQuizStatus.signed:
                     AppUIState.getIntance().HideVoteWindow();
-                    AppUIState.getIntance().ShowSignAnswerPop(VellaLix.Module.RestAPI.VoteQuizStatus.StatusNone);
+                    AppUIState.getIntance().ShowSignAnswerPop(VellaLix.Module.RestAPI.VoteQuizStatus.none);
                     break;
-                case VellaLix.Module.RestAPI.VoteQuizStatus.StatusNone:
+                case VellaLix.Module.RestAPI.VoteQuizStatus.none:
 
                     break;
-                case VellaLix.Module.RestAPI.VoteQuizStatus.AnswerStatusStart:
-                case VellaLix.Module.RestAPI.VoteQuizStatus.AnswerStatusEnd:
-                case VellaLix.Module.RestAPI.VoteQuizStatus.ShowAnswer:
+                case VellaLix.Module.RestAPI.VoteQuizStatus.startQuiz:
+                case VellaLix.Module.RestAPI.VoteQuizStatus.commitQuiz:
+                case VellaLix.Module.RestAPI.VoteQuizStatus.quizPublish:
                     AppUIState.getIntance().HideQuizWindow();
-                    AppUIState.getIntance().ShowSignAnswerPop(VellaLix.Module.RestAPI.VoteQuizStatus.StatusNone);
+                    AppUIState.getIntance().ShowSignAnswerPop(VellaLix.Module.RestAPI.VoteQuizStatus.none);
                     break;
-                case VellaLix.Module.RestAPI.VoteQuizStatus.ShowResult:
+                case VellaLix.Module.RestAPI.VoteQuizStatus.noAnswer:
                     break;
-                case VellaLix.Module.RestAPI.VoteQuizStatus.QuestionStart:
+                case VellaLix.Module.RestAPI.VoteQuizStatus.rateStart:
                     break;
-                case VellaLix.Module.RestAPI.VoteQuizStatus.QuestionEnd:
+                case VellaLix.Module.RestAPI.VoteQuizStatus.rateEnd:
                     break;
 
             }

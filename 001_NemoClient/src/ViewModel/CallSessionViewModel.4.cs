@@ -16,13 +16,8 @@ using System.IO;
 using System.Linq;
 
 using VellaLix.Service;
-using VellaLix.Service.Listener;
 using VellaLix.Module.RestAPI;
-using VellaLix.Module.Presence;
 
-using NemoClient.Global;
-using NemoClient.Global.Common;
-using NemoClient.Model;
 using NemoClient.View;
 using NemoClient.View.Utils;
 

@@ -1,24 +1,12 @@
 using GalaSoft.MvvmLight.Command;
 using log4net;
-using NemoClient.CustomException;
-using NemoClient.Utils;
-using NemoClient.Utils.Utils_3rdparty.stunlib;
 using NemoClient.View;
 using NemoClient.View.PopupWindows;
 using NemoClient.View.Utils;
-using VellaLix.Module.Call.Model;
-using VellaLix.Module.Content;
-using VellaLix.Module.ContentAnno.Model;
-using VellaLix.Module.CourseLive.Model;
 using VellaLix.Module.Log;
-using VellaLix.Module.Meeting;
-using VellaLix.Module.Meeting.Model;
-using VellaLix.Module.MultiScreen;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Common.Message;
-using VellaLix.Utils.Common.Tooltip;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -273,7 +261,7 @@ namespace NemoClient.ViewModel
 
 			DataManager.GetInstance().InCallMicMute = false;
 			DataManager.GetInstance().InCallVideoMute = false;
-			AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.NONE;
+			AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.none;
 			DataManager.GetInstance().ContentRecvLayoutMode = UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY;
 			DataManager.GetInstance().IsLocalParallelSession = false;
 			AppUIState.getIntance().ForceID.Clear();

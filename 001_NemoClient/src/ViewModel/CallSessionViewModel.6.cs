@@ -5,12 +5,7 @@ using NemoClient.Common;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Utils.Common;
-using NemoClient.View.ParticpantWindow;
-using NemoClient.View.Popup;
-using NemoClient.View.PopupNotify;
-using NemoClient.View.Tool;
 using NemoClient.View.Utils;
-using NemoClient.View.Utils.OpenFileOperation;
 using System;
 using System.Security.Cryptography;
 using System.Collections.Concurrent;
@@ -24,7 +19,6 @@ using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using UICommons.Base;
 using WinXYSDK;
-using NemoClient.View.Statistics;
 using NemoClient.View.CallWindows;
 using NemoClient.View.Common;
 using log4net;
@@ -295,13 +289,13 @@ namespace NemoClient.ViewModel
                     case 1:
                         AppUIState.getIntance().CloseCourseEvaluateTipWin();
                         AppUIState.getIntance().OpenCourseEvaluateTipWin();
-                        AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.BEING_ANS);
+                        AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.startQuiz);
                         AppUIState.getIntance().CourseEvaluateWindow.SetVo(vo);
                         break;
                     case 2:
                         AppUIState.getIntance().CloseRegistrationWindow();
                         AppUIState.getIntance().OpenRegistrationWindow();
-                        AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.BEING_ANS);
+                        AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.startQuiz);
                         AppUIState.getIntance().RegistrationWindow.SetVo(vo);
                         break;
                     case 3:
@@ -309,8 +303,8 @@ namespace NemoClient.ViewModel
                         AppUIState.getIntance().CloseQuizWindow();
                         AppUIState.getIntance().OpenQuizTipWindow();
                         AppUIState.getIntance().QuizTipWindow.SetVo(vo);
-                        AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.FINISH_ANS;
-                        AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.NONE);
+                        AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.noAnswer;
+                        AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.none);
                         break;
                 }
             }catch(Exception ex)

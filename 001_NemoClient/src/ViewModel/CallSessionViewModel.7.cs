@@ -1,14 +1,7 @@
 using log4net;
 using Newtonsoft.Json;
-using NemoClient.Model;
-using NemoClient.Model.Utils;
-using NemoClient.View.Confm.PairCodes;
-using NemoClient.View.CusControls;
-using NemoClient.View.VMShare;
 using NemoClient.View.Utils;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Logger;
-using VellaLix.Utils.WinUtils;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -3,13 +3,9 @@ using GalaSoft.MvvmLight.Command;
 using log4net;
 using NemoClient.View;
 using NemoClient.View.Utils;
-using NemoClient.ViewModel.Service;
-using VellaLix.Module.FECC;
 using VellaLix.Service;
-using VellaLix.Service.Implement;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Report;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -22,15 +18,12 @@ using System.Windows.Shell;
 using System.Windows.Threading;
 using WinXYSDK;
 using System.Windows.Controls;
-using NemoClient.View.Windows;
 using UICommons.Base;
 using NemoClient;
 using VellaLix.Module.RestAPI;
 using NemoClient.ViewModel;
-using NemoClient.View.MeetingManager;
 using WindowInteropHelper = System.Windows.Interop.WindowInteropHelper;
 using Newtonsoft.Json;
-using NemoClient.ViewModel.Service.Implement;
 using LayoutCell = NemoClient.View.Utils.LayoutCell;
 using System.ComponentModel.Design;
 
@@ -843,7 +836,7 @@ namespace NemoClient.ViewModel
             Topmost = true;
             Topmost = false;
 
-            if (result != RestAPIResults.OK)
+            if (result != RestAPIResults.NoError)
             {
                 log.Info("onIncomingCallUrlInfo info is null ");
                 State = CallSessionState.eCallFailure;

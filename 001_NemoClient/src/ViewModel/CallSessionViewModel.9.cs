@@ -6,24 +6,15 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using log4net;
-using NemoClient.Utils;
-using NemoClient.View.Dialog;
-using NemoClient.View.Functional;
 using NemoClient.View.Utils;
-using NemoClient.VirtualBackground;
 using VellaLix.Module.RestAPI;
 using VellaLix.Utils.Common;
 using UICommons.Base;
 using WinXYSDK;
-using XYSDKWrapper;
-using XYSDKWrapper.Protocol;
 using System.Windows.Automation;
 using System.Windows.Controls;
 using System.Diagnostics;
 using NemoClient.View.Common;
-using NemoClient.View.Dialog.Conference;
-using NemoClient.MsgDefine;
-using NemoClient.Modules;
 using System.Windows.Threading;
 
 namespace NemoClient.ViewModel
@@ -148,7 +139,7 @@ namespace NemoClient.ViewModel
 		{
 			log.Info("onChargeStorageResult result: " + result + " available: " + chargeStorage.available + "ChargeStorage:" + JsonUtil.toJson(chargeStorage));
 			// 判断 剩余空间 是否可以录制
-			if (result == RestAPIResults.SUCCESS)
+			if (result == RestAPIResults.NoError)
 			{
 				if (chargeStorage.available)
 				{

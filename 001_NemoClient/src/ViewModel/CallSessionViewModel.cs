@@ -17,18 +17,11 @@ using GalaSoft.MvvmLight.Command;
 using log4net;
 using Newtonsoft.Json;
 
-using Nemo.Util;
-using Nemo.Model;
-using Nemo.SDKInterface;
-using Nemo.RTPchannel;
-using VellaLix.Util;
 
-using NemoClient.Manager;
 using NemoClient.Util;
 using NemoClient.View;
 using NemoClient.View.Utils;
 using NemoClient.View.CallWindows;
-using NemoClient.View.LocalWindows;
 using NemoClient.View.PopupWindows;
 
 using VellaLix.Module.RestAPI;

@@ -18,7 +18,6 @@ using NemoClient.View;
 using NemoClient.View.Utils;
 using UICommons.Base;
 using WinXYSDK;
-using ConfBaseInfo = VellaLix.Module.RestAPI.ConfBaseInfo;
 using EDeviceType = NemoClient.ViewModel.EDeviceType;
 using log4net;
 using NemoClient.Locator;
@@ -1564,7 +1563,7 @@ namespace NemoClient.ViewModel
                         AppUIState.getIntance().OpenCourseEvaluateTipWin();
                         // On stop, course evaluation also shows the submit-finished popup before
                         // the data is set.
-                        AppUIState.getIntance().ShowSignAnswerPop(VellaLix.Module.RestAPI.VoteQuizStatus.submitFinish);
+                        AppUIState.getIntance().ShowSignAnswerPop(VellaLix.Module.RestAPI.VoteQuizStatus.commitQuiz);
                         AppUIState.getIntance().CourseEvaluateWindow.SetVo(voteVo);
                         break;
                     }
