@@ -1246,6 +1246,22 @@ namespace NemoClient.ViewModel
             mIsRequestSpeaker = !mIsRequestSpeaker;
         }
 
+        /// <summary>
+        /// The engine's local video status, from AppUIState.onVideoStatusChange: errInfo names it, nextAction and
+        /// timeoutAction are the reports the engine gives next or when the camera doesn't answer, showLoading is set
+        /// while the camera is still being opened. Every report is logged; a fault (not a *_NONE_EXCEPTION report)
+        /// is shown as a notice over the call window, with the camera's name.
+        /// </summary>
+        public void ShowErrorMessage(string errInfo, VideoStatusManaged nextAction, VideoStatusManaged timeoutAction, MediaDevInfoManaged camera, bool showLoading)
+        {
+            log.Info("ShowErrorMessage " + errInfo + ", next: " + nextAction + ", timeout: " + timeoutAction
+                + ", camera: " + camera?.devFriendlyName + ", loading: " + showLoading);
+            if (errInfo.EndsWith("NONE_EXCEPTION") || srcWin == null)
+                return;
+            string text = (Application.Current.TryFindResource(errInfo) as string) ?? errInfo;
+            AppUIState.getIntance().popupNotify((camera?.devFriendlyName + " " + text).Trim(), srcWin, 250, 3000, null, 14, 0.8, false);
+        }
+
         void SendRequestInfomation(bool isCancel)
         {
             List<string> uris = new List<string>();

@@ -321,7 +321,7 @@ namespace NemoClient.ViewModel
             get
             {
                 return mLoadedCommand ??
-                  (mLoadedCommand = new RelayCommand<Window>(ow));
+                  (mLoadedCommand = new RelayCommand<Window>(setSrcWin));
             }
         }
 
@@ -796,7 +796,7 @@ namespace NemoClient.ViewModel
         {
             get
             {
-                return window_SourceInitialized ?? (window_SourceInitialized = new RelayCommand(pg));
+                return window_SourceInitialized ?? (window_SourceInitialized = new RelayCommand(() => CallSessionWindow_SourceInitialized(srcWin, EventArgs.Empty)));
 
             }
         }

@@ -723,6 +723,27 @@ namespace NemoClient.ViewModel
             }
         }
 
+        /// <summary>
+        /// Shows the name, mute and watermark tips that DrawRemoteVideoLayout held back with delayPopWin,
+        /// with the values UpdateLayoutCell gives them; a cell not in the window shows none.
+        /// </summary>
+        private void OnPopAndShowWindow()
+        {
+            if (WindowShowMode != WindowMode.NormalWindow || mCurrentStreamInfo?.layoutInfos == null)
+                return;
+            bool pipMode = DataManager.GetInstance().ContentRecvLayoutMode == UILayoutContentRecvMode.TWO_PIC_PIP;
+            for (var i = 0; i < mlayoutAreaList.Count - 1 && i < mLayoutNumber - 1 && i < mCurrentStreamInfo.layoutInfos.Length; i++)
+            {
+                UILayoutResultElementManaged info = mCurrentStreamInfo.layoutInfos[i];
+                bool ready = info.layoutState == LayoutVideoStateManaged.STATE_READY;
+                string watermarkText = info.sessionType == AVSessionTypeManaged.AV_LOCAL_SESSION && NemoClient.Util.WatermarkUtil.IsShowApparentWatermark()
+                    ? NemoClient.Util.WatermarkUtil.GetApparentWatermarkText(true) : null;
+                GetBorderFromList("videoCell" + i)?.UpdateTipState(pipMode && !LayoutResultHelper.IsContent(info),
+                    ready ? UICommons.Base.Utils.DecodeBase64String(info.remoteName) : null, info.isAudioMute, watermarkText,
+                    ready ? pipMode && LayoutResultHelper.IsContent(info) : (bool?)null);
+            }
+        }
+
         //Draw the remote videos layout elem
         private void DrawRemoteVideoLayoutElem(int i, bool delayPopWin = false)
         {
@@ -785,16 +806,16 @@ namespace NemoClient.ViewModel
                 if (DataManager.GetInstance().ContentRecvLayoutMode == UILayoutContentRecvMode.TWO_PIC_PIP
                     && !LayoutResultHelper.IsContent(mCurrentStreamInfo.layoutInfos[i]))
                 {
-                    border?.UpdateLayoutCell(mCurrentStreamInfo.layoutInfos[i], true, delayPopWin: delayPopWin, isContentRecv: true);
+                    border?.UpdateLayoutCell(mCurrentStreamInfo.layoutInfos[i], true, delayPopWin: delayPopWin, isPIP: true);
                 }
                 else if (DataManager.GetInstance().ContentRecvLayoutMode == UILayoutContentRecvMode.TWO_PIC_PIP
                 && LayoutResultHelper.IsContent(mCurrentStreamInfo.layoutInfos[i]))
                 {
-                    border?.UpdateLayoutCell(mCurrentStreamInfo.layoutInfos[i], (WindowShowMode == WindowMode.MiniWindow), delayPopWin: delayPopWin, isSender: true, isContentRecv: false);
+                    border?.UpdateLayoutCell(mCurrentStreamInfo.layoutInfos[i], (WindowShowMode == WindowMode.MiniWindow), delayPopWin: delayPopWin, displayNameLeftTop: true);
                 }
                 else
                 {
-                    border?.UpdateLayoutCell(mCurrentStreamInfo.layoutInfos[i], (WindowShowMode == WindowMode.MiniWindow), delayPopWin: delayPopWin, isContentRecv: false);
+                    border?.UpdateLayoutCell(mCurrentStreamInfo.layoutInfos[i], (WindowShowMode == WindowMode.MiniWindow), delayPopWin: delayPopWin);
                 }
             }
 

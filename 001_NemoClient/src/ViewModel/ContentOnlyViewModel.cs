@@ -1218,7 +1218,7 @@ namespace NemoClient.ViewModel
                 // connecting, and cleared in reset.
                 if (-1 != AppUIState.getIntance().CallIndex)
                 {
-                    AppUIState.getIntance().RejectCall(reason, AppUIState.getIntance().CallIndex);
+                    AppUIState.getIntance().RejectCall(reason, AppUIState.getIntance().CallIndex, string.Empty);
                     State = CallSessionState.eDropping;
                 }
                 else

@@ -83,7 +83,7 @@ namespace WinXYSDK
         public bool isActiveSpeaker;
         public bool isAudioMute;
         public bool isVideoMute;
-        public int feccOri;
+        public uint feccOri;
         public int videoWidth;
         public int videoHeight;
         public int oriWidth;
