@@ -1444,9 +1444,7 @@ namespace NemoClient.ViewModel
             if (Password.Length > 0)
             {
                 string strPassword = Password.Replace("\"", "\\\"");// escape quotes;
-                // The quote-escaped copy in strPassword is never used. The raw Password is what
-                // gets sent.
-                VellaLix.Service.NemoServiceFactory.getNemoService()?.restValidateCalleePassword(UserNumber, Password);
+                VellaLix.Service.NemoServiceFactory.getNemoService()?.restValidateCalleePassword(UserNumber, strPassword);
             }
         }
 
