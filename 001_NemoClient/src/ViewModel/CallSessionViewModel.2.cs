@@ -1229,7 +1229,7 @@ namespace NemoClient.ViewModel
         void Action_RequestSpeakBtn_Click()
         {
             pop_more.IsOpen = false;
-            // mIsRequestSpeaker is true when a request is pending, so this click cancels it; the
+            // mIsRequestSpeaker is true while no request is pending, so this click requests; the
             // flag flips after the message is sent.
             if (mIsRequestSpeaker)
             {

@@ -473,8 +473,8 @@ namespace NemoClient.ViewModel
         }
 
         /// <summary>
-        /// Only the user name and title reach the window. A null userInfo is not handled here, so
-        /// callers always pass a placeholder instead.
+        /// The window gets the user name and, below it, the nickname, id card, title and phone that
+        /// are set. A null userInfo is not handled here, so callers always pass a placeholder instead.
         /// </summary>
         private void UpdateAiDisplayWinInfo(AiDisplayPopWin win, FacePositionInfo info, AiUserInfoResponse userInfo)
         {
@@ -500,7 +500,7 @@ namespace NemoClient.ViewModel
             {
                 str = str + (str.Length > 0 ? "\r\n" : "") + userInfo.userPhone;
             }
-            win.UpdateUserInfo(userInfo.userName, userInfo.userTitle);
+            win.UpdateUserInfo(userInfo.userName, str);
             win.UpdateLayout();
         }
 
