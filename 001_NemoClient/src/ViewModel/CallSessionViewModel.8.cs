@@ -515,9 +515,7 @@ namespace NemoClient.ViewModel
 
             if (!hasNotifiedCodecAbilityShortage)
             {
-                // mNewLayoutInfo was cleared in PreHandleLayoutChanged, so this lookup only sees a
-                // layout queued since then.
-                var element = mNewLayoutInfo?.layoutInfos?.Where(a => a.layoutState == LayoutVideoStateManaged.LAYOUT_VIDEO_STATE_CODEC_ABILITY_SHORTAGE).FirstOrDefault();
+                var element = mCurrentStreamInfo?.layoutInfos?.Where(a => a.layoutState == LayoutVideoStateManaged.LAYOUT_VIDEO_STATE_CODEC_ABILITY_SHORTAGE).FirstOrDefault();
                 if (element != null)
                 {
                     log.Info("CodecAbilityShortage start notify");
