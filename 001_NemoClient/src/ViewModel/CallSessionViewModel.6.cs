@@ -634,11 +634,10 @@ namespace NemoClient.ViewModel
             string layoutMode;
             if (bNeedChange) //clear last remove models
             {
-                // When the count is capped, cells from the capped number up to the full count are
-                // deleted. For example, a full count of 5 capped to 2 clears videoCell2 to
-                // videoCell4.
+                // When the count is capped, the remote cells past the cap are deleted. For example,
+                // a full count of 5 capped to 2 keeps videoCell0 and clears videoCell1 to videoCell4.
                 int nLayoutCount = GetLayoutNumber(mCurrentStreamInfo);
-                for (int j = mLayoutNumber; j < nLayoutCount; j++)
+                for (int j = mLayoutNumber - 1; j < nLayoutCount; j++)
                 {
                     ClearRemoteElem(j);
                 }
