@@ -559,11 +559,11 @@ namespace NemoClient.ViewModel
                 System.Collections.Generic.Dictionary<string, System.Drawing.Rectangle> activityRegion = new System.Collections.Generic.Dictionary<string, System.Drawing.Rectangle>();
                 System.Windows.Forms.Screen currentScreen = null;
                 IntPtr handle = IntPtr.Zero;
-                if (AppUIState.getIntance().mCallSessionWindow != null)
+                if (srcWin != null)
                 {
                     handle = new WindowInteropHelper(srcWin).Handle;
                 }
-                // With no call session window the handle stays zero, and the screen found from it
+                // With no source window the handle stays zero, and the screen found from it
                 // is used to spot the working screen.
                 currentScreen = System.Windows.Forms.Screen.FromHandle(handle);
                 MonitorInfoManaged[] monitorInfos = NemoServiceFactory.getNemoService()?.getMonitorList();
@@ -583,7 +583,7 @@ namespace NemoClient.ViewModel
                         }
                         else
                         {
-                            var appInfoAppName = (string)Application.Current.FindResource("shareContent") + " " + curScreen.ToString();
+                            var appInfoAppName = (string)Application.Current.FindResource("shareContent") + " " + (curScreen++).ToString();
                             appinfoWrapped.category = 0;
                             appinfoWrapped.AppName = appInfoAppName;
                             appinfoWrapped.Thumbnail = monitorInfo.thumbnail;
