@@ -321,8 +321,26 @@ namespace NemoClient.ViewModel
             get
             {
                 return mLoadedCommand ??
-                  (mLoadedCommand = new RelayCommand<Window>(setSrcWin));
+                  (mLoadedCommand = new RelayCommand<Window>(OnWindowLoaded));
             }
+        }
+
+        /// <summary>
+        /// The call window has loaded: its named controls are taken over, the video grid, the layout cells, the
+        /// window's controls for the call mode, the record and mic level timers and the speaker volume are set up,
+        /// and the window's messages reach WindowProc. UnLoadedCommand undoes it.
+        /// </summary>
+        private void OnWindowLoaded(Window win)
+        {
+            setSrcWin(win);
+            initVideoGrid();
+            InitMaxLayoutCellResource();
+            initCallSessionInfo();
+            initRecordTimer();
+            initAudioInputTimer();
+            initSpeakerVolume();
+            initRecrod();
+            HwndSource.FromHwnd(new WindowInteropHelper(win).Handle)?.AddHook(WindowProc);
         }
 
         public ICommand UnLoadedCommand
