@@ -1,6 +1,5 @@
 using log4net;
 using NemoClient.Common;
-using NemoClient.View.Notify;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
 using VellaLix.Service;

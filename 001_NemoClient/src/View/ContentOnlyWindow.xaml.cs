@@ -10,7 +10,7 @@ using System.Windows.Interop;
 using System.Runtime.InteropServices;
 using UICommons.Base;
 using System.Collections.ObjectModel;
-using NemoClient.ViewModel.DataManager;
+using static NemoClient.ViewModel.DataManager;
 using NemoClient.View.Utils;
 using System.Windows.Media;
 using UICommons.CustomControl;

@@ -4,7 +4,6 @@ using MS.WindowsAPICodePack.Internal;
 using NemoClient.Locator;
 using NemoClient.View.Common;
 using NemoClient.View.Login;
-using NemoClient.View.PlatformSetting;
 using NemoClient.View.PopupWindows;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
@@ -324,7 +323,7 @@ namespace NemoClient.View
         public void onLoginResult(RestAPIResults err = 0)
         {
             LoginViewModel vm = (LoginViewModel)DataContext;
-            if (err == RestAPIResults.PASS)
+            if (err == RestAPIResults.NoError)
             {
                 InitLoginPage();
             }
@@ -341,7 +340,7 @@ namespace NemoClient.View
                         vm.RegisterAndLoginDone.Execute(null);
                 }
             }
-            else if (err == RestAPIResults.TWOSTEP_VERIFY_SMS_CEDE)
+            else if (err == RestAPIResults.E_RESULT_NEED_TWO_STEP_VERIFY)
             {
                 if (vm.RealLoginMode == LoginType.AccountPasswordLogin)
                 {
@@ -359,7 +358,7 @@ namespace NemoClient.View
                     log.Info(string.Format("onLoginResult, current RealLoginMode:{0}, error:{1}", vm.RealLoginMode, err));
                 }
             }
-            else if (err == RestAPIResults.PWD_NOT_MATCH_RULE || err == RestAPIResults.PWD_EXPIRED)
+            else if (err == RestAPIResults.E_RESULT_PASSWORD_POLICY || err == RestAPIResults.E_RESULT_PASSWORD_EXPIRED)
             {
                 string account = string.Empty;
                 if (vm.RealLoginMode == LoginType.AccountPasswordLogin || vm.RealLoginMode == LoginType.TwoStepVerifyVerifyCodeLogin)
@@ -372,11 +371,11 @@ namespace NemoClient.View
                 }
                 if (!string.IsNullOrEmpty(account))
                 {
-                    if (err == RestAPIResults.PWD_NOT_MATCH_RULE)
+                    if (err == RestAPIResults.E_RESULT_PASSWORD_POLICY)
                     {
                         AppUIState.getIntance().EnhancePwdConfigSource = EnhancePwdConfigSource.PasswordPolicy;
                     }
-                    if (err == RestAPIResults.PWD_EXPIRED)
+                    if (err == RestAPIResults.E_RESULT_PASSWORD_EXPIRED)
                     {
                         AppUIState.getIntance().EnhancePwdConfigSource = EnhancePwdConfigSource.PasswordExpired;
                     }
@@ -741,7 +740,7 @@ namespace NemoClient.View
             LoginViewModel loginVM = (LoginViewModel)DataContext;
             if (loginVM.ResetPwdSource == 1)
             {
-                if (result == RestAPIResults.PASS)
+                if (result == RestAPIResults.NoError)
                 {
                     if (mResetPasswordWindow != null && !mResetPasswordWindow.IsClosed)
                     {
@@ -760,7 +759,7 @@ namespace NemoClient.View
             }
             else
             {
-                if (result == RestAPIResults.PASS)
+                if (result == RestAPIResults.NoError)
                 {
                     //修改成功直接登录
                     loginVM.LoginByRegister(AppUIState.getIntance().LoginPassword);
@@ -796,7 +795,7 @@ namespace NemoClient.View
         public void onRestGetVerificationCodeResult(RestAPIResults result)
         {
             LoginViewModel loginVM = (LoginViewModel)DataContext;
-            if (result == RestAPIResults.PASS)
+            if (result == RestAPIResults.NoError)
             {
                 if (this.gridRegister.Visibility == Visibility.Visible)
                 {
@@ -825,7 +824,7 @@ namespace NemoClient.View
             }
             else
             {
-                if (result == RestAPIResults.ACCOUNT_NOT_EXIST)
+                if (result == RestAPIResults.E_RESULT_USER_NOT_EXIST)
                     this.tbCellphoneInputErrorHint.Text = Application.Current.FindResource("TBCellphoneInputErrorHint") as string;
                 else if (result == RestAPIResults.ACCOUNT_ALREADY_EXIST)
                     this.tbCellphoneInputErrorHint.Text = Application.Current.FindResource("TBVerificationCodeErrorAlreadyExistedHint") as string;
@@ -835,11 +834,11 @@ namespace NemoClient.View
                     this.tbCellphoneInputErrorHint.Text = Application.Current.FindResource("TBVerificationCodeErrorNotRegisteredHint") as string;
                 else if (result == RestAPIResults.APPROACH_LIMIT || result == RestAPIResults.APPROACH_SMSLIMIT)
                     this.tbCellphoneInputErrorHint.Text = Application.Current.FindResource("TBVerificationCodeErrorMaxTimesHint") as string;
-                else if (result == RestAPIResults.LOCKED_USER)
+                else if (result == RestAPIResults.E_RESULT_ACCOUNT_LOCKED)
                 {
                     this.tbCellphoneInputErrorHint.Text = NemoClient.View.Utils.Res.GetString("TBUserRegisterInLockedDays");
                 }
-                if (result == RestAPIResults.TIMEOUT)
+                if (result == RestAPIResults.NoResponse)
                 {
                     this.tbCellphoneInputErrorHint.Text =
                     Application.Current.FindResource("NetworkTestErrorDefault") as string;
@@ -850,7 +849,7 @@ namespace NemoClient.View
 
         public void onRestVerifyVerificationCodeResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.PASS)
+            if (result == RestAPIResults.NoError)
             {
                 RegisterStep2.Visibility = Visibility.Collapsed;
                 RegisterStep3.Visibility = Visibility.Visible;
@@ -863,7 +862,7 @@ namespace NemoClient.View
 
         public void onRestRegisterResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.PASS)
+            if (result == RestAPIResults.NoError)
             {
                 // 调用登陆接口
                 ((LoginViewModel)DataContext).LoginByRegister();
@@ -873,12 +872,12 @@ namespace NemoClient.View
             {
                 if (result == RestAPIResults.PWD_FORMAT_ERROR)
                 { tbRegisterPasswordErrorHint.Visibility = Visibility.Visible; }
-                else if (result == RestAPIResults.EXIST_EMAIL)
+                else if (result == RestAPIResults.ACCOUNT_ALREADY_EXIST)
                 {
                     tbEmailInputErrorHint.Text = Application.Current.FindResource("TBEmailExistErrorHint") as string;
                     tbEmailInputErrorHint.Visibility = Visibility.Visible;
                 }
-                else if (result == RestAPIResults.LOCK_USER)
+                else if (result == RestAPIResults.E_RESULT_ACCOUNT_LOCKED)
                 {
                     tbEmailInputErrorHint.Text = NemoClient.View.Utils.Res.GetString("TBUserRegisterInLockedDays");
                     tbEmailInputErrorHint.Visibility = Visibility.Visible;
@@ -893,7 +892,7 @@ namespace NemoClient.View
 
         public void onRestCheckRegisterFormatResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.PASS)
+            if (result == RestAPIResults.NoError)
             {
                 ((LoginViewModel)DataContext).RegisterAccountFuc();
             }
@@ -1458,7 +1457,7 @@ namespace NemoClient.View
         public void onRestGetAnonymousVerficationCodeResult(RestAPIResults result)
         {
             LoginViewModel loginVM = (LoginViewModel)DataContext;
-            if (result == RestAPIResults.PASS)
+            if (result == RestAPIResults.NoError)
             {
                 (DataContext as LoginViewModel).HaveSendedVerifyCode = true;
                 (DataContext as LoginViewModel).VerifyCodeStatus = VerifyCodeStatus.StartSending;

@@ -1,17 +1,12 @@
 using log4net;
-using NemoClient.View.Controls;
 using NemoClient.View.PopupWindows;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
-using VellaLix.Module.AppSettings;
-using VellaLix.Module.NetworkDebug;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Service.Types;
-using VellaLix.ServiceDelegate;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Log;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -24,7 +19,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using VMS.Framework.Log;
 using WinXYSDK;
 
 namespace NemoClient.View
@@ -776,7 +770,7 @@ namespace NemoClient.View
             {
                 // Each result shows a popup for 3,000 ms on the UI thread.
                 PopupNotify notify1 = new PopupNotify();
-                if (result == RestAPIResults.SERVERRES_SUCC)
+                if (result == RestAPIResults.NoError)
                 {
                     notify1.SetParameter("修改密码成功!", this, 120, 3000, null, 14, 0.9, false);
                 }
@@ -844,7 +838,7 @@ namespace NemoClient.View
         public void onRestVodFolderInfoResult(object response, RestAPIResults result)
         {
             log.Info($"onRestVodFolderInfoResult:Data:{LogUtil.Base64Log((string)response)},result{result}");
-            if (result == RestAPIResults.SERVERRES_SUCC)
+            if (result == RestAPIResults.NoError)
             {
                 if (response != null)
                 {

@@ -2,7 +2,6 @@ using NemoClient.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
-using NemoClient.Helper;
 using log4net;
 namespace NemoClient.View
 {

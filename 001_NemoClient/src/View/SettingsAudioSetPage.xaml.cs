@@ -3,7 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using WinXYSDK;
-using NemoClient.View.Communication;
 using NemoClient.ViewModel;
 using System.Windows.Controls.Primitives;
 using System.Timers;

@@ -9,9 +9,7 @@ using log4net.Repository.Hierarchy;
 using NemoClient.View;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
-using VellaLix.Log;
 using VellaLix.Service;
-using VellaLix.Util;
 using CloudMeetingRoom = VellaLix.Module.RestAPI.CloudMeetingRoom;
 
 namespace NemoClient.View

@@ -151,7 +151,7 @@ namespace NemoClient.View
 
         public void onRestCheckRegisterFormatResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.Success)
+            if (result == RestAPIResults.NoError)
             {
                 // The address is bound only after the server accepts its format. The UI then shows
                 // it as unverified until validation succeeds.
@@ -169,7 +169,7 @@ namespace NemoClient.View
         }
         public void onRestBindEmailResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.Success)
+            if (result == RestAPIResults.NoError)
             {
                 // The profile keeps the new address only after the bind succeeds. Any failure
                 // other than "already exists" leaves the hint unchanged.
@@ -182,7 +182,7 @@ namespace NemoClient.View
             }
             else
             {
-                if (result == RestAPIResults.UserAlreadyExist)
+                if (result == RestAPIResults.ACCOUNT_ALREADY_EXIST)
                     this.emailInputErrorHint.Text = (string)Application.Current.FindResource("TBEmailExistErrorHint");
             }
         }

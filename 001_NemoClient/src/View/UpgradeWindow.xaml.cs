@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using NemoClient.ViewModel;
 using VellaLix.Module.RestAPI;
-using VellaLix.Util;
 
 namespace NemoClient.View
 {

@@ -14,7 +14,6 @@ using System.Windows.Interop;
 using System.Windows.Navigation;
 using NemoClient.View.Utils;
 using VellaLix.Utils;
-using NemVideo.Common;
 using System.Windows.Threading;
 
 namespace NemoClient.View

@@ -1,10 +1,7 @@
 using log4net;
 using NemoClient.Controls.UserControl;
 using NemoClient.Locator;
-using NemoClient.View.pages;
 using NemoClient.ViewModel;
-using VellaLix.Logic;
-using VellaLix.Model.CallMeetMgr;
 using VellaLix.Service;
 using System;
 using System.Diagnostics;

@@ -3023,7 +3023,7 @@ namespace NemoClient.ViewModel
         public void onIncomingCallUrlInfo(CallUrlInfoResponse urlInfo, RestAPIResults result)
         {
             // When the lookup fails, no incoming-call window opens.
-            if (result != RestAPIResults.kSuccess || urlInfo == null)
+            if (result != RestAPIResults.NoError || urlInfo == null)
             {
                 log.Info("onIncomingCallUrlInfo urlInfo is null or restApiResult is error : " + result);
                 return;

@@ -19,7 +19,6 @@ using GalaSoft.MvvmLight.Command;
 using log4net;
 using NemoClient.View;
 using NemoClient.View.Utils;
-using VellaLix.Module.Presence;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Service.Types;
@@ -670,7 +669,7 @@ namespace NemoClient.ViewModel
         /// </summary>
         public bool onLoginResult(RestAPIResults err, object resp = null)
         {
-            if (err == RestAPIResults.E_RESULT_SUCCESS)
+            if (err == RestAPIResults.NoError)
             {
                 // Clears the two-step fields so that a later session does not start with a stale
                 // phone number or code.
@@ -2434,7 +2433,7 @@ namespace NemoClient.ViewModel
 
         public void onLoginQRinfoResult(LoginQRInfo buf, RestAPIResults result)
         {
-            if ((buf != null) && result == RestAPIResults.E_RESULT_SUCCESS)
+            if ((buf != null) && result == RestAPIResults.NoError)
             {
                 LoginQRCodeInfo = buf;
                 LoginQRCodeInfo.storedTime = DateTime.Now;
@@ -2476,7 +2475,7 @@ namespace NemoClient.ViewModel
 
         public void onLoginQRCodeStatus(LoginQRstatus lqr, RestAPIResults result)
         {
-            if (result == RestAPIResults.E_RESULT_SUCCESS)
+            if (result == RestAPIResults.NoError)
             {
                 if (lqr != null)
                 {
@@ -2732,7 +2731,7 @@ namespace NemoClient.ViewModel
 
         public void onEnterpriseDomainResponse(string buf, RestAPIResults result)
         {
-            if (buf == null || result != RestAPIResults.E_RESULT_SUCCESS)
+            if (buf == null || result != RestAPIResults.NoError)
             {
                 ErrorHintvisible = Visibility.Visible;
                 return;

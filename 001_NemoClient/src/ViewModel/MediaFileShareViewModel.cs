@@ -119,8 +119,8 @@ namespace NemoClient.ViewModel
 
         private void MessageHint(string v)
         {
-            // The notice is 224 wide and lasts 3000 ms, anchored to this view model.
-            AppUIState.getIntance().popupNotify(v, this, 224, 3000);
+            // The notice is 224 wide and lasts 3000 ms, anchored to the media share window.
+            AppUIState.getIntance().popupNotify(v, AppUIState.getIntance().ShareMediaWindow, 224, 3000);
         }
 
         private ICommand mLoadedCommand;

@@ -49,12 +49,12 @@ namespace NemoClient.View.CallWindows
 
         private void OpenCourseEvaluatePop()
         {
-            // Re-shows the pop when the status is STATE_ANSWER_SUCCESS_FOR_NORMAL_USER,
-            // WEBCOURSE_EVALUATE_NORMAL_USER or WEBCOURSE_EVALUATE_DDEPLINE_USER; any other status
+            // Re-shows the pop when the status is rateCommitted, rateEnd
+            // or rateStart; any other status
             // shows nothing.
-            if (!(AppUIState.getIntance().voteQuizStatus != VoteQuizStatus.STATE_ANSWER_SUCCESS_FOR_NORMAL_USER
-                && AppUIState.getIntance().voteQuizStatus != VoteQuizStatus.WEBCOURSE_EVALUATE_NORMAL_USER)
-                || AppUIState.getIntance().voteQuizStatus == VoteQuizStatus.WEBCOURSE_EVALUATE_DDEPLINE_USER)
+            if (!(AppUIState.getIntance().voteQuizStatus != VoteQuizStatus.rateCommitted
+                && AppUIState.getIntance().voteQuizStatus != VoteQuizStatus.rateEnd)
+                || AppUIState.getIntance().voteQuizStatus == VoteQuizStatus.rateStart)
             {
                 AppUIState.getIntance().ShowSignAnswerPop(AppUIState.getIntance().voteQuizStatus);
             }
@@ -126,7 +126,7 @@ namespace NemoClient.View.CallWindows
             // with the local time now.
             if (!vo.stop)
             {
-                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.WEBCOURSE_EVALUATE_DDEPLINE_USER;
+                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.rateStart;
                 this.grid_evaluate_normal.Visibility = Visibility.Visible;
                 // A zero or negative duration clears the countdown text and never starts the
                 // timer.
@@ -153,7 +153,7 @@ namespace NemoClient.View.CallWindows
                 var endTime = dt.ToString("HH:mm:ss");
                 this.endtime.Text = endTime;
                 AppUIState.getIntance().CloseWebCourseEvaluateWin();
-                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.NOT_VOTE;
+                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.noAnswer;
             }
         }
 
@@ -167,7 +167,7 @@ namespace NemoClient.View.CallWindows
             mDuration--;
             if (mDuration == 0)
             {
-                AppUIState.getIntance().CloseRegistrationWindow();
+                AppUIState.getIntance().CloseCourseEvaluateTipWin();
             }
             else
             {
@@ -180,7 +180,7 @@ namespace NemoClient.View.CallWindows
 
         private void iknow_btn_Click(object sender, RoutedEventArgs e)
         {
-            AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.NOT_STARTED;
+            AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.none;
             this.Close();
         }
 

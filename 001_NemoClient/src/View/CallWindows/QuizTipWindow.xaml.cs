@@ -1,4 +1,3 @@
-using NemoClient.Service;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -40,7 +39,7 @@ namespace NemoClient.View.CallWindows
             this.grid_quiz_end_tip.Visibility = Visibility.Hidden;
             if (!vo.stop)
             {
-                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.QUIZ_START_TIP;
+                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.startQuiz;
                 // A zero or negative duration blanks the countdown text and never starts the
                 // timer.
                 if (vo.duration > 0)
@@ -62,7 +61,7 @@ namespace NemoClient.View.CallWindows
             }
             else
             {
-                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.QUIZ_END_TIP;
+                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.noAnswer;
                 this.grid_quiz_end_tip.Visibility = Visibility.Visible;
                 // Converts endUtcTime, milliseconds since 1970-01-01, to local time; e.g. 3600000
                 // is one hour past that epoch.
@@ -74,7 +73,7 @@ namespace NemoClient.View.CallWindows
         }
 
         /// <summary>
-        /// Shows the answer-success view; the status is set back to QUIZ_START_TIP, which makes the
+        /// Shows the answer-success view; the status is set back to startQuiz, which makes the
         /// close button re-show the pop.
         /// </summary>
         public void SetVo(ConfMgmtVoteSignatureUser user)
@@ -86,7 +85,7 @@ namespace NemoClient.View.CallWindows
             this.grid_quiz_end_tip.Visibility = Visibility.Hidden;
 
             this.grid_answer_success.Visibility = Visibility.Visible;
-            AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.QUIZ_START_TIP;
+            AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.startQuiz;
         }
 
         public void AnswerPublish(ConfMgmtAnswerPublish result)
@@ -98,7 +97,7 @@ namespace NemoClient.View.CallWindows
             this.grid_quiz_end_tip.Visibility = Visibility.Hidden;
 
             this.grid_quiz_result_available.Visibility = Visibility.Visible;
-            AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.QUIZ_END_RESULT_AVAILABLE;
+            AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.quizPublish;
             // The result is stored on the app state as well, so it can still be reached after this
             // window closes.
             AppUIState.getIntance().answerPublish = result;
@@ -158,7 +157,7 @@ namespace NemoClient.View.CallWindows
 
         private void btn_Start_Click(object sender, RoutedEventArgs e)
         {
-            AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.QUIZ_START_TIP;
+            AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.startQuiz;
             AppUIState.getIntance().CloseQuizTipWindow();
             // The tip window is closed before the quiz window opens; QuizWindow is read only after
             // OpenQuizWindow returns.
@@ -172,10 +171,10 @@ namespace NemoClient.View.CallWindows
             AppUIState.getIntance().CloseQuizTipWindow();
             // Re-shows the sign/answer pop only when the status is result-available or start-tip;
             // after the end view nothing is re-shown.
-            if(AppUIState.getIntance().voteQuizStatus == VoteQuizStatus.QUIZ_END_RESULT_AVAILABLE ||
-                AppUIState.getIntance().voteQuizStatus == VoteQuizStatus.QUIZ_START_TIP)
+            if(AppUIState.getIntance().voteQuizStatus == VoteQuizStatus.quizPublish ||
+                AppUIState.getIntance().voteQuizStatus == VoteQuizStatus.startQuiz)
             {
-                AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.UNKNOW);
+                AppUIState.getIntance().ShowSignAnswerPop();
             }
         }
 

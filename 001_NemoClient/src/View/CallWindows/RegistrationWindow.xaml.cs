@@ -6,9 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
 using log4net;
-using NemoClient.VellaLix.Handler;
-using NemoClient.PresentationModel;
-using NemoClient.View.MainWindow;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Service.Types;
@@ -52,7 +49,7 @@ namespace NemoClient.View.CallWindows {
 
             //投票还未停止
             if (!vo.stop) {
-                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.VOTING;
+                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.sign;
                 grid_vote_normal.Visibility = Visibility.Visible;
                 // A zero or negative duration means no countdown. The timer is not started and the
                 // "time left" sentence is blanked.
@@ -76,7 +73,7 @@ namespace NemoClient.View.CallWindows {
                 nowc = DateTime.Now;
                 String nowStr = nowc.ToString("HH:mm:ss");
                 endtime.Text = nowStr;
-                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.DEFAULT;
+                AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.none;
             }
         }
 
@@ -91,7 +88,7 @@ namespace NemoClient.View.CallWindows {
                     grid_vote_end.Visibility = Visibility.Hidden;
                     grid_vote_success.Visibility = Visibility.Visible;
                     mVoteSuccess = true;
-                    AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.HAVE_VOTED;
+                    AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.signed;
                     AppUIState.getIntance().popupNotify(
                         (string)App.Current.TryFindResource("VoteSucess"),
                         AppUIState.getIntance().CallSessionWindow, 250, 5000, null, 14, 0.8);
@@ -105,7 +102,7 @@ namespace NemoClient.View.CallWindows {
                     grid_vote_normal.Visibility = Visibility.Hidden;
                     grid_vote_end.Visibility = Visibility.Hidden;
                     grid_vote_success.Visibility = Visibility.Hidden;
-                    AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.VOTING;
+                    AppUIState.getIntance().voteQuizStatus = VoteQuizStatus.sign;
                     mVoteSuccess = false;
                 }
 
@@ -113,7 +110,7 @@ namespace NemoClient.View.CallWindows {
         }
 
         private void ShowSignVote() {
-            AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.HAVE_VOTED);
+            AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.signed);
         }
 
         private void MTimer_Tick(object sender, EventArgs e) {
@@ -174,7 +171,7 @@ namespace NemoClient.View.CallWindows {
         }
 
         private void HintCloseBtn_OnClick(object sender, RoutedEventArgs e) {
-            AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.DEFAULT - 1);
+            AppUIState.getIntance().ShowSignAnswerPop();
             this.Hide();
         }
     }

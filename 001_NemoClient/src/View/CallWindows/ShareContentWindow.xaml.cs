@@ -21,11 +21,8 @@ using VellaLix.Utils.Common;
 using VellaLix.Service.Types;
 using System.Windows.Interop;
 using log4net;
-using login;
-using XYLiveSDK;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
-using VellaLix.Commands.Trace;
 using Newtonsoft.Json;
 
 namespace NemoClient.View.CallWindows

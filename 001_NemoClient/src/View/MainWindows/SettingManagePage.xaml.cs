@@ -1,5 +1,4 @@
 using log4net;
-using NemoClient.View.Controls;
 using VellaLix.Utils.Common;
 using System;
 using System.Diagnostics;

@@ -2,13 +2,10 @@ using Newtonsoft.Json;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using NemoClient.ViewModel;
-using NemoClient.ViewModel.Account;
-using NemoClient.ViewModel.Call;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using NemoClient.View.CallingPages;
 
 namespace NemoClient.View.PopupWindows
 {

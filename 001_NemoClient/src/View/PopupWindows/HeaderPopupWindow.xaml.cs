@@ -5,7 +5,6 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
-using NemoClient.ViewModel.Account;
 using VellaLix.Service;
 
 namespace NemoClient.View.PopupWindows

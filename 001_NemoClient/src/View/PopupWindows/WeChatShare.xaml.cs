@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using NemoClient.Messages;
 using NemoClient.ViewModel;
 using System.Windows;
 

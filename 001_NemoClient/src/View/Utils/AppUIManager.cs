@@ -496,7 +496,7 @@ namespace NemoClient.View.Utils
         public static bool IsShowService188()
         {
             var isNotOem = AppUIState.getIntance().AddressInfo?.isUserAssignDomain == false && !IsCustomApp() &&
-                           AppUIState.getIntance().AddressInfo?.mServerAddress == AppUIAddressInfo.DefaultServerAddress;
+                           AppUIState.getIntance().AddressInfo?.mServerAddress == ServerManager.GetManager().GetBusinessHost();
 
             if (!isNotOem)
             {
@@ -525,7 +525,7 @@ namespace NemoClient.View.Utils
         public static bool IsShowService288()
         {
             var isNotOem = AppUIState.getIntance().AddressInfo?.isUserAssignDomain == false && !IsCustomApp() &&
-                           AppUIState.getIntance().AddressInfo?.mServerAddress == AppUIAddressInfo.DefaultServerAddress;
+                           AppUIState.getIntance().AddressInfo?.mServerAddress == ServerManager.GetManager().GetBusinessHost();
             return isNotOem;
         }
 

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using log4net;
-using NemoClient.View.UI.Room;
 using NemoClient.ViewModel;
 using VellaLix.Service;
 using VellaLix.Service.Types;

@@ -26,5 +26,14 @@ namespace VellaLix.Utils.http
         {
             Data = data == null ? null : Encoding.UTF8.GetBytes(data);
         }
+
+        /// <summary>
+        /// The header lines ("Name: value\r\n" each) that a page opened in a web browser is sent with
+        /// besides its own. No header is shared by every request, so the block is empty.
+        /// </summary>
+        public static string GetAdditionalHeaders()
+        {
+            return string.Empty;
+        }
     }
 }
