@@ -15,6 +15,7 @@ namespace NemoClient.View
         public UpgradeWindow()
         {
             InitializeComponent();
+            DataContext = UpgradeViewModel.GetInstance();
         }
 
         public void Init()

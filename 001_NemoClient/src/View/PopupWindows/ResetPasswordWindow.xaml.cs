@@ -88,6 +88,16 @@ namespace NemoClient.View.PopupWindows
             }
         }
 
+        private void FirstPwdPb_OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            mRestPasswordVm.FirstPwd = FirstPwdPb.Password;
+        }
+
+        private void SecondPwdPb_OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            mRestPasswordVm.SecondPwd = SecondPwdPb.Password;
+        }
+
         private void SecondPwdPb_OnGotFocus(object sender, RoutedEventArgs e)
         {
             // Entering the confirm field, in either masked or plain form, hides the format error
