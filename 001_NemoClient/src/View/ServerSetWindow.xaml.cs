@@ -330,9 +330,7 @@ namespace NemoClient.View
             set
             {
                 serverName = value;
-                // The name raised here is "serverName", lower case, so a binding to ServerName is
-                // not notified.
-                RaisePropertyChanged("serverName");
+                RaisePropertyChanged("ServerName");
             }
         }
 
@@ -359,9 +357,7 @@ namespace NemoClient.View
             set
             {
                 serverHttpPort = value;
-                // The name raised here is "serverHttpPort", so bindings on ServerHttpPort do not
-                // refresh from this setter.
-                RaisePropertyChanged("serverHttpPort");
+                RaisePropertyChanged("ServerHttpPort");
             }
         }
         public string ServerHttpsPort

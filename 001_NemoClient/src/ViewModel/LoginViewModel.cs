@@ -2296,9 +2296,7 @@ namespace NemoClient.ViewModel
             }
             set {
                 this.thirdPlatCollection = value;
-                // The event name does not match the property name, so bindings to
-                // ThirdPlatformCollection do not refresh from it.
-                RaisePropertyChanged("ThirdPlatform");
+                RaisePropertyChanged("ThirdPlatformCollection");
             }
         }
 
@@ -2675,7 +2673,7 @@ namespace NemoClient.ViewModel
             get { return remeberDomain; }
             set {
                 remeberDomain = value;
-                RaisePropertyChanged("remeberDomain");
+                RaisePropertyChanged("RemeberDomain");
             }
         }
 
