@@ -13,12 +13,9 @@ using WinXYSDK;
 using NemoClient.View.CallWindows;
 using VellaLix.Service;
 using VellaLix.Module.RestAPI;
-using NemoClient.View.Speaker;
 using MessageBox = System.Windows.MessageBox;
 
 
-using VellaLix.Module.Config;
-using NemoClient.Utils;
 using NemoClient.View.MiniWindow;
 
 namespace NemoClient.View
@@ -275,7 +272,7 @@ namespace NemoClient.View
                 NemoServiceFactory.getNemoService()?.markAEDumper();
 
                 string s = (string)System.Windows.Application.Current.FindResource("AEDumperMark");
-                AppUIState.getIntance().popupNotify(s, this, popW: 250, popH: 14, seconds: 6000);
+                AppUIState.getIntance().popupNotify(s, this, winWidth: 250, fontSize: 14, timeout: 6000);
                 e.Handled = true;
             }
         }

@@ -4248,5 +4248,24 @@ namespace NemoClient.ViewModel
         }
         #endregion "MediaFileInfo"
 
+        #region "EventType"
+        /// <summary>
+        /// The scheduled meetings of the user, as the last schedule response listed them.
+        /// </summary>
+        public List<EventType> EventTypeList { get; } = new List<EventType>();
+
+        public class EventType
+        {
+            public string eventId { get; set; }
+            public string eventRepeatType { get; set; }
+            public long beginTime { get; set; }
+            public long endTime { get; set; }
+            public string dialNumber { get; set; }
+            public string eventname { get; set; }
+            public string channelId { get; set; }
+            public string extendMeetingDto { get; set; }
+        }
+        #endregion "EventType"
+
     }
 }
