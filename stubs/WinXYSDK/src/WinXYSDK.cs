@@ -1,9 +1,9 @@
 // Stand-in for the WinXYSDK media engine (WinXYSDK.dll and the entry class of its managed wrapper).
-// The engine is a device and a renderer. This stand-in captures, sends and renders no media and opens no
-// connection for a call. It keeps what it is told (calls, devices, mute states, content sharing, recording)
-// and answers through the callbacks given to its constructor, on the calling thread and in the order the
-// engine reports them: a started call goes through calling-out to connected and a hang-up disconnects it,
-// a layout request comes back as a layout result, a device list is the one last set.
+// The engine is a device and a renderer. This stand-in has no devices, captures, sends and renders no media
+// (its video elements are blank) and opens no connection for a call. It keeps the calls, their content and
+// recording and answers through the callbacks given to its constructor, on the calling thread and in the order
+// the engine reports them: a started call goes through calling-out to connected and a hang-up disconnects it,
+// a layout request comes back as a layout result, an annotation started or stopped reports its state.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -35,10 +35,10 @@ namespace WinXYSDK
         private int mNextCallIndex = 1;
         private int mActiveCallIndex = -1;
         private UILayoutResultManaged mLayout;
-        private readonly Dictionary<MediaDevTypeManaged, MediaDevInfoManaged[]> mDevices = new Dictionary<MediaDevTypeManaged, MediaDevInfoManaged[]>();
-        private readonly Dictionary<(MediaDevTypeManaged, VideoCaptureOrdinalManaged), string> mChosenDevices = new Dictionary<(MediaDevTypeManaged, VideoCaptureOrdinalManaged), string>();
-        private readonly HashSet<VideoCaptureOrdinalManaged> mStartedCameras = new HashSet<VideoCaptureOrdinalManaged>();
-        private readonly List<List<System.Windows.Point>> mAnnotationLines = new List<List<System.Windows.Point>>();
+        private readonly Dictionary<string, VideoHWND> mVideoElements = new Dictionary<string, VideoHWND>();
+        private bool mScreenCapturing;
+        private bool mScreenCapturePaused;
+        private string mDisplayName = string.Empty;
 
         public WinXYSDK(IWinXYSDKCallbacks callbacks, INativeMediaCallbacks mediaCallbacks)
         {
@@ -126,22 +126,26 @@ namespace WinXYSDK
                     call.Mode = callMode;
                 }
             }
-            MicMuted = audioMute;
         }
 
-        /// <summary>Tones sent, in order, to the participant at uri.</summary>
-        public string DtmfSent { get; private set; } = string.Empty;
-
+        /// <summary>The tones go to the far end, which the stand-in does not have.</summary>
         public void dialDtmf(int callIndex, string uri, string content)
         {
-            DtmfSent += content;
         }
 
-        public bool InOutReminderSubscribed { get; private set; }
-
+        /// <summary>The far end's join and leave reminders; the stand-in's far end sends none.</summary>
         public void subscribeInOutReminder(bool subscribe)
         {
-            InOutReminderSubscribed = subscribe;
+        }
+
+        /// <summary>Information for the participants at uris; the stand-in has no far end to carry it to.</summary>
+        public void sendInformation(int callIndex, List<string> uris, string info)
+        {
+        }
+
+        /// <summary>A call message of the access server; the stand-in has no call signalling to take it.</summary>
+        public void notifyCallMsgReceived(byte[] msg, bool isSurv)
+        {
         }
 
         private void Connect(Call call)
@@ -235,11 +239,29 @@ namespace WinXYSDK
             }
         }
 
-        public CustomLayoutInfoManaged CustomLayout { get; private set; }
-
+        /// <summary>The layout the far end is asked to show; the stand-in's far end shows one stream.</summary>
         public void customLayout(CustomLayoutInfoManaged info)
         {
-            CustomLayout = info;
+        }
+
+        /// <summary>The element a stream is shown in: one blank element a source, made on first use.</summary>
+        public VideoHWND getVideoElement(string dataSourceID)
+        {
+            lock (mLock)
+            {
+                if (!mVideoElements.TryGetValue(dataSourceID ?? string.Empty, out VideoHWND element))
+                {
+                    element = new VideoHWND();
+                    mVideoElements[dataSourceID ?? string.Empty] = element;
+                }
+                return element;
+            }
+        }
+
+        /// <summary>The element the local preview of a camera is shown in.</summary>
+        public VideoHWND getVideoElement4Camera(VideoCaptureOrdinalManaged ordinal)
+        {
+            return getVideoElement("camera#" + (int)ordinal);
         }
 
         /// <summary>Silence: every participant of the current layout at energy 0.</summary>
@@ -254,129 +276,44 @@ namespace WinXYSDK
         #endregion
 
         #region devices
-        /// <summary>The devices of a type, as last set; none until set.</summary>
+        /// <summary>The devices of a type: the stand-in has none.</summary>
         public MediaDevInfoManaged[] GetMediaDevList(MediaDevTypeManaged type)
         {
-            lock (mLock)
-            {
-                return mDevices.TryGetValue(type, out MediaDevInfoManaged[] list) ? (MediaDevInfoManaged[])list.Clone() : new MediaDevInfoManaged[0];
-            }
-        }
-
-        /// <summary>
-        /// The devices of a type that the system now has. Reports a removal when a listed device is gone and an
-        /// arrival when one is new; a removed device is no longer chosen.
-        /// </summary>
-        public void SetMediaDevList(MediaDevTypeManaged type, MediaDevInfoManaged[] list)
-        {
-            list = list ?? new MediaDevInfoManaged[0];
-            MediaDevInfoManaged[] old;
-            lock (mLock)
-            {
-                old = mDevices.TryGetValue(type, out MediaDevInfoManaged[] prev) ? prev : new MediaDevInfoManaged[0];
-                mDevices[type] = (MediaDevInfoManaged[])list.Clone();
-                foreach (var key in mChosenDevices.Keys.Where(k => k.Item1 == type).ToList())
-                {
-                    if (!list.Any(d => d.symbolicLink == mChosenDevices[key]))
-                    {
-                        mChosenDevices.Remove(key);
-                    }
-                }
-            }
-            var removed = old.FirstOrDefault(o => !list.Any(d => d.symbolicLink == o.symbolicLink));
-            var added = list.FirstOrDefault(d => !old.Any(o => o.symbolicLink == d.symbolicLink));
-            if (removed != null)
-            {
-                ReportDevice(type, MediaDevEventManaged.MediaDevEvenIDevRemove, removed);
-            }
-            if (added != null)
-            {
-                ReportDevice(type, MediaDevEventManaged.MediaDevEvenIDevEnumComplention, added);
-            }
-        }
-
-        private void ReportDevice(MediaDevTypeManaged type, MediaDevEventManaged evt, MediaDevInfoManaged device)
-        {
-            mMediaCallbacks?.onMediaDeviceChanged(new MediaDevEventParamManaged
-            {
-                devType = type,
-                devEvent = evt,
-                devInstancePath = device.deviceId ?? string.Empty,
-            });
+            return new MediaDevInfoManaged[0];
         }
 
         public void ChooseMediaDev(ChooseDevParamManaged param)
         {
-            var ordinal = param.devType == MediaDevTypeManaged.VideoIn ? param.vidCapOrdinal : VideoCaptureOrdinalManaged.VideoCaptureMain;
-            lock (mLock)
-            {
-                mChosenDevices[(param.devType, ordinal)] = param.symbolicLink;
-            }
-        }
-
-        /// <summary>The symbolic link of the chosen device, or null.</summary>
-        public string GetChosenMediaDev(MediaDevTypeManaged type, VideoCaptureOrdinalManaged ordinal = VideoCaptureOrdinalManaged.VideoCaptureMain)
-        {
-            lock (mLock)
-            {
-                return mChosenDevices.TryGetValue((type, type == MediaDevTypeManaged.VideoIn ? ordinal : VideoCaptureOrdinalManaged.VideoCaptureMain), out string link) ? link : null;
-            }
         }
 
         public void StartCamera(VideoCaptureOrdinalManaged ordinal)
         {
-            lock (mLock)
-            {
-                mStartedCameras.Add(ordinal);
-            }
         }
 
         public void StopCamera(VideoCaptureOrdinalManaged ordinal)
         {
-            lock (mLock)
-            {
-                mStartedCameras.Remove(ordinal);
-            }
         }
 
-        public bool IsCameraStarted(VideoCaptureOrdinalManaged ordinal)
-        {
-            lock (mLock)
-            {
-                return mStartedCameras.Contains(ordinal);
-            }
-        }
-
-        public bool LocalPreviewFlipped { get; private set; }
-
+        // The preview, the microphone, the camera's stream and the speaker carry nothing here: their settings
+        // change nothing.
         public void SetLocalPreviewFlipping(VideoCaptureOrdinalManaged ordinal, bool flip)
         {
-            LocalPreviewFlipped = flip;
         }
-
-        public bool MicMuted { get; private set; }
-        public bool VideoMuted { get; private set; }
-        public bool SpeakerMuted { get; private set; }
-        public int SpeakerVolume { get; private set; } = 100;
 
         public void SetMicMute(int callIndex, bool mute)
         {
-            MicMuted = mute;
         }
 
         public void SetVideoMute(int callIndex, bool mute)
         {
-            VideoMuted = mute;
         }
 
         public void SetSpeakerMute(bool mute)
         {
-            SpeakerMuted = mute;
         }
 
         public void SetSpeakerVolume(int volume)
         {
-            SpeakerVolume = volume;
         }
 
         private float mMicEndpointVolume = 1f;
@@ -398,55 +335,41 @@ namespace WinXYSDK
             mSpeakerEndpointVolume = Math.Max(0f, Math.Min(1f, value));
         }
 
-        /// <summary>The sound file being rung, or null; the stand-in plays no sound.</summary>
-        public string RingFile { get; private set; }
-
+        // The stand-in plays, hears, dumps and measures no sound and sees no face.
         public void StartPlayRing(string file, int loop)
         {
-            RingFile = file;
         }
 
         public void StopPlayRing()
         {
-            RingFile = null;
         }
-
-        public bool ListenTestOn { get; private set; }
 
         public void EnableListenTest(AudioEndpointOrdinalManaged ordinal, bool enable)
         {
-            ListenTestOn = enable;
         }
-
-        public bool AudioPeakMeterEnabled { get; private set; }
 
         public void setAudioPeakMeterEnabled(bool enable)
         {
-            AudioPeakMeterEnabled = enable;
         }
-
-        /// <summary>The folder audio dumps would go to while dumping, else null.</summary>
-        public string AEDumperPath { get; private set; }
 
         public void enableAEDumper(string path, int maxSizeMB)
         {
-            AEDumperPath = path;
         }
 
         public void disableAEDumper()
         {
-            AEDumperPath = null;
         }
 
         public void markAEDumper()
         {
         }
 
-        public bool LocalFaceDetection { get; private set; }
+        public void setAudioInDRCParam(int gain)
+        {
+        }
 
         public void enableLocalFD(bool enable)
         {
-            LocalFaceDetection = enable;
         }
         #endregion
 
@@ -484,18 +407,12 @@ namespace WinXYSDK
             }
         }
 
-        public bool ScreenCapturing { get; private set; }
-        public bool ScreenCapturePaused { get; private set; }
-        public Rectangle SharedScreenRect { get; private set; }
-        public IntPtr SharedAppWindow { get; private set; }
-        public bool ContentAudioSuspended { get; private set; }
-
         /// <summary>Starts capturing, or resumes a paused capture and reports it resumed.</summary>
         public void startScreenCapture()
         {
-            bool resumed = ScreenCapturing && ScreenCapturePaused;
-            ScreenCapturing = true;
-            ScreenCapturePaused = false;
+            bool resumed = mScreenCapturing && mScreenCapturePaused;
+            mScreenCapturing = true;
+            mScreenCapturePaused = false;
             if (resumed)
             {
                 mMediaCallbacks?.OnAppWindowCaptureState(false, false, false);
@@ -504,27 +421,26 @@ namespace WinXYSDK
 
         public void pauseScreenCapture()
         {
-            if (ScreenCapturing && !ScreenCapturePaused)
+            if (mScreenCapturing && !mScreenCapturePaused)
             {
-                ScreenCapturePaused = true;
+                mScreenCapturePaused = true;
                 mMediaCallbacks?.OnAppWindowCaptureState(false, false, true);
             }
         }
 
         public void stopScreenCapture()
         {
-            ScreenCapturing = false;
-            ScreenCapturePaused = false;
+            mScreenCapturing = false;
+            mScreenCapturePaused = false;
         }
 
+        // What is captured (an area, a window) and its sound: the stand-in captures nothing.
         public void setSeleteScreenRect(Rectangle rect)
         {
-            SharedScreenRect = rect;
         }
 
         public void SelectAppWindowToShare(IntPtr hwnd)
         {
-            SharedAppWindow = hwnd;
         }
 
         public void AppSharingIgnoreCoveredWindow(IntPtr hwnd, bool ignore)
@@ -533,7 +449,6 @@ namespace WinXYSDK
 
         public void suspendAudioShareContent(bool suspend)
         {
-            ContentAudioSuspended = suspend;
         }
 
         /// <summary>The windows that can be shared; the stand-in captures none.</summary>
@@ -572,18 +487,13 @@ namespace WinXYSDK
         [DllImport("user32.dll")]
         private static extern bool GetWindowRect(IntPtr hWnd, out RECT lpRect);
 
-        public string MediaFilePath { get; private set; }
-        public float MediaFileVolume { get; private set; }
-
+        // A media file to share and its volume: the stand-in plays none.
         public void mediaFilePrepare(string path, float volume)
         {
-            MediaFilePath = path;
-            MediaFileVolume = volume;
         }
 
         public void mediaFileAdjustVolume(float volume)
         {
-            MediaFileVolume = volume;
         }
 
         private static readonly string[] AudioFiles = { ".mp3", ".wav", ".wma", ".aac", ".m4a", ".flac", ".ogg" };
@@ -603,89 +513,35 @@ namespace WinXYSDK
         #endregion
 
         #region annotation, whiteboard, recording
-        public bool Annotating { get; private set; }
-        public bool ClearAnnotationOnStart { get; private set; }
-        public AnnotationStateInfoManaged AnnotationState { get; private set; }
-
+        /// <summary>Annotation of call callIndex's content starts, in edit mode, and is reported.</summary>
         public void startAnnotation(int callIndex)
         {
-            Annotating = true;
-            if (ClearAnnotationOnStart)
-            {
-                clearAnnotation();
-            }
+            mCallbacks?.onAnnotationStateChanged(new AnnotationStateInfoManaged { isStart = true, annotationState = AnnotationStateManaged.edit });
         }
 
         public void stopAnnotation(int callIndex)
         {
-            Annotating = false;
+            mCallbacks?.onAnnotationStateChanged(new AnnotationStateInfoManaged { isStart = false });
         }
 
-        public void SetStartAnnotationWithClear(bool clear)
-        {
-            ClearAnnotationOnStart = clear;
-        }
-
+        /// <summary>The annotation state the client has taken over; the stand-in's far end does not annotate.</summary>
         public void updateAnnotation(AnnotationStateInfoManaged info, bool openBySelf)
         {
-            AnnotationState = info;
         }
-
-        /// <summary>The lines drawn since the last clear, as point lists.</summary>
-        public int AnnotationLineCount
-        {
-            get
-            {
-                lock (mLock)
-                {
-                    return mAnnotationLines.Count;
-                }
-            }
-        }
-
-        public void startAnnotationDrawing(string rgbaColor, int width, List<System.Windows.Point> points, string lineId)
-        {
-            lock (mLock)
-            {
-                mAnnotationLines.Add(new List<System.Windows.Point>(points ?? new List<System.Windows.Point>()));
-            }
-        }
-
-        public void continueAnnotationDrawing(List<System.Windows.Point> points, bool lineGoesOn, string lineId)
-        {
-            lock (mLock)
-            {
-                if (mAnnotationLines.Count == 0)
-                {
-                    mAnnotationLines.Add(new List<System.Windows.Point>());
-                }
-                mAnnotationLines[mAnnotationLines.Count - 1].AddRange(points ?? new List<System.Windows.Point>());
-            }
-        }
-
-        public void clearAnnotation()
-        {
-            lock (mLock)
-            {
-                mAnnotationLines.Clear();
-            }
-        }
-
-        public string DisplayName { get; private set; } = string.Empty;
 
         public void setDisplayName(string name)
         {
-            DisplayName = name ?? string.Empty;
+            mDisplayName = name ?? string.Empty;
         }
 
         /// <summary>Opens the whiteboard in call callIndex and reports it, owned by this user.</summary>
         public void startWhiteboard(int callIndex, string type)
         {
-            string data = new JavaScriptSerializer().Serialize(new { ownerName = DisplayName });
+            string data = new JavaScriptSerializer().Serialize(new { ownerName = mDisplayName });
             mCallbacks?.onWhiteboardStateChanged(new WhiteboardStateInfoManaged(data) { reason = "start" });
         }
 
-        public bool IsRecording(int callIndex)
+        private bool IsRecording(int callIndex)
         {
             lock (mLock)
             {
@@ -753,37 +609,25 @@ namespace WinXYSDK
         #endregion
 
         #region settings and network
-        public string JsonConfig { get; private set; }
-        public string NetworkIp { get; private set; }
-        public NetworkTypeManaged NetworkType { get; private set; }
-        public string MediaProxy { get; private set; }
-        public string Socks5Proxy { get; private set; }
-        public bool HiddenWatermark { get; private set; }
-
+        // The media settings, the network and the proxies of the media: the stand-in sends no media.
         public void SetJsonConfig(string json)
         {
-            JsonConfig = json;
         }
 
         public void notifyNetworkChanged(string localIp, NetworkTypeManaged type, string reason)
         {
-            NetworkIp = localIp;
-            NetworkType = type;
         }
 
         public void setMediaProxy(string host, int port)
         {
-            MediaProxy = host + ":" + port;
         }
 
         public void setSOCKS5ProxyParm(string host, int port, string username, string password)
         {
-            Socks5Proxy = host + ":" + port;
         }
 
         public void setHiddenWatermark(bool enable, int mode, string text)
         {
-            HiddenWatermark = enable;
         }
 
         /// <summary>
@@ -876,10 +720,8 @@ namespace WinXYSDK
                 mCalls.Clear();
                 mActiveCallIndex = -1;
                 mLayout = null;
-                mStartedCameras.Clear();
             }
-            ScreenCapturing = false;
-            RingFile = null;
+            mScreenCapturing = false;
         }
         #endregion
     }
