@@ -1,7 +1,9 @@
 using log4net;
 using WinXYSDK;
 using VellaLix.Module.DataCenter;
+using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
+using VellaLix.Module.WebSocket;
 using VellaLix.Service.Types;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
@@ -9,15 +11,15 @@ using VellaLix.Utils.Common;
 namespace VellaLix.Service
 {
     /// <summary>
-    /// The SDK layer's facade: the client reaches the REST jobs, the local store and the media engine through it.
-    /// It is one partial class: NemoService.2.cs holds the REST members, NemoService.3.cs the store's.
+    /// The SDK layer's facade: the client reaches the REST jobs, the local store, the media engine, the access
+    /// server and the log upload through it. It is one partial class: NemoService.2.cs holds the REST members,
+    /// NemoService.3.cs the store's, NemoService.4.cs the calls' and media's, NemoService.5.cs the access server's,
+    /// whiteboard's, annotation's and log upload's.
     /// </summary>
     public partial class NemoService : INemoService
     {
         private static ILog log = LogManager.GetLogger(typeof(NemoService).Name);
 
-        // the access server's pushes go to it
-        private readonly INemoServiceObserver mObserver;
         private readonly DatabaseMgr mDbMgr;
         private readonly IDatabaseMgrCallbacks mDbCallbacks;
         private readonly Module.RestAPI.RestAPI mRestAPI;
@@ -41,11 +43,14 @@ namespace VellaLix.Service
         /// </summary>
         public NemoService(INemoServiceObserver observer, string appPath)
         {
-            mObserver = observer;
             mDbMgr = new DatabaseMgr(appPath);
             mDbCallbacks = observer as IDatabaseMgrCallbacks;
             mRestAPI = new Module.RestAPI.RestAPI(observer as IRestAPICallBacks, mDbMgr);
             mSdk = new WinXYSDK.WinXYSDK(observer as IWinXYSDKCallbacks, observer as INativeMediaCallbacks);
+            mAccessMgr = new AccessMgr(observer, observer as IAnnotationMgrCallbacks, observer as IWhiteboardMgrCallbacks, mRestAPI.getRestUris());
+            mAnnotationMgr = new AnnotationMgr(mAccessMgr, mSdk);
+            mWhiteboardMgr = new WhiteboardMgr(mAccessMgr, mSdk, observer as IWhiteboardMgrCallbacks);
+            mLogUploader = new LogUploader(observer as ILogUploaderCallbacks, mRestAPI.getRestUris(), appPath);
 
             DBAddressInfo addressInfo = mDbMgr.read(d => d.serverAddress);
             if (addressInfo != null)
@@ -66,6 +71,7 @@ namespace VellaLix.Service
         public void shutdown()
         {
             log.Info("shutdown");
+            mAccessMgr.disconnect();
             mSdk.shutdown();
             mHandler.shutdown();
             HttpConnector.shutdown();

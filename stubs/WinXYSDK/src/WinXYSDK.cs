@@ -35,7 +35,6 @@ namespace WinXYSDK
         private int mNextCallIndex = 1;
         private int mActiveCallIndex = -1;
         private UILayoutResultManaged mLayout;
-        private readonly Dictionary<string, VideoHWND> mVideoElements = new Dictionary<string, VideoHWND>();
         private bool mScreenCapturing;
         private bool mScreenCapturePaused;
         private string mDisplayName = string.Empty;
@@ -244,24 +243,16 @@ namespace WinXYSDK
         {
         }
 
-        /// <summary>The element a stream is shown in: one blank element a source, made on first use.</summary>
+        /// <summary>The element a stream is shown in.</summary>
         public VideoHWND getVideoElement(string dataSourceID)
         {
-            lock (mLock)
-            {
-                if (!mVideoElements.TryGetValue(dataSourceID ?? string.Empty, out VideoHWND element))
-                {
-                    element = new VideoHWND();
-                    mVideoElements[dataSourceID ?? string.Empty] = element;
-                }
-                return element;
-            }
+            return VideoHWND.ForSource(dataSourceID ?? string.Empty);
         }
 
         /// <summary>The element the local preview of a camera is shown in.</summary>
         public VideoHWND getVideoElement4Camera(VideoCaptureOrdinalManaged ordinal)
         {
-            return getVideoElement("camera#" + (int)ordinal);
+            return VideoHWND.ForSource("camera#" + (int)ordinal);
         }
 
         /// <summary>Silence: every participant of the current layout at energy 0.</summary>

@@ -22,6 +22,7 @@ namespace VellaLix.Module.RestAPI
         void onRestChargeStorageResult(ChargeStorage chargeStorage, RestAPIResults result);
         void onRestSaveDisplayName(RestAPIResults result, bool isManualSet = false);
         void onRestReportConnectionTestResponse(RestAPIResults result);
+        void onRestEndMeeting(EndMeetingResponse response, RestAPIResults results);
 
         // sign-in and session
         void onRestLoginResult(object resp, RestAPIResults result);

@@ -145,6 +145,20 @@ namespace VellaLix.Module.RestAPI
             return build("/conference/endSpeaking", "conferenceNumber", conferenceNo);
         }
 
+        public Uri getEndMeetingUrl(string conferenceNo)
+        {
+            return build("/conference/end", "conferenceNumber", conferenceNo);
+        }
+
+        /// <summary>
+        /// The log upload, on the log server when one is given, else on the REST server.
+        /// </summary>
+        public Uri getUploadLogUrl(string logServer, string type)
+        {
+            Uri url = build("/log/upload", "userId", userid.ToString(), "type", type);
+            return string.IsNullOrEmpty(logServer) ? url : ResourceHelper.CreateUri(serverUrl(logServer) + url.PathAndQuery);
+        }
+
         public Uri getLoginUrl()
         {
             return build("/login");

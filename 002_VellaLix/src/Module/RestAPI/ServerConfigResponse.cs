@@ -11,5 +11,7 @@ namespace VellaLix.Module.RestAPI
         public string clientIm { get; set; }
         public string webServerUrl { get; set; }
         public string whiteBoard { get; set; }
+        public string accessServer { get; set; }
+        public string logServer { get; set; }
     }
 }

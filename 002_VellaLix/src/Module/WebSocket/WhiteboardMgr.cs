@@ -1,0 +1,62 @@
+using log4net;
+
+namespace VellaLix.Module.WebSocket
+{
+    /// <summary>
+    /// The whiteboard of the call. The engine shares it and reports its state; opening it here opens it for the
+    /// others too (a WhiteboardOpened message through the access server, with the address of its page), and when
+    /// its content stops it is closed here and for the others (WhiteboardClosed). The others' lines come back
+    /// through the access server.
+    /// </summary>
+    public class WhiteboardMgr
+    {
+        private static ILog log = LogManager.GetLogger(typeof(WhiteboardMgr).Name);
+        // the whiteboard's canvas, in the units of its lines
+        private const int WIDTH = 1920;
+        private const int HEIGHT = 1080;
+
+        private readonly AccessMgr mAccessMgr;
+        private readonly global::WinXYSDK.WinXYSDK mSdk;
+        private readonly IWhiteboardMgrCallbacks mCallbacks;
+        private string mUrlPrefix = string.Empty;
+        private bool mOpen;
+
+        public WhiteboardMgr(AccessMgr accessMgr, global::WinXYSDK.WinXYSDK sdk, IWhiteboardMgrCallbacks callbacks)
+        {
+            mAccessMgr = accessMgr;
+            mSdk = sdk;
+            mCallbacks = callbacks;
+        }
+
+        /// <summary>
+        /// The address of the whiteboard page, from the server config.
+        /// </summary>
+        public void setWhiteBordUrlPrefix(string prefix)
+        {
+            mUrlPrefix = prefix ?? string.Empty;
+        }
+
+        public void startWhiteboard(int callIndex, string type)
+        {
+            log.Info("startWhiteboard, call " + callIndex + ", type " + type);
+            mSdk.startWhiteboard(callIndex, type);
+            mOpen = true;
+            mAccessMgr.send("WhiteboardOpened", new { width = WIDTH, height = HEIGHT, url = mUrlPrefix });
+            mCallbacks?.onWhiteboardOpened(WIDTH, HEIGHT);
+        }
+
+        /// <summary>
+        /// The call's content stopped: an open whiteboard closes.
+        /// </summary>
+        public void stopWhiteboard()
+        {
+            if (!mOpen)
+            {
+                return;
+            }
+            mOpen = false;
+            mAccessMgr.send("WhiteboardClosed", null);
+            mCallbacks?.onWhiteboardClosed();
+        }
+    }
+}
