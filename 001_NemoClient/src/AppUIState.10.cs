@@ -364,7 +364,7 @@ namespace NemoClient
                 if ( callSession.mCallInfoManaged.remoteDeviceType == "H323")
                 {
                     //不呼叫查询，直接弹来电窗口
-                    this.onRestCallUrlInfo(VellaLix.Module.RestAPI.CallInfoType.CallInfoType_H323, null, VellaLix.Module.RestAPI.RestAPIResults.RestAPINoError);
+                    this.onRestCallUrlInfo(VellaLix.Module.RestAPI.CallInfoType.CallInfoType_H323, null, VellaLix.Module.RestAPI.RestAPIResults.NoError);
                 }
                 else
                 {

@@ -163,7 +163,7 @@ namespace NemoClient
         private void onRestLoginResult_priv(RestAPIResults result, object resp = null)
         {
 
-            if (result == RestAPIResults.REST_OK)
+            if (result == RestAPIResults.NoError)
             {
                 mLoginWindow.Hide();
                 bool upgrading = false;
@@ -199,7 +199,7 @@ namespace NemoClient
 
         private void onRestAnonLoginResult_priv(RestAPIResults result)
         {
-            if (result == RestAPIResults.REST_OK)
+            if (result == RestAPIResults.NoError)
             {
                 mLoginWindow.Hide();
                 /*
@@ -338,7 +338,7 @@ namespace NemoClient
             {
                 mCallSessionWindow.onCallUrlInfo(urlInfo, result);
             }
-            else if (result == RestAPIResults.REST_OK && mCallSessionWindow == null
+            else if (result == RestAPIResults.NoError && mCallSessionWindow == null
                     && mCallState != CallStateManaged.CALL_STATE_CONNECTED && urlInfo != null)
             {
                 DataManager.GetInstance().onCallUrlInfo(urlInfo, CallType, result);
@@ -352,7 +352,7 @@ namespace NemoClient
 
         private void onValidatePasswordResult_priv(RestAPIResults result)
         {
-            if (result == RestAPIResults.REST_OK)
+            if (result == RestAPIResults.NoError)
             {
                 if (CallType == ViewModel.UIDialType.AudioVideo && mCallSessionWindow != null)
                 {

@@ -412,7 +412,7 @@ namespace NemoClient
         private void onMeetingCallUrlInfo_priv(CallUrlInfoResponse urlInfo,RestAPIResults result)
         {
             log.Info("onMeetingCallUrlInfo_priv,info:" + result.ToString());
-            if(result == RestAPIResults.RESTAPI_RESULT_SUCCESS)
+            if(result == RestAPIResults.NoError)
             {
                 Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                     if (UserHeader.ContainsKey(urlInfo.callUrl))

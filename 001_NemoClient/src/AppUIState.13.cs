@@ -438,7 +438,7 @@ namespace NemoClient
 
         private void GetScheduleSuccessed(RestAPIResults result, ScheduleResponse scheduleData)
         {
-            if (result == RestAPIResults.eRestAPILinkSuccess)
+            if (result == RestAPIResults.NoError)
             {
                 if (scheduleData != null)
                 {

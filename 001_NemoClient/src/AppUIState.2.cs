@@ -452,7 +452,7 @@ namespace NemoClient
             log.Info("onRestChangedPasswordResult RestAPIResults: " + result.ToString());
             App.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (result == RestAPIResults.SUCCESS)
+                if (result == RestAPIResults.NoError)
                 {
                     LoginPassword = newPass;
                     LoginUserInfo.Password = newPass;
@@ -797,7 +797,7 @@ namespace NemoClient
                 {
                     isInit = true;
                     if (mLoginResponse != null && !isLxLogin)
-                        onRestGetZoneDomain(string.Empty, RestAPIResults.SUCCESS);
+                        onRestGetZoneDomain(string.Empty, RestAPIResults.NoError);
                 }
             }));
 

@@ -194,7 +194,7 @@ namespace NemoClient
                 CallSessionMode = UICallSessionMode.CallOnly;
                 IsScheduledMeeetingControl = true;
                 ScheduledMeeetingId = string.Empty;
-                onCallUrlInfo_priv(callInfo, RestAPIResults.RAPI_Success);
+                onCallUrlInfo_priv(callInfo, RestAPIResults.NoError);
             }), null);
         }
 

@@ -806,7 +806,7 @@ namespace NemoClient
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                // Only successful third-party platform results reach the login window. Failures are
                // dropped silently.
-               if(result == RestAPIResults.HW_SUCCESS)
+               if(result == RestAPIResults.NoError)
                 {
                     if (mLoginWindow != null)
                     {
@@ -825,7 +825,7 @@ namespace NemoClient
         {
             log.Info(string.Format("onRestMultiConfig, results:{0}, config:{1}", results, LogUtil.Base64Log(JsonUtil.toJson(config))));
             // Failed or empty config responses are ignored, and the previous settings remain.
-            if (results != RestAPIResults.HW_SUCCESS || config == null)
+            if (results != RestAPIResults.NoError || config == null)
                 return;
 
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {

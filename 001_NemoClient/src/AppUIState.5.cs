@@ -107,7 +107,7 @@ namespace NemoClient
         {
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(delegate ()
             {
-                if (results == RestAPIResults.Ok)
+                if (results == RestAPIResults.NoError)
                 {
                     MakeCallBaseInfo = info;
 
@@ -135,7 +135,7 @@ namespace NemoClient
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(delegate ()
             {
                 //如果修改失败，不在再显示Loading画面
-                if (result != RestAPIResults.Ok)
+                if (result != RestAPIResults.NoError)
                 {
                     System.Windows.Controls.Control controlHint = null;
 
@@ -280,7 +280,7 @@ namespace NemoClient
                 // leave its waiting state.
                 if (response != null)
                 {
-                    if (result == RestAPIResults.Ok)
+                    if (result == RestAPIResults.NoError)
                     {
                         if (response != null)
                         {
@@ -305,7 +305,7 @@ namespace NemoClient
         {
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(delegate ()
             {
-                if (result == RestAPIResults.Ok)
+                if (result == RestAPIResults.NoError)
                 {
                     // The list is cleared only on Ok, so a failed fetch leaves the previous
                     // schedule shown. On Ok with no events the list ends up empty.
@@ -546,7 +546,7 @@ namespace NemoClient
         {
             // Only a failure needs UI work: the button is put back to the state it had before the
             // change was attempted.
-            if (result != RestAPIResults.Ok)
+            if (result != RestAPIResults.NoError)
             {
                 //恢复按钮状态
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(delegate ()

@@ -364,7 +364,7 @@ namespace NemoClient
         {
             // A returned domain replaces the server address only when the user did not assign one.
             // The service address is set from AddressInfo in both cases.
-            if (result == RestAPIResults.RestAPIResults_OK && !string.IsNullOrEmpty(buf))
+            if (result == RestAPIResults.NoError && !string.IsNullOrEmpty(buf))
             {
                 if (!AddressInfo.isUserAssignDomain)
                 {
@@ -543,7 +543,7 @@ namespace NemoClient
             log.Info($"---onLoginResult--- RestAPIResults: {result}, mAnonymousLogin:{mAnonymousLogin.ToString()}");
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (result == RestAPIResults.RestAPIResults_OK)
+                if (result == RestAPIResults.NoError)
                 {
                     mIsLoginSuccessed = true;
                     // With a null response this still sends "@DESK" with an empty id, since the
@@ -640,7 +640,7 @@ namespace NemoClient
             {
                 // A failed request or a null response clears the share code, so no stale code
                 // remains.
-                if (response == null || result != RestAPIResults.RestAPIResults_OK)
+                if (response == null || result != RestAPIResults.NoError)
                 {
                     DataManager.GetInstance().ShareCode = null;
                 }
@@ -686,17 +686,17 @@ namespace NemoClient
                 }
                 switch (type)
                 {
-                    case CallInfoType.CallInfoType_Normal:
+                    case CallInfoType.NORMAL:
                         onCallUrlInfo_priv(urlInfo, result);
                         break;
 
-                    case CallInfoType.CallInfoType_Incoming:
+                    case CallInfoType.INCOMING:
                         var cs = DataManager.GetInstance().IncomingCallSession;
                         log.Info(String.Format("IsIncomingCall:{0}", IsIncomingCall));
                         // For an incoming call, a failed lookup is treated as OK, using the remote
                         // URI, name and type from the session. The call can still be shown without
                         // server data.
-                        if ((result != RestAPIResults.RestAPIResults_OK || urlInfo == null) && IsIncomingCall && cs != null)
+                        if ((result != RestAPIResults.NoError || urlInfo == null) && IsIncomingCall && cs != null)
                         {
                             if (urlInfo == null)
                             {
@@ -705,7 +705,7 @@ namespace NemoClient
                                 urlInfo.displayName = cs.mCallInfoManaged.remoteName;
                                 urlInfo.numberType = cs.mCallInfoManaged.remoteDeviceType;
                             }
-                            result = RestAPIResults.RestAPIResults_OK;
+                            result = RestAPIResults.NoError;
                         }
 
                         if (urlInfo != null && cs != null && IsIncomingCall)
@@ -735,7 +735,7 @@ namespace NemoClient
         {
             log.Info($"onRestUserDeviceListChanged RestAPIResults: {result}");
             // Failed device-list results are dropped. The stored list is only replaced on success.
-            if (result != RestAPIResults.RestAPIResults_OK)
+            if (result != RestAPIResults.NoError)
                 return;
             Application.Current.Dispatcher.BeginInvoke(new Action(() => { onUserDeviceListChanged_priv(devices); }));
         }
