@@ -11,17 +11,13 @@ using System.Windows.Interop;
 using NemoClient.View.Utils;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
-using VellaLix.Service.Observer;
-using VellaLix.Service.NetTool.Callback;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
 using System.Windows.Controls;
 using System.Runtime.InteropServices;
-using VellaLix.Service.Native.Callback;
 using System.Security.Cryptography;
 using VellaLix.Module.Log;
 using System.Windows.Threading;
-using VellaLix.Service.Native;
 using NemoClient.View.PopupWindows;
 using VellaLix.Service.Types;
 

@@ -21,16 +21,11 @@ namespace NemoClient
     using System.Windows.Media;
     using System.Windows.Documents;
     using NemoClient.View.Utils;
-    using VellaLix.Utils.Common.ContactSourceLanguage;
-    using NemoClient.Utils;
     using System.Diagnostics;
     using System.Web;
     using log4net;
     using NemoClient.View;
-    using NemoClient.View.Utils.ShadowWindow;
     using System.Windows.Interop;
-    using VellaLix.Module.TrayMgr;
-    using VellaLix.Module.ITM_Log;
     using GalaSoft.MvvmLight.Threading;
     internal partial class AppUIState : INemoServiceObserver, INativeMediaCallbacks, ILogUploaderCallbacks, IRestAPICallBacks, IDatabaseMgrCallbacks, IAccessMgrCallbacks, IWinXYSDKCallbacks, IWhiteboardMgrCallbacks, IAnnotationMgrCallbacks, IWinNetToolCallbacks
     {

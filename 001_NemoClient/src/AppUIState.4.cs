@@ -12,9 +12,7 @@ using NemoClient.View;
 using log4net;
 using NemoClient.ViewModel;
 using System.Timers;
-using NemoClient.Extentions;
 using VellaLix.Module.DataCenter;
-using VellaLix.Model;
 using VellaLix.Utils.Common;
 using System.Security.Cryptography;
 using VellaLix.Utils;
@@ -24,15 +22,12 @@ using VellaLix.Module.RestAPI;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using VellaLix.Module.WebSocket;
-using NemoClient.ViewModel.Converts;
 using System.Windows.Resources;
 using System.Windows.Controls.Primitives;
-using WinXinManaged;
 using System.Web.Script.Serialization;
 using NemoClient.Locator;
 using NemoClient.View.Utils;
 using VellaLix.Service;
-using VellaLix.Utils.Hardware;
 
 namespace NemoClient 
 {

@@ -2,23 +2,17 @@ using log4net;
 using NemoClient.Controls;
 using NemoClient.Locator;
 using NemoClient.View;
-using NemoClient.View.AVConfigAdjustment;
 using NemoClient.View.CallWindows;
-using NemoClient.View.DeskShare;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
 using VellaLix.Module.DataCenter;
-using VellaLix.Module.Lib;
 using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service;
-using VellaLix.Service.Manager;
 using VellaLix.Service.Types;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Network;
-using VellaLix.Utils.Network.WebSocket;
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -27,7 +21,6 @@ using WinXYSDK;
 using static NemoClient.View.AnnotationWindow;
 using static NemoClient.ViewModel.DataManager;
 using static NemoClient.ViewModel.LoginViewModel;
-using static VellaLix.Service.Types.QuikSaleEvt;
 
 namespace NemoClient
 {

@@ -1,10 +1,7 @@
 using log4net;
-using NemoClient.Controller;
 using NemoClient.Locator;
-using NemoClient.Service;
 using NemoClient.View;
 using NemoClient.ViewModel;
-using VellaLix.Module.Admin;
 using VellaLix.Module.DataCenter;
 using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;

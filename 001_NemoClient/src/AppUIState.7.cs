@@ -16,7 +16,6 @@ using NemoClient.ViewModel;
 using Newtonsoft.Json.Linq;
 using NemoClient.View.Utils;
 using Newtonsoft.Json;
-using NemoClient.Commands;
 using Microsoft.Win32;
 using VellaLix.Module.RestAPI;
 using UICommons.Model;
@@ -24,21 +23,15 @@ using GalaSoft.MvvmLight.Ioc;
 using System.Collections.ObjectModel;
 using NemoClient.Locator;
 using GalaSoft.MvvmLight.Threading;
+using VellaLix.Service;
 using VellaLix.Service.Types;
-using NPinyin;
 using NemoClient.View.CallWindows;
 using DataCenter = VellaLix.Module.DataCenter;
 using System.Reflection;
-using NemoClient.View.ModuleInvoker;
-using Microsoft.Shell;
-using VellaLix.Utility;
 using System.Windows.Interop;
 using NemoClient.View.PopupWindows;
-using NemoClient.ViewModel.FecPage;
-using User32;
 using WebSocket = VellaLix.Module.WebSocket;
 using VellaLix.Module.WebSocket;
-using VellaLix.Model.Contact;
 
 namespace NemoClient
 {

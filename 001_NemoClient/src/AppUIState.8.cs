@@ -22,13 +22,10 @@ using NemoClient.Locator;
 using NemoClient.Util;
 using System.Drawing;
 using System.Linq;
-using VellaLix.Module.Preference;
 using System.Windows.Threading;
 using VellaLix.Module.RestAPI;
 using System.Windows.Media;
 using VellaLix.Utils.Common;
-using TimeRangeSchedule;
-using TimeRangeSchedule.Manager;
 using UICommons;
 using UICommons.Base;
 

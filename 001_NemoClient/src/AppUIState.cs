@@ -31,7 +31,6 @@ using VellaLix.Utils.Common;
 using VellaLix.Service.Types;
 using LogType = VellaLix.Module.Log.LogType;
 using log4net;
-using IHMF = NemoClient.View.Utils.InstanceHandleMappingForm;
 using Point = System.Drawing.Point;
 using Application = System.Windows.Application;
 using Color = System.Windows.Media.Color;
