@@ -181,7 +181,7 @@ namespace NemoClient
                 DataManager.GetInstance().IncomingCallSession = null;
         }
 
-        public void RejectCall(string reason, int callIndex, string callUrl, string number = "", bool isIncoming = false, bool isEndMeeting = false)
+        public void RejectCall(string reason, int callIndex, string callUrl = "", string number = "", bool isIncoming = false, bool isEndMeeting = false)
         {
             log.Info(string.Format("RejectCall,rs:{0},index:{1},url:{2},num:{3},isIncoming:{4},isEndMeeting:{5}", reason, callIndex, callUrl,number, isIncoming, isEndMeeting));
             

@@ -230,7 +230,7 @@ namespace NemoClient
                             }
                             else
                             {
-                                mContentOnlyWindow?.getViewModel().clearContentImage();
+                                (mContentOnlyWindow?.DataContext as ContentOnlyViewModel)?.clearContentImage();
                             }
                         }
                     }
@@ -391,9 +391,9 @@ namespace NemoClient
                 if (mIncomingCallWindow != null)
                     DataManager.GetInstance().IncomingDeviceImage = image;
                 else if (mCallSessionWindow != null)
-                    mCallSessionWindow.getViewModel().RemoteHeaderImage = image;
+                    ((CallSessionViewModel)mCallSessionWindow.DataContext).RemoteHeaderImage = image;
                 else if (mContentOnlyWindow != null)
-                    mContentOnlyWindow.getViewModel().RemoteHeaderImage = image;
+                    ((ContentOnlyViewModel)mContentOnlyWindow.DataContext).RemoteHeaderImage = image;
             }
             catch (Exception ex)
             {
@@ -726,7 +726,7 @@ namespace NemoClient
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     if (mLoginWindow != null)
-                        mLoginWindow.getViewModel().onLoginUserResult(userinfo);
+                        ((LoginViewModel)mLoginWindow.DataContext).onLoginUserResult(userinfo);
                 }));
             }
         }

@@ -391,7 +391,7 @@ namespace NemoClient
 
             // The quiz status is reset on the callback thread, before the windows close on the UI
             // thread.
-            voteQuizStatus = VoteQuizStatus.VOTEQUIZ_INIT;
+            voteQuizStatus = VoteQuizStatus.none;
 
             Application.Current.Dispatcher.BeginInvoke((Action)(() =>
             {

@@ -676,7 +676,7 @@ namespace NemoClient
         public void onAnnotationOpened(int width, int height)
         {
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {
-                OpenAnnotationWindow(width, height);
+                OpenAnnotationWindow(width, height, mContentSendWindow?.Visibility == Visibility.Visible);
             }), null);
         }
 

@@ -61,24 +61,24 @@ namespace NemoClient {
                 }
                 else if (site.displayName.Equals("ARE"))
                 {
-                    site.displayName = App.Current.FindResource("公共线路") + i + ":" + (string)App.Current.FindResource("中东");
+                    site.displayName = App.Current.FindResource("公共线路") + i.ToString() + ":" + (string)App.Current.FindResource("中东");
                 }
                 else if (site.displayName.Equals("SGP"))
                 {
-                    site.displayName = App.Current.FindResource("公共线路") + i + ":" + (string)App.Current.FindResource("新加坡");
+                    site.displayName = App.Current.FindResource("公共线路") + i.ToString() + ":" + (string)App.Current.FindResource("新加坡");
                 }
                 else if (site.displayName.Equals("北美"))
                 {
-                    site.displayName = App.Current.FindResource("公共线路") + i + ":" + (string)App.Current.FindResource("北美");
+                    site.displayName = App.Current.FindResource("公共线路") + i.ToString() + ":" + (string)App.Current.FindResource("北美");
                 }
                 else if (site.displayName.Equals("USA"))
                 {
-                    site.displayName = App.Current.FindResource("公共线路") + i + ":" + (string)App.Current.FindResource("美国");
+                    site.displayName = App.Current.FindResource("公共线路") + i.ToString() + ":" + (string)App.Current.FindResource("美国");
                 }
                 else
                 {
                     // Site codes without a mapping keep their raw name after the numbered prefix.
-                    site.displayName = App.Current.FindResource("公共线路") + i + ":" + site.displayName;
+                    site.displayName = App.Current.FindResource("公共线路") + i.ToString() + ":" + site.displayName;
                 }
 
                 // Public entries added here are flagged with isAdded. Own lines and the default
@@ -196,23 +196,23 @@ namespace NemoClient {
                 }
                 else if (site.displayName.Equals("ARE"))
                 {
-                    site.displayName = App.Current.FindResource("公共线路") + i + ":" + (string)App.Current.FindResource("中东");
+                    site.displayName = App.Current.FindResource("公共线路") + i.ToString() + ":" + (string)App.Current.FindResource("中东");
                 }
                 else if (site.displayName.Equals("SGP"))
                 {
-                    site.displayName = App.Current.FindResource("公共线路") + i + ":" + (string)App.Current.FindResource("新加坡");
+                    site.displayName = App.Current.FindResource("公共线路") + i.ToString() + ":" + (string)App.Current.FindResource("新加坡");
                 }
                 else if (site.displayName.Equals("北美"))
                 {
-                    site.displayName = App.Current.FindResource("公共线路") + i + ":" + (string)App.Current.FindResource("北美");
+                    site.displayName = App.Current.FindResource("公共线路") + i.ToString() + ":" + (string)App.Current.FindResource("北美");
                 }
                 else if (site.displayName.Equals("USA"))
                 {
-                    site.displayName = App.Current.FindResource("公共线路") + i + ":" + (string)App.Current.FindResource("美国");
+                    site.displayName = App.Current.FindResource("公共线路") + i.ToString() + ":" + (string)App.Current.FindResource("美国");
                 }
                 else
                 {
-                    site.displayName = App.Current.FindResource("公共线路") + i + ":" + site.displayName;
+                    site.displayName = App.Current.FindResource("公共线路") + i.ToString() + ":" + site.displayName;
                 }
 
                 // A site with paths gives one route per path, labelled internal when networkType
@@ -821,7 +821,7 @@ namespace NemoClient {
 
         public event WatermarkChanged WatermarkChangedEvent;
 
-        public VoteQuizStatus voteQuizStatus { get; set; } = null;
+        public VoteQuizStatus voteQuizStatus { get; set; } = VoteQuizStatus.none;
 
 
         public View.CallWindows.CourseEvaluateWindow CourseEvaluateWindow {

@@ -492,7 +492,7 @@ namespace NemoClient
             {
                 // The evaluation status is set before the empty-url check, so it changes even when
                 // no window is opened.
-                getIntance().voteQuizStatus = VoteQuizStatus.QUIZSTATUS_EVAL;
+                getIntance().voteQuizStatus = VoteQuizStatus.rateCommitted;
 
                 log.Info("OpenWebCourseEvaluateWin ,url is " + url);
                 if (string.IsNullOrWhiteSpace(url))
