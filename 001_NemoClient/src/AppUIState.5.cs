@@ -950,8 +950,9 @@ namespace NemoClient
                 if (mSharingCameraSettingWindow == null)
                 {
                     mSharingCameraSettingWindow = new SharingCameraSettingWindow();
-                    // The owner is set only when the share window exists at first creation, and it
-                    // is never updated after that.
+                    mSharingCameraSettingWindow.Closed += (s, e) => mSharingCameraSettingWindow = null;
+                    // The owner is set only when the share window exists as the dialog is made. A dialog
+                    // closes when it returns its result, so the next use makes a new one.
                     if (mShareContentWindow != null)
                     {
                         mSharingCameraSettingWindow.Owner = mShareContentWindow;
