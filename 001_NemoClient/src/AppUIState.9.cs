@@ -618,7 +618,6 @@ namespace NemoClient
             PopupNotify.OnTimeOutCallBack cb = null, int fontSize = 14, double opacity = 0.8, bool disableParentWin = false)
         {
             PopupNotify p = new PopupNotify();
-            p.Closed += OnPopupNotifyUnloaded;
             p.IsTopmost = false;
             if (parentWin != null)
             {
@@ -633,6 +632,10 @@ namespace NemoClient
                     {
                         if (mNotify.Count > 0 && !mNotify[0].IsOpen)
                             mNotify.Clear();
+                        // SetParameter opens the notice. While another is shown it waits its turn, closed
+                        // before its Closed is watched so that this close does not end the one shown.
+                        if (mNotify.Count > 0) p.Close();
+                        p.Closed += OnPopupNotifyUnloaded;
 
                         mNotify.Add(p);
                         if (mNotify.Count == 1)
