@@ -116,8 +116,8 @@ namespace NemoClient
                 ViewModel.DataManager.GetInstance().WebServerUrl = serverConfig.webServerUrl;
                 ViewModel.DataManager.GetInstance().ServerConfigInfo = serverConfig;
 
-                // The timer is created only once. Later configuration updates reuse it, and the
-                // first schedule aims at 03:00.
+                // The timer and its handler are created only once. Later configuration updates
+                // reuse them, and the first schedule aims at 03:00.
                 if (downloadErrorCodeFileTimer == null)
                 {
                     downloadErrorCodeFileTimer = new DispatcherTimer();
@@ -125,18 +125,16 @@ namespace NemoClient
                     // day.
                     downloadErrorCodeFileTimer.Interval = TimeSpan.FromDays(1);
                     SetUpTimer(new TimeSpan(3, 0, 0));
+                    downloadErrorCodeFileTimer.Tick += (sender, args) =>
+                    {
+                        Random r = new Random();
+                        // A random minute between 0 and 59 spreads the daily download over 03:00 to
+                        // 03:59.
+                        int runTimeMinute = r.Next(0, 60);
+                        SetUpTimer(new TimeSpan(3, runTimeMinute, 0));
+                    };
                 }
                 downloadErrorCodeFileTimer.Start();
-                // This handler is attached every time a server configuration arrives. After n
-                // updates, a single tick runs SetUpTimer n times.
-                downloadErrorCodeFileTimer.Tick += (sender, args) =>
-                {
-                    Random r = new Random();
-                    // A random minute between 0 and 59 spreads the daily download over 03:00 to
-                    // 03:59.
-                    int runTimeMinute = r.Next(0, 60);
-                    SetUpTimer(new TimeSpan(3, runTimeMinute, 0));
-                };
             }));
         }
         #region  自动下载错误码
@@ -162,8 +160,6 @@ namespace NemoClient
                 this.RunScheduler();
 
             }, null, timeToGo, System.Threading.Timeout.InfiniteTimeSpan);
-            // Change(-1, -1) is Timeout.Infinite for both due time and period.
-            runSchedulerTimer.Change(-1, -1);
         }
         private void RunScheduler()
         {
