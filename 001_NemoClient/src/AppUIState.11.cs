@@ -2,15 +2,11 @@ using log4net;
 using VellaLix.Module.DataCenter;
 using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
-using VellaLix.Module.StorageService;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Configuration;
-using VellaLix.Utils.Log;
 using NemoClient.View;
-using NemoClient.View.Popup;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
 using System;
@@ -31,11 +27,7 @@ using System.Security.Cryptography;
 using Newtonsoft.Json;
 using Point = System.Windows.Point;
 using Timer = System.Timers.Timer;
-using NemoClient.Service.Http;
 using System.Windows.Documents;
-using NemoClient.View.MainPage;
-using NemoClient.Service.WebSocket;
-using NemoClient.Model;
 using NemoClient.Util;
 using Newtonsoft.Json.Linq;
 
@@ -163,7 +155,7 @@ namespace NemoClient
         private void onRestLoginResult_priv(RestAPIResults result, object resp = null)
         {
 
-            if (result == RestAPIResults.REST_OK)
+            if (result == RestAPIResults.NoError)
             {
                 mLoginWindow.Hide();
                 bool upgrading = false;
@@ -199,7 +191,7 @@ namespace NemoClient
 
         private void onRestAnonLoginResult_priv(RestAPIResults result)
         {
-            if (result == RestAPIResults.REST_OK)
+            if (result == RestAPIResults.NoError)
             {
                 mLoginWindow.Hide();
                 /*
@@ -338,7 +330,7 @@ namespace NemoClient
             {
                 mCallSessionWindow.onCallUrlInfo(urlInfo, result);
             }
-            else if (result == RestAPIResults.REST_OK && mCallSessionWindow == null
+            else if (result == RestAPIResults.NoError && mCallSessionWindow == null
                     && mCallState != CallStateManaged.CALL_STATE_CONNECTED && urlInfo != null)
             {
                 DataManager.GetInstance().onCallUrlInfo(urlInfo, CallType, result);
@@ -352,7 +344,7 @@ namespace NemoClient
 
         private void onValidatePasswordResult_priv(RestAPIResults result)
         {
-            if (result == RestAPIResults.REST_OK)
+            if (result == RestAPIResults.NoError)
             {
                 if (CallType == ViewModel.UIDialType.AudioVideo && mCallSessionWindow != null)
                 {

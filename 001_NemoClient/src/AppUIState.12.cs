@@ -8,13 +8,10 @@ using System.Web;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using NemoClient.NemoSDK;
 using NemoClient.View;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
-using NemoClient.ViewModel.PopupMenu;
 using VellaLix.Module.DataCenter;
-using VellaLix.Module.FileCenter;
 using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
@@ -23,15 +20,10 @@ using UICommons;
 using UICommons.Base;
 using WinXYSDK;
 using log4net;
-using NemoClient.View.Update;
-using VellaLix.Module.Update;
 using VellaLix.Service.Types;
 using System.Text;
 using UICommons.Model;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Security;
-using VellaLix.Module.Media;
-using WhiteBoardSDK;
 using NemoClient.Locator;
 
 namespace NemoClient
@@ -238,7 +230,7 @@ namespace NemoClient
                             }
                             else
                             {
-                                mContentOnlyWindow?.getViewModel().clearContentImage();
+                                (mContentOnlyWindow?.DataContext as ContentOnlyViewModel)?.clearContentImage();
                             }
                         }
                     }
@@ -399,9 +391,9 @@ namespace NemoClient
                 if (mIncomingCallWindow != null)
                     DataManager.GetInstance().IncomingDeviceImage = image;
                 else if (mCallSessionWindow != null)
-                    mCallSessionWindow.getViewModel().RemoteHeaderImage = image;
+                    ((CallSessionViewModel)mCallSessionWindow.DataContext).RemoteHeaderImage = image;
                 else if (mContentOnlyWindow != null)
-                    mContentOnlyWindow.getViewModel().RemoteHeaderImage = image;
+                    ((ContentOnlyViewModel)mContentOnlyWindow.DataContext).RemoteHeaderImage = image;
             }
             catch (Exception ex)
             {
@@ -412,7 +404,7 @@ namespace NemoClient
         private void onMeetingCallUrlInfo_priv(CallUrlInfoResponse urlInfo,RestAPIResults result)
         {
             log.Info("onMeetingCallUrlInfo_priv,info:" + result.ToString());
-            if(result == RestAPIResults.RESTAPI_RESULT_SUCCESS)
+            if(result == RestAPIResults.NoError)
             {
                 Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                     if (UserHeader.ContainsKey(urlInfo.callUrl))
@@ -734,7 +726,7 @@ namespace NemoClient
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     if (mLoginWindow != null)
-                        mLoginWindow.getViewModel().onLoginUserResult(userinfo);
+                        ((LoginViewModel)mLoginWindow.DataContext).onLoginUserResult(userinfo);
                 }));
             }
         }

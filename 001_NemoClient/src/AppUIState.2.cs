@@ -1,26 +1,15 @@
 using log4net;
-using Nemo.UI.NemoCommon.Utils;
 using NemoClient.Locator;
-using NemoClient.Model;
 using NemoClient.View;
-using NemoClient.View.CallSession;
-using NemoClient.View.Messaging;
-using NemoClient.View.Room;
-using NemoClient.View.SetUpSession;
 using NemoClient.ViewModel;
 using VellaLix.Module.DataCenter;
 using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service;
-using VellaLix.Service.RestAPI.Contact;
 using VellaLix.Service.Types;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Properties;
-using NemoRest.APIMessages.CoreMessages.Responses;
-using NemoRest.APIMessages.CoreMessages.Responses.CallURL;
-using LORLEVIOVideoSack.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -127,8 +116,8 @@ namespace NemoClient
                 ViewModel.DataManager.GetInstance().WebServerUrl = serverConfig.webServerUrl;
                 ViewModel.DataManager.GetInstance().ServerConfigInfo = serverConfig;
 
-                // The timer is created only once. Later configuration updates reuse it, and the
-                // first schedule aims at 03:00.
+                // The timer and its handler are created only once. Later configuration updates
+                // reuse them, and the first schedule aims at 03:00.
                 if (downloadErrorCodeFileTimer == null)
                 {
                     downloadErrorCodeFileTimer = new DispatcherTimer();
@@ -136,18 +125,16 @@ namespace NemoClient
                     // day.
                     downloadErrorCodeFileTimer.Interval = TimeSpan.FromDays(1);
                     SetUpTimer(new TimeSpan(3, 0, 0));
+                    downloadErrorCodeFileTimer.Tick += (sender, args) =>
+                    {
+                        Random r = new Random();
+                        // A random minute between 0 and 59 spreads the daily download over 03:00 to
+                        // 03:59.
+                        int runTimeMinute = r.Next(0, 60);
+                        SetUpTimer(new TimeSpan(3, runTimeMinute, 0));
+                    };
                 }
                 downloadErrorCodeFileTimer.Start();
-                // This handler is attached every time a server configuration arrives. After n
-                // updates, a single tick runs SetUpTimer n times.
-                downloadErrorCodeFileTimer.Tick += (sender, args) =>
-                {
-                    Random r = new Random();
-                    // A random minute between 0 and 59 spreads the daily download over 03:00 to
-                    // 03:59.
-                    int runTimeMinute = r.Next(0, 60);
-                    SetUpTimer(new TimeSpan(3, runTimeMinute, 0));
-                };
             }));
         }
         #region  自动下载错误码
@@ -173,8 +160,6 @@ namespace NemoClient
                 this.RunScheduler();
 
             }, null, timeToGo, System.Threading.Timeout.InfiniteTimeSpan);
-            // Change(-1, -1) is Timeout.Infinite for both due time and period.
-            runSchedulerTimer.Change(-1, -1);
         }
         private void RunScheduler()
         {
@@ -452,7 +437,7 @@ namespace NemoClient
             log.Info("onRestChangedPasswordResult RestAPIResults: " + result.ToString());
             App.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (result == RestAPIResults.SUCCESS)
+                if (result == RestAPIResults.NoError)
                 {
                     LoginPassword = newPass;
                     LoginUserInfo.Password = newPass;
@@ -797,7 +782,7 @@ namespace NemoClient
                 {
                     isInit = true;
                     if (mLoginResponse != null && !isLxLogin)
-                        onRestGetZoneDomain(string.Empty, RestAPIResults.SUCCESS);
+                        onRestGetZoneDomain(string.Empty, RestAPIResults.NoError);
                 }
             }));
 
