@@ -11,17 +11,13 @@ using System.Windows.Interop;
 using NemoClient.View.Utils;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
-using VellaLix.Service.Observer;
-using VellaLix.Service.NetTool.Callback;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
 using System.Windows.Controls;
 using System.Runtime.InteropServices;
-using VellaLix.Service.Native.Callback;
 using System.Security.Cryptography;
 using VellaLix.Module.Log;
 using System.Windows.Threading;
-using VellaLix.Service.Native;
 using NemoClient.View.PopupWindows;
 using VellaLix.Service.Types;
 
@@ -185,7 +181,7 @@ namespace NemoClient
                 DataManager.GetInstance().IncomingCallSession = null;
         }
 
-        public void RejectCall(string reason, int callIndex, string callUrl, string number = "", bool isIncoming = false, bool isEndMeeting = false)
+        public void RejectCall(string reason, int callIndex, string callUrl = "", string number = "", bool isIncoming = false, bool isEndMeeting = false)
         {
             log.Info(string.Format("RejectCall,rs:{0},index:{1},url:{2},num:{3},isIncoming:{4},isEndMeeting:{5}", reason, callIndex, callUrl,number, isIncoming, isEndMeeting));
             
@@ -364,7 +360,7 @@ namespace NemoClient
                 if ( callSession.mCallInfoManaged.remoteDeviceType == "H323")
                 {
                     //不呼叫查询，直接弹来电窗口
-                    this.onRestCallUrlInfo(VellaLix.Module.RestAPI.CallInfoType.CallInfoType_H323, null, VellaLix.Module.RestAPI.RestAPIResults.RestAPINoError);
+                    this.onRestCallUrlInfo(VellaLix.Module.RestAPI.CallInfoType.CallInfoType_H323, null, VellaLix.Module.RestAPI.RestAPIResults.NoError);
                 }
                 else
                 {

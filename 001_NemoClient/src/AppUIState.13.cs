@@ -1,26 +1,19 @@
 using GalaSoft.MvvmLight;
 using log4net;
-using NemoClient.FrameExpand;
 using NemoClient.Locator;
 using NemoClient.View;
 using NemoClient.View.CallWindows;
 using NemoClient.View.PopupWindows;
-using NemoClient.View.Settings;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
-using VellaLix.Localization;
-using VellaLix.Log.Events;
 using VellaLix.Module.DataCenter;
 using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service;
-using VellaLix.Service.NativeMedia;
 using VellaLix.Service.Types;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Logging;
-using PubSub;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -29,7 +22,6 @@ using System.Windows;
 using System.Windows.Interop;
 using UICommons.Base;
 using WinXYSDK;
-using ConferenceLayoutType = VellaLix.Service.Types.ConferenceLayoutType;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Task = System.Threading.Tasks.Task;
 
@@ -438,7 +430,7 @@ namespace NemoClient
 
         private void GetScheduleSuccessed(RestAPIResults result, ScheduleResponse scheduleData)
         {
-            if (result == RestAPIResults.eRestAPILinkSuccess)
+            if (result == RestAPIResults.NoError)
             {
                 if (scheduleData != null)
                 {

@@ -21,16 +21,11 @@ namespace NemoClient
     using System.Windows.Media;
     using System.Windows.Documents;
     using NemoClient.View.Utils;
-    using VellaLix.Utils.Common.ContactSourceLanguage;
-    using NemoClient.Utils;
     using System.Diagnostics;
     using System.Web;
     using log4net;
     using NemoClient.View;
-    using NemoClient.View.Utils.ShadowWindow;
     using System.Windows.Interop;
-    using VellaLix.Module.TrayMgr;
-    using VellaLix.Module.ITM_Log;
     using GalaSoft.MvvmLight.Threading;
     internal partial class AppUIState : INemoServiceObserver, INativeMediaCallbacks, ILogUploaderCallbacks, IRestAPICallBacks, IDatabaseMgrCallbacks, IAccessMgrCallbacks, IWinXYSDKCallbacks, IWhiteboardMgrCallbacks, IAnnotationMgrCallbacks, IWinNetToolCallbacks
     {
@@ -194,7 +189,7 @@ namespace NemoClient
                 CallSessionMode = UICallSessionMode.CallOnly;
                 IsScheduledMeeetingControl = true;
                 ScheduledMeeetingId = string.Empty;
-                onCallUrlInfo_priv(callInfo, RestAPIResults.RAPI_Success);
+                onCallUrlInfo_priv(callInfo, RestAPIResults.NoError);
             }), null);
         }
 
@@ -396,7 +391,7 @@ namespace NemoClient
 
             // The quiz status is reset on the callback thread, before the windows close on the UI
             // thread.
-            voteQuizStatus = VoteQuizStatus.VOTEQUIZ_INIT;
+            voteQuizStatus = VoteQuizStatus.none;
 
             Application.Current.Dispatcher.BeginInvoke((Action)(() =>
             {

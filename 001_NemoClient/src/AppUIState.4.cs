@@ -12,9 +12,7 @@ using NemoClient.View;
 using log4net;
 using NemoClient.ViewModel;
 using System.Timers;
-using NemoClient.Extentions;
 using VellaLix.Module.DataCenter;
-using VellaLix.Model;
 using VellaLix.Utils.Common;
 using System.Security.Cryptography;
 using VellaLix.Utils;
@@ -24,15 +22,12 @@ using VellaLix.Module.RestAPI;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using VellaLix.Module.WebSocket;
-using NemoClient.ViewModel.Converts;
 using System.Windows.Resources;
 using System.Windows.Controls.Primitives;
-using WinXinManaged;
 using System.Web.Script.Serialization;
 using NemoClient.Locator;
 using NemoClient.View.Utils;
 using VellaLix.Service;
-using VellaLix.Utils.Hardware;
 
 namespace NemoClient 
 {
@@ -681,7 +676,7 @@ namespace NemoClient
         public void onAnnotationOpened(int width, int height)
         {
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {
-                OpenAnnotationWindow(width, height);
+                OpenAnnotationWindow(width, height, mContentSendWindow?.Visibility == Visibility.Visible);
             }), null);
         }
 
@@ -806,7 +801,7 @@ namespace NemoClient
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                // Only successful third-party platform results reach the login window. Failures are
                // dropped silently.
-               if(result == RestAPIResults.HW_SUCCESS)
+               if(result == RestAPIResults.NoError)
                 {
                     if (mLoginWindow != null)
                     {
@@ -825,7 +820,7 @@ namespace NemoClient
         {
             log.Info(string.Format("onRestMultiConfig, results:{0}, config:{1}", results, LogUtil.Base64Log(JsonUtil.toJson(config))));
             // Failed or empty config responses are ignored, and the previous settings remain.
-            if (results != RestAPIResults.HW_SUCCESS || config == null)
+            if (results != RestAPIResults.NoError || config == null)
                 return;
 
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {

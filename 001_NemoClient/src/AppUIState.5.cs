@@ -2,23 +2,17 @@ using log4net;
 using NemoClient.Controls;
 using NemoClient.Locator;
 using NemoClient.View;
-using NemoClient.View.AVConfigAdjustment;
 using NemoClient.View.CallWindows;
-using NemoClient.View.DeskShare;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
 using VellaLix.Module.DataCenter;
-using VellaLix.Module.Lib;
 using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service;
-using VellaLix.Service.Manager;
 using VellaLix.Service.Types;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Network;
-using VellaLix.Utils.Network.WebSocket;
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -27,7 +21,6 @@ using WinXYSDK;
 using static NemoClient.View.AnnotationWindow;
 using static NemoClient.ViewModel.DataManager;
 using static NemoClient.ViewModel.LoginViewModel;
-using static VellaLix.Service.Types.QuikSaleEvt;
 
 namespace NemoClient
 {
@@ -107,7 +100,7 @@ namespace NemoClient
         {
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(delegate ()
             {
-                if (results == RestAPIResults.Ok)
+                if (results == RestAPIResults.NoError)
                 {
                     MakeCallBaseInfo = info;
 
@@ -135,7 +128,7 @@ namespace NemoClient
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(delegate ()
             {
                 //如果修改失败，不在再显示Loading画面
-                if (result != RestAPIResults.Ok)
+                if (result != RestAPIResults.NoError)
                 {
                     System.Windows.Controls.Control controlHint = null;
 
@@ -280,7 +273,7 @@ namespace NemoClient
                 // leave its waiting state.
                 if (response != null)
                 {
-                    if (result == RestAPIResults.Ok)
+                    if (result == RestAPIResults.NoError)
                     {
                         if (response != null)
                         {
@@ -305,7 +298,7 @@ namespace NemoClient
         {
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(delegate ()
             {
-                if (result == RestAPIResults.Ok)
+                if (result == RestAPIResults.NoError)
                 {
                     // The list is cleared only on Ok, so a failed fetch leaves the previous
                     // schedule shown. On Ok with no events the list ends up empty.
@@ -546,7 +539,7 @@ namespace NemoClient
         {
             // Only a failure needs UI work: the button is put back to the state it had before the
             // change was attempted.
-            if (result != RestAPIResults.Ok)
+            if (result != RestAPIResults.NoError)
             {
                 //恢复按钮状态
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(delegate ()
@@ -957,8 +950,9 @@ namespace NemoClient
                 if (mSharingCameraSettingWindow == null)
                 {
                     mSharingCameraSettingWindow = new SharingCameraSettingWindow();
-                    // The owner is set only when the share window exists at first creation, and it
-                    // is never updated after that.
+                    mSharingCameraSettingWindow.Closed += (s, e) => mSharingCameraSettingWindow = null;
+                    // The owner is set only when the share window exists as the dialog is made. A dialog
+                    // closes when it returns its result, so the next use makes a new one.
                     if (mShareContentWindow != null)
                     {
                         mSharingCameraSettingWindow.Owner = mShareContentWindow;

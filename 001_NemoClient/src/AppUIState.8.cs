@@ -22,13 +22,10 @@ using NemoClient.Locator;
 using NemoClient.Util;
 using System.Drawing;
 using System.Linq;
-using VellaLix.Module.Preference;
 using System.Windows.Threading;
 using VellaLix.Module.RestAPI;
 using System.Windows.Media;
 using VellaLix.Utils.Common;
-using TimeRangeSchedule;
-using TimeRangeSchedule.Manager;
 using UICommons;
 using UICommons.Base;
 
@@ -495,7 +492,7 @@ namespace NemoClient
             {
                 // The evaluation status is set before the empty-url check, so it changes even when
                 // no window is opened.
-                getIntance().voteQuizStatus = VoteQuizStatus.QUIZSTATUS_EVAL;
+                getIntance().voteQuizStatus = VoteQuizStatus.rateCommitted;
 
                 log.Info("OpenWebCourseEvaluateWin ,url is " + url);
                 if (string.IsNullOrWhiteSpace(url))

@@ -1,22 +1,17 @@
 using log4net;
 using Microsoft.Win32;
-using Nemo.Organization;
 using NemoClient.Locator;
 using NemoClient.ViewModel;
 using NemoClient.View.Utils;
 using VellaLix.Service;
-using VellaLix.Service.ClassDataAccess;
-using VellaLix.Service.PrefixClient;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
 using System.Text;
 using NemoClient.View;
 using VellaLix.Module.DataCenter;
-using VellaLix.Module.DeviceManager.VideoDevice;
 using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
-using VellaLix.Module.WebSocket.Message;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
 using System;
@@ -33,14 +28,12 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Interop;
 using WinXYSDK;
-using static VellaLix.Service.ClassDataAccess.RecentCMR;
 using static WinXYSDK.WinXYSDK;
 using NemoClient.View.Common;
 using System.Security.Cryptography;
 using NemoClient.View.Utils;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
-using Utility;
 using Timer = System.Timers.Timer;
 using Application = System.Windows.Application;
 
@@ -625,7 +618,6 @@ namespace NemoClient
             PopupNotify.OnTimeOutCallBack cb = null, int fontSize = 14, double opacity = 0.8, bool disableParentWin = false)
         {
             PopupNotify p = new PopupNotify();
-            p.Closed += OnPopupNotifyUnloaded;
             p.IsTopmost = false;
             if (parentWin != null)
             {
@@ -640,6 +632,10 @@ namespace NemoClient
                     {
                         if (mNotify.Count > 0 && !mNotify[0].IsOpen)
                             mNotify.Clear();
+                        // SetParameter opens the notice. While another is shown it waits its turn, closed
+                        // before its Closed is watched so that this close does not end the one shown.
+                        if (mNotify.Count > 0) p.Close();
+                        p.Closed += OnPopupNotifyUnloaded;
 
                         mNotify.Add(p);
                         if (mNotify.Count == 1)

@@ -3023,7 +3023,7 @@ namespace NemoClient.ViewModel
         public void onIncomingCallUrlInfo(CallUrlInfoResponse urlInfo, RestAPIResults result)
         {
             // When the lookup fails, no incoming-call window opens.
-            if (result != RestAPIResults.kSuccess || urlInfo == null)
+            if (result != RestAPIResults.NoError || urlInfo == null)
             {
                 log.Info("onIncomingCallUrlInfo urlInfo is null or restApiResult is error : " + result);
                 return;
@@ -4247,6 +4247,25 @@ namespace NemoClient.ViewModel
             }
         }
         #endregion "MediaFileInfo"
+
+        #region "EventType"
+        /// <summary>
+        /// The scheduled meetings of the user, as the last schedule response listed them.
+        /// </summary>
+        public List<EventType> EventTypeList { get; } = new List<EventType>();
+
+        public class EventType
+        {
+            public string eventId { get; set; }
+            public string eventRepeatType { get; set; }
+            public long beginTime { get; set; }
+            public long endTime { get; set; }
+            public string dialNumber { get; set; }
+            public string eventname { get; set; }
+            public string channelId { get; set; }
+            public string extendMeetingDto { get; set; }
+        }
+        #endregion "EventType"
 
     }
 }

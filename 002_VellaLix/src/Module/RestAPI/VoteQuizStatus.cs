@@ -1,8 +1,8 @@
 namespace VellaLix.Module.RestAPI
 {
     /// <summary>
-    /// Where the meeting's sign-in, quiz or course evaluation stands; the answer pop-up shows from it.
-    /// none (-1) closes the pop-up.
+    /// Where the meeting's sign-in, quiz or course evaluation stands; AppUIState.ShowSignAnswerPop picks its notice by it.
+    /// none is -1, ShowSignAnswerPop's default: called without a status, it closes the notice.
     /// </summary>
     public enum VoteQuizStatus
     {
