@@ -52,6 +52,7 @@ namespace NemoClient.View
         public bool mIsShow = false;
         public bool mIsClosed = false;
         private WebBrowserOverlay mWebBrowserOverlay = null;
+        private List<Window> mHiddenOwnedWindows = new List<Window>();
 
         public MainWindow()
         {
@@ -290,6 +291,18 @@ namespace NemoClient.View
             base.Show();
             Topmost = false;
         }
+        /// <summary>
+        /// The main window is shown again: the owned popups that Hide() hid with it come back.
+        /// </summary>
+        public void MsgShowClient()
+        {
+            foreach (var window in mHiddenOwnedWindows)
+            {
+                window.Show();
+            }
+            mHiddenOwnedWindows.Clear();
+        }
+
         public new void Hide()
         {
             // Owned popups are hidden together with the main window. Opacity and enablement are
@@ -297,6 +310,7 @@ namespace NemoClient.View
             // carry over.
             foreach (var window in OwnedWindows)
             {
+                if ((window as Window)?.IsVisible == true) mHiddenOwnedWindows.Add((Window)window);
                 (window as Window)?.Hide();
                 Opacity = 1.0;
                 IsEnabled = true;

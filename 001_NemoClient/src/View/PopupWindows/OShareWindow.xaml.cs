@@ -8,7 +8,7 @@ using VellaLix.Service;
 
 namespace NemoClient.View.PopupWindows
 {
-    public partial class OShareWindow : Window
+    public class OShareWindow : Window
     {
 
         /// <summary>
