@@ -290,6 +290,7 @@ namespace NemoClient.View
         /// </summary>
         private void Window_Unloaded(object sender, RoutedEventArgs e)
         {
+            (DataContext as CallSessionViewModel)?.UnLoadedCommand.Execute(null);
             ViewModelLocator.Instance.CallSessionVM = null;
         }
 
@@ -336,15 +337,62 @@ namespace NemoClient.View
         private void VolumeSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
         }
+        /// <summary>
+        /// Closing the window ends its call. The window's own view model is used, since Unloaded
+        /// may already have dropped the locator's.
+        /// </summary>
         private void root_Closed(object sender, EventArgs e)
         {
-
-
+            (DataContext as CallSessionViewModel)?.Window_Closed.Execute(e);
         }
 
         private void root_StateChanged(object sender, EventArgs e)
         {
             WindowStateUpdated();
+            RunWindowCommand(vm => vm.window_StateChangeed, null);
+        }
+
+        private void root_Deactivated(object sender, EventArgs e)
+        {
+            RunWindowCommand(vm => vm.Window_Deactivated, e);
+        }
+
+        private void root_LocationChanged(object sender, EventArgs e)
+        {
+            RunWindowCommand(vm => vm.Window_LocationChanged, e);
+        }
+
+        private void root_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            RunWindowCommand(vm => vm.Window_SizeChanged, e);
+        }
+
+        private void layoutGrid_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            RunWindowCommand(vm => vm.LayoutGrid_SizeChanged, null);
+        }
+
+        private void TitleBar_MouseMove(object sender, MouseEventArgs e)
+        {
+            RunWindowCommand(vm => vm.TitleBar_MouseMove, e);
+        }
+
+        private void Resize(object sender, MouseButtonEventArgs e)
+        {
+            RunWindowCommand(vm => vm.Resize, e);
+        }
+
+        /// <summary>
+        /// The view model's window commands use the controls its LoadedCommand looks up, so they
+        /// run only once the window has loaded; the first size, place and activation come before.
+        /// </summary>
+        private void RunWindowCommand(Func<CallSessionViewModel, ICommand> command, object parameter)
+        {
+            CallSessionViewModel vm = DataContext as CallSessionViewModel;
+            if (IsLoaded && vm != null)
+            {
+                command(vm).Execute(parameter);
+            }
         }
 
         /// <summary>
@@ -383,6 +431,11 @@ namespace NemoClient.View
             {
                 return;
             }
+            // The view model takes over the window's controls first; every control of the call
+            // window works through them. The caption label it makes at source initialisation
+            // needs the window too, so it is made here.
+            ViewModelLocator.Instance.CallSessionVM.LoadedCommand.Execute(this);
+            ViewModelLocator.Instance.CallSessionVM.Window_SourceInitialized.Execute(null);
             ViewModelLocator.Instance.CallSessionVM.InitWindowsHistory();
 
             ViewModelLocator.Instance.CallSessionVM.showSmallwindow += CreateSmallwindow;
@@ -515,6 +568,11 @@ namespace NemoClient.View
             if (e.Key == System.Windows.Input.Key.Return)
             {
                 CallSessionViewModel vm = (CallSessionViewModel)this.DataContext;
+                if (vm != null)
+                {
+                    // A PasswordBox's password cannot be bound, so it is handed over here.
+                    vm.Password = passwordBox.Password;
+                }
                 if (vm?.ValidatePassword?.CanExecute(null) == true)
                 {
                     vm?.ValidatePassword?.Execute(null);
@@ -570,6 +628,7 @@ namespace NemoClient.View
         private void root_Activated(object sender, EventArgs e)
         {
             ViewModelLocator.Instance.CallSessionVM.ReminderUpdatePosition();
+            RunWindowCommand(vm => vm.Window_Activated, e);
         }
     }
 
