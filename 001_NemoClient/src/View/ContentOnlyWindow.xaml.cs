@@ -830,6 +830,7 @@ namespace NemoClient.View
         #region 窗口命令处理
         private void Window_Unloaded(object sender, RoutedEventArgs e)
         {
+            ((ContentOnlyViewModel)this.DataContext).UnLoadedCommand.Execute(null);
             // Clears the locator's view model when the window is unloaded. The XAML binding gets
             // this view model from the locator, so the next access through the locator has to
             // supply a new one.
@@ -858,6 +859,8 @@ namespace NemoClient.View
 
         private void root_Loaded(object sender, RoutedEventArgs e)
         {
+            // The view model takes the window for its captions and notices.
+            ((ContentOnlyViewModel)this.DataContext).LoadedCommand.Execute(this);
             initVideoGrid();
         }
 
@@ -881,6 +884,8 @@ namespace NemoClient.View
             if (e.Key == Key.Return)
             {
                 var viewModel = (ContentOnlyViewModel)this.DataContext;
+                // A PasswordBox's password cannot be bound, so it is handed over here.
+                viewModel.Password = passwordBox.Password;
                 // Enter runs password validation only when the command exists and can currently
                 // execute.
                 if (viewModel?.ValidatePassword?.CanExecute(null) == true)
