@@ -689,6 +689,9 @@ namespace NemoClient
                         onCallUrlInfo_priv(urlInfo, result);
                         break;
 
+                    // An H.323 caller is not looked up (onCallInvitation_priv); its prompt is built
+                    // from the session like a failed incoming lookup.
+                    case CallInfoType.CallInfoType_H323:
                     case CallInfoType.INCOMING:
                         var cs = DataManager.GetInstance().IncomingCallSession;
                         log.Info(String.Format("IsIncomingCall:{0}", IsIncomingCall));

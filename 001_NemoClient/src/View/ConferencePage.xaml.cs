@@ -186,12 +186,14 @@ namespace NemoClient.View
         }
 
         /// <summary>
-        /// Shows a web page; its own OpenWebBrowser then loads it into the overlay. Returns false
-        /// before Init gave the page its overlay.
+        /// Shows a web page; its own OpenWebBrowser then loads it into the overlay and catches its
+        /// links there, in place of the page shown before. Returns false before Init gave the page
+        /// its overlay.
         /// </summary>
         private bool BeginWebPage(ConfPageRoute route, Page page)
         {
             AppUIState.getIntance().ConfPageLabel = route;
+            mWebBrowserOverlay?.ClearNavigating();
             PageFrame.NavigationService.Navigate(page);
             mOverlayInUse = mWebBrowserOverlay != null;
             return mOverlayInUse;

@@ -99,6 +99,15 @@ namespace NemoClient.View
             }
         }
 
+        /// <summary>
+        /// Forgets the link handlers of the page shown before, so that only the page loaded next
+        /// catches the links.
+        /// </summary>
+        public void ClearNavigating()
+        {
+            DelegateNavigating = null;
+        }
+
         private void UpdatePosition()
         {
             if (!IsVisible)

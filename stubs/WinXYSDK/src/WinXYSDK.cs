@@ -2,8 +2,9 @@
 // The engine is a device and a renderer. This stand-in has no devices, captures, sends and renders no media
 // (its video elements are blank) and opens no connection for a call. It keeps the calls, their content and
 // recording and answers through the callbacks given to its constructor, on the calling thread and in the order
-// the engine reports them: a started call goes through calling-out to connected and a hang-up disconnects it,
-// a layout request comes back as a layout result, an annotation started or stopped reports its state.
+// the engine reports them: a started call goes through calling-out to connected, an answered one through connecting
+// to connected, and a hang-up disconnects it, a layout request comes back as a layout result, an annotation started
+// or stopped reports its state.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -61,7 +62,10 @@ namespace WinXYSDK
             return call.Index;
         }
 
-        /// <summary>Answers call callIndex; with replace, the active call gives way to it without a disconnect.</summary>
+        /// <summary>
+        /// Answers call callIndex: it reports connecting, then connected. With replace, the active call gives way to it
+        /// without a disconnect.
+        /// </summary>
         public void acceptCall(int callIndex, CallModeManaged callMode, string calleeUri, bool replace)
         {
             Call call;
@@ -81,6 +85,7 @@ namespace WinXYSDK
                 mActiveCallIndex = callIndex;
                 mNextCallIndex = Math.Max(mNextCallIndex, callIndex + 1);
             }
+            ReportCallState(call, CallStateManaged.CALL_STATE_CONNECTING, string.Empty);
             Connect(call);
         }
 
