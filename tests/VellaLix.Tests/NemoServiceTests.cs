@@ -119,5 +119,26 @@ namespace VellaLix.Tests
             Assert.Equal(API + "/callUrlInfo", mServer.Next().Path);
             Assert.Equal("9001@CONFNO", ((CallUrlInfoResponse)mObserver.Next("onRestCallUrlInfo")[1]).callUrl);
         }
+
+        // Auto recall: the record of the last call is in the store of the next service instance, and only a call that
+        // dropped is dialled again, not one hung up, refused or ended by the charging.
+        [Theory]
+        [InlineData("NET:timeout", true)]
+        [InlineData("STATE:200", false)]
+        [InlineData("SIG:486", false)]
+        [InlineData("CHARGE:expired", false)]
+        [InlineData("", false)]
+        public void AutoRecallRecord_SurvivesANewServiceInstance_AndOnlyADroppedCallIsRecalled(string reason, bool recall)
+        {
+            long time = DateTime.Now.Ticks;
+            NemoServiceFactory.createNemoService(mObserver.As<INemoServiceObserver>(), mDataPath, false).dbUpdateAutoRecallInfo(
+                new DBAutoRecallInfo { mCurrentUser = "alice", mVcNumber = "9001", mLastIncallTime = time, mDisconnectReason = reason });
+
+            DBAutoRecallInfo stored = NemoServiceFactory.createNemoService(mObserver.As<INemoServiceObserver>(), mDataPath, false).dbGetAutoRecallInfo();
+            Assert.Equal("alice", stored.mCurrentUser);
+            Assert.Equal("9001", stored.mVcNumber);
+            Assert.Equal(time, stored.mLastIncallTime);
+            Assert.Equal(recall, DBAutoRecallInfo.IsReCallReason(stored.mDisconnectReason));
+        }
     }
 }
