@@ -402,6 +402,7 @@ namespace NemoClient
                         SchemeCallHasPwd = false;
                         SchemeCallPwd = string.Empty;
                         Topic = string.Empty;
+                        stopCallingTipTimer();
                         // The ring stops only when the disconnected call is the incoming one. The
                         // null-conditional keeps a missing incoming session from matching.
                         if (callIndex == DataManager.GetInstance().IncomingCallSession?.mCallIndex)
@@ -535,6 +536,8 @@ namespace NemoClient
                             {
                                 CameraMicMuteConfig();
                                 mCallSessionWindow.onCalling(callIndex, SelectedDevice);
+                                // A call still not answered after a while may have reached no one.
+                                startCallingTipTimer();
                             }
                         }
                         else if (CallType == ViewModel.UIDialType.ContentOnly)
@@ -550,6 +553,7 @@ namespace NemoClient
                     {
                         DataManager.GetInstance().SharingLocalContent = false;
                         StopPlayRing();
+                        stopCallingTipTimer();
                         ViewModel.CallSession incomingCallSession = DataManager.GetInstance().IncomingCallSession;
                         log.Info(string.Format("IsIncomingCall:{0}, incomingCallSession:{1}",IsIncomingCall, JsonUtil.toJson(incomingCallSession)));
                         // For an incoming call, SelectedDevice is rebuilt from the URL info saved
