@@ -283,6 +283,11 @@ namespace NemoClient.View
             AppUIState.getIntance().OpenFECCWindow();
         }
 
+        private void screenListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ViewModelLocator.Instance.CallSessionVM?.ScreenListBox_selete.Execute(e);
+        }
+
 
         /// <summary>
         /// Drops the locator's view model when the window unloads. Any later call here that reads
