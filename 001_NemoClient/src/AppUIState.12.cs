@@ -331,6 +331,11 @@ namespace NemoClient
                 clientParamManaged.isAutoDetect = true;
                 mNNT.start(clientParamManaged);
             }
+            else
+            {
+                // No test server is known: the test ends at once with no result.
+                NetTestData.GetInstance().NetTestCompleted = true;
+            }
         }
 
         public void NetTestStop()

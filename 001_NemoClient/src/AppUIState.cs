@@ -479,6 +479,8 @@ namespace NemoClient
                     NetTestList[0].nettoolserver = autonetTestServerList.netTestServer;
                 }
                 mTempServerip = autonetTestServerList.netTestServer;
+                // The default site's test server is the one the net test uses once routes are offered.
+                onRestGetNetTestServer(new NetToolServerResponse { netTestServer = autonetTestServerList.netTestServer });
             }));
         }
 
