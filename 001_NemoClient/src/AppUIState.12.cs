@@ -248,8 +248,9 @@ namespace NemoClient
         public void StartAnnotation()
         {
             if (mContentSendWindow != null) mContentSendWindow.ShowPauseButton(false);
-            NemoServiceFactory.getNemoService()?.startAnnotation(CallIndex);
+            // Set before the engine is asked: it may report the started annotation before it returns.
             mIsAnnotationOpenBySelf = true;
+            NemoServiceFactory.getNemoService()?.startAnnotation(CallIndex);
         }
 
         public void StopAnnotation()
