@@ -32,6 +32,7 @@ namespace NemoClient
         protected override void OnExit(ExitEventArgs e)
         {
             AppNamedPipes.GetInstance().UnInit();
+            TcpSocket.GetInstance().UnInit();
             AppUIState.getIntance().NotifyIconDelete();
             AppUIState.getIntance().UpdatePwdWillExpireHintForExit();
 
@@ -174,6 +175,7 @@ namespace NemoClient
                 }
 
                 AppNamedPipes.GetInstance().Init();
+                TcpSocket.GetInstance().Init();
                 AppUIState.getIntance().init();
             }
             else

@@ -1068,6 +1068,11 @@ namespace NemoClient.View
             }
         }
 
+        private void passwordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            (DataContext as LoginViewModel).Password = passwordBox.Password;
+        }
+
         private void passwordBox_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Return)
@@ -1426,6 +1431,11 @@ namespace NemoClient.View
 
         private void VerifyCodeBtn_Click(object sender, RoutedEventArgs e)
         {
+            var viewModel = DataContext as LoginViewModel;
+            if (viewModel.VerifyCodeLogin.CanExecute(null))
+            {
+                viewModel.VerifyCodeLogin.Execute(LoginType.AnonymousVerifyCodeLogin);
+            }
         }
 
         private void VerifyCodeBtn_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
@@ -1737,6 +1747,11 @@ namespace NemoClient.View
         {
             get { return mIsResetPwdWindowShow; }
         }
+        private void ForgotPwdPb_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            (DataContext as LoginViewModel).ForgotPassword = ForgotPwdPb.Password;
+        }
+
         private void ShowForgotPwdBtn_OnClick(object sender, RoutedEventArgs e)
         {
             LoginViewModel loginVM = (LoginViewModel)DataContext;

@@ -37,6 +37,7 @@ namespace NemoClient.View.Login
             // Sets the login mode before raising the event so the subscriber reads password-based
             // two-step login.
             loginViewModel.RealLoginMode = LoginType.TwoStepVerifyPasswordLogin;
+            loginViewModel.TwoStepVerifyPassword = PasswordPb.Password;
             LoginBtnClickedEvent?.Invoke();
         }
 
