@@ -135,8 +135,8 @@ namespace NemoClient
 
         /// <summary>
         /// Does what the first start would have done with the same argument, in this running
-        /// instance: show the window, log in with a link token, join a meeting from a link, or
-        /// join anonymously with a meeting code.
+        /// instance: show the window, log in with a link token, join a meeting from a link, finish
+        /// a third-party sign-in, or join anonymously with a meeting code.
         /// </summary>
         private void OnDataReceived(string data)
         {
@@ -157,6 +157,11 @@ namespace NemoClient
             else if (data.IndexOf("torrera://OutlookAddin") > -1 || data.IndexOf("torrera://wxworklocal") > -1)
             {
                 state.ResponseDoubleClickIcon();
+            }
+            else if (data.IndexOf("personId=") > -1)
+            {
+                // the third-party platform's page hands its sign-in back (type, code, personId)
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => state.LoginWindow.ThirdAuthLoginCall(data)));
             }
             else
             {

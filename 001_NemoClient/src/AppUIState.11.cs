@@ -169,10 +169,13 @@ namespace NemoClient
                     OpenMainControlWindow();
                 }
                 // mLocalSetting is loaded only when an identity exists. CameraMicMuteConfig
-                // dereferences it for most entry types.
+                // dereferences it for most entry types. Whether this login handles password
+                // expiry was set by the login form before the request and stays with the account.
                 if (!string.IsNullOrEmpty(mLoginResponse?.indentity))
                 {
+                    bool needHandlePwdExpire = mLocalSetting.isNeedHandlePwdExpire;
                     mLocalSetting = ViewModel.StringDbManager.GetInstance().GetLocalSetting(mLoginResponse?.indentity);
+                    mLocalSetting.isNeedHandlePwdExpire = needHandlePwdExpire;
                 }
             }
 
