@@ -248,8 +248,9 @@ namespace NemoClient
         public void StartAnnotation()
         {
             if (mContentSendWindow != null) mContentSendWindow.ShowPauseButton(false);
-            NemoServiceFactory.getNemoService()?.startAnnotation(CallIndex);
+            // Set before the engine is asked: it may report the started annotation before it returns.
             mIsAnnotationOpenBySelf = true;
+            NemoServiceFactory.getNemoService()?.startAnnotation(CallIndex);
         }
 
         public void StopAnnotation()
@@ -330,6 +331,11 @@ namespace NemoClient
                 clientParamManaged.downloadPkgSize = 400;
                 clientParamManaged.isAutoDetect = true;
                 mNNT.start(clientParamManaged);
+            }
+            else
+            {
+                // No test server is known: the test ends at once with no result.
+                NetTestData.GetInstance().NetTestCompleted = true;
             }
         }
 
