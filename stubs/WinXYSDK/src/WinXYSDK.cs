@@ -3,8 +3,8 @@
 // (its video elements are blank) and opens no connection for a call. It keeps the calls, their content and
 // recording and answers through the callbacks given to its constructor, on the calling thread and in the order
 // the engine reports them: a started call goes through calling-out to connected, an answered one through connecting
-// to connected, and a hang-up disconnects it, a layout request comes back as a layout result, an annotation started
-// or stopped reports its state.
+// to connected, a call message of the access server comes in as an invitation, and a hang-up disconnects it; a
+// layout request comes back as a layout result, an annotation started or stopped reports its state.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -147,9 +147,28 @@ namespace WinXYSDK
         {
         }
 
-        /// <summary>A call message of the access server; the stand-in has no call signalling to take it.</summary>
+        /// <summary>
+        /// A call message of the access server. The stand-in has no call signalling: it takes the message as an
+        /// invitation from the caller whose URI it carries (UTF-8) and reports it; acceptCall or hangup answers it.
+        /// </summary>
         public void notifyCallMsgReceived(byte[] msg, bool isSurv)
         {
+            string remoteUri = msg == null ? string.Empty : Encoding.UTF8.GetString(msg).Trim();
+            if (remoteUri.Length == 0)
+            {
+                return;
+            }
+            Call call;
+            lock (mLock)
+            {
+                call = new Call { Index = mNextCallIndex++, RemoteUri = remoteUri, Mode = CallModeManaged.kAudioVideo };
+                mCalls[call.Index] = call;
+            }
+            mCallbacks?.onCallInvitation(new IncomingCallInfoManaged
+            {
+                callIndex = call.Index,
+                callInfo = new CallInfoManaged { remoteURI = remoteUri, remoteName = remoteUri, callMode = call.Mode }
+            });
         }
 
         private void Connect(Call call)
