@@ -13,11 +13,11 @@ namespace UICommons.Base
     {
         private static readonly Dictionary<string, OChildWindow> sChildWindows = new Dictionary<string, OChildWindow>();
 
-        public string ChildName { get; private set; }
+        private string mChildName;
 
         public OChildWindow(string name, Window owner)
         {
-            ChildName = name;
+            mChildName = name;
             if (owner != null && owner != this && owner.IsLoaded)
             {
                 Owner = owner;
@@ -31,9 +31,9 @@ namespace UICommons.Base
         protected override void OnClosed(object sender, EventArgs e)
         {
             OChildWindow registered;
-            if (ChildName != null && sChildWindows.TryGetValue(ChildName, out registered) && registered == this)
+            if (mChildName != null && sChildWindows.TryGetValue(mChildName, out registered) && registered == this)
             {
-                sChildWindows.Remove(ChildName);
+                sChildWindows.Remove(mChildName);
             }
             base.OnClosed(sender, e);
         }
