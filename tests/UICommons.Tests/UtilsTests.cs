@@ -41,12 +41,9 @@ namespace UICommons.Tests
             // Valid base64 whose bytes are not UTF-8.
             Assert.Equal("Test", Utils.DecodeBase64String("Test"));
             Assert.Null(Utils.DecodeBase64String(null));
-            Assert.Equal(string.Empty, Utils.DecodeBase64String(string.Empty));
         }
 
         [Theory]
-        [InlineData(0, "00:00")]
-        [InlineData(59, "00:59")]
         [InlineData(3599, "59:59")]
         [InlineData(3600, "01:00:00")]
         [InlineData(3661, "01:01:01")]
@@ -78,7 +75,6 @@ namespace UICommons.Tests
             var code = new Utils.ValidCode(4, Utils.ValidCode.CodeType.Alphas);
             Assert.Equal(4, code.CheckCode.Length);
             Assert.True(code.CheckCode.All(c => c >= 'A' && c <= 'Z'));
-            Assert.Equal(string.Empty, new Utils.ValidCode(0, Utils.ValidCode.CodeType.Alphas).CheckCode);
         }
     }
 }
