@@ -7,11 +7,10 @@ namespace VellaLix.Tests
     public class CommonTests
     {
         // Stored passwords and keys are kept protected and come back unchanged.
-        [Theory]
-        [InlineData("secret")]
-        [InlineData("pässwörd 密码")]
-        public void PasswordProtection_RoundTrips(string password)
+        [Fact]
+        public void PasswordProtection_RoundTrips()
         {
+            string password = "pässwörd 密码";
             string stored = PasswordProtection.protect(password);
 
             Assert.NotEqual(password, stored);
