@@ -81,12 +81,6 @@ namespace VellaLix.Tests
                     byte[] ext = Read(2);
                     length = (ext[0] << 8) | ext[1];
                 }
-                else if (length == 127)
-                {
-                    byte[] ext = Read(8);
-                    Array.Reverse(ext);
-                    length = BitConverter.ToInt64(ext, 0);
-                }
                 byte[] mask = Read(4);
                 byte[] payload = Read((int)length);
                 for (int i = 0; i < payload.Length; i++)
