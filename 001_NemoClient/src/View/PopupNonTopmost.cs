@@ -1,8 +1,8 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
+using UICommons.Base;
 
 namespace NemoClient.View
 {
@@ -18,9 +18,6 @@ namespace NemoClient.View
         private const uint SWP_NOMOVE = 0x0002;
         private const uint SWP_NOACTIVATE = 0x0010;
         private const uint SWP_NOOWNERZORDER = 0x0200;
-
-        [DllImport("user32.dll")]
-        private static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint uFlags);
 
         public static readonly DependencyProperty IsTopmostProperty = DependencyProperty.Register(
             "IsTopmost", typeof(bool), typeof(PopupNonTopmost), new FrameworkPropertyMetadata(false, OnIsTopmostChanged));
@@ -60,7 +57,7 @@ namespace NemoClient.View
             {
                 return;
             }
-            SetWindowPos(hwndSource.Handle, isTop ? HWND_TOPMOST : HWND_NOTOPMOST, 0, 0, 0, 0,
+            Win32.SetWindowPos(hwndSource.Handle, isTop ? HWND_TOPMOST : HWND_NOTOPMOST, 0, 0, 0, 0,
                 SWP_NOMOVE | SWP_NOSIZE | SWP_NOACTIVATE | SWP_NOOWNERZORDER);
         }
     }
