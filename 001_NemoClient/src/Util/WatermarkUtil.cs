@@ -1,3 +1,5 @@
+using VellaLix.Utils.Common;
+
 namespace NemoClient.Util
 {
     /// <summary>
@@ -22,7 +24,7 @@ namespace NemoClient.Util
             string phone = AppUIState.getIntance().UserProfile?.cellPhone;
             if (withPhoneTail && !string.IsNullOrEmpty(phone))
             {
-                text += " " + (phone.Length > 4 ? phone.Substring(phone.Length - 4) : phone);
+                text += " " + phone.GetLast(4);
             }
             return text;
         }
