@@ -27,7 +27,6 @@ namespace NemoClient.ViewModel
 
         private UpgradeState mState = UpgradeState.E_INIT;
         private int mProgress = 0;
-        private string mVersionName = string.Empty;
         private WebClient mWebClient = null;
 
         public static UpgradeViewModel GetInstance()
@@ -65,16 +64,6 @@ namespace NemoClient.ViewModel
             }
         }
 
-        public string VersionName
-        {
-            get { return mVersionName; }
-            set
-            {
-                mVersionName = value;
-                RaisePropertyChanged("VersionName");
-            }
-        }
-
         /// <summary>
         /// Starts from the last version check: a new or a mandatory version, not yet downloaded.
         /// A download in progress is left running.
@@ -82,7 +71,6 @@ namespace NemoClient.ViewModel
         public void init(bool autoNotify)
         {
             log.Info("init autoNotify:" + autoNotify);
-            VersionName = AppUIState.getIntance().LatestVersionName;
             if (State == UpgradeState.E_DOWNLOADING)
             {
                 return;
