@@ -1,14 +1,14 @@
 using System;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service.Types;
+using WinXYSDK;
 
 namespace VellaLix.Service
 {
     /// <summary>
-    /// The members of NemoService that the client calls through this interface; each part of the service adds
-    /// its own.
+    /// The members of NemoService that the client calls through this interface.
     /// </summary>
-    public partial interface INemoService
+    public interface INemoService
     {
         void setServerAddress(DBAddressInfo addressInfo);
         void LXLogin(string loginToken, string loginPath);
@@ -19,5 +19,6 @@ namespace VellaLix.Service
         void restEnhancePasswordConfig(string account);
         void restCheckCusClientAnonymousCall(string callNumber, Action<bool> resultAction);
         void restSoftSign(SignVo vo);
+        void notifyNetworkChanged(string localIp, NetworkTypeManaged type, string reason);
     }
 }
