@@ -29,8 +29,6 @@ namespace VellaLix.Service
 
         private string mLoginPath = string.Empty;
         private string mLoginToken = string.Empty;
-        // whether a call of the link's login detects its MCU first
-        private bool mWithMcuDetect;
 
         static NemoService()
         {
@@ -150,7 +148,6 @@ namespace VellaLix.Service
         {
             mLoginPath = loginPath ?? string.Empty;
             mLoginToken = loginToken ?? string.Empty;
-            mWithMcuDetect = withMcuDetect;
         }
 
         public void LXLogin(string loginToken, string loginPath)
