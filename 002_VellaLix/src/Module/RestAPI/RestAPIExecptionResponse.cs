@@ -9,7 +9,6 @@ namespace VellaLix.Module.RestAPI
 
         public int errorCode { get; set; }
         public string developerMessage { get; set; }
-        public string userMessage { get; set; }
         public ExecptionDetail detail { get; set; }
     }
 }
