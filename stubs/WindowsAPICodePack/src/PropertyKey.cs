@@ -11,9 +11,6 @@ namespace Microsoft.WindowsAPICodePack.Shell.PropertySystem
         private Guid formatId;
         private int propertyId;
 
-        public Guid FormatId => formatId;
-        public int PropertyId => propertyId;
-
         public PropertyKey(Guid formatId, int propertyId)
         {
             this.formatId = formatId;
