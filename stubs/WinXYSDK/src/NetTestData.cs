@@ -38,7 +38,6 @@ namespace WinXYSDK
 
     public class BwTestExceptionManaged
     {
-        public string reason;
     }
 
     public class StateInfoManaged

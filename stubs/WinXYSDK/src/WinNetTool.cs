@@ -69,7 +69,7 @@ namespace WinXYSDK
             }
             if (rtts.Count == 0)
             {
-                mCallbacks?.onBwTestException(new BwTestExceptionManaged { reason = "no connection to " + param.serverIp + ":" + param.serverPort });
+                mCallbacks?.onBwTestException(new BwTestExceptionManaged());
                 return;
             }
             int rtt = (int)rtts.Average();
