@@ -263,6 +263,7 @@ namespace VellaLix.Module.RestAPI
             {
                 mUris.mServerCofig = config;
                 mCallbacks.onRestServerConfigChanged(config);
+                startConnectTest();
             }
         }
 
