@@ -76,5 +76,14 @@ namespace UICommons.Tests
             Assert.Equal(4, code.CheckCode.Length);
             Assert.True(code.CheckCode.All(c => c >= 'A' && c <= 'Z'));
         }
+
+        [Fact]
+        public void ReadRegedit_MissingValueReadsEmpty()
+        {
+            // The General settings page calls Equals on the stored language, which a profile that
+            // never switched language does not have.
+            string subKey = @"SOFTWARE\Classes\" + Guid.NewGuid().ToString("N");
+            Assert.Equal("", Utils.ReadRegedit(Microsoft.Win32.Registry.CurrentUser, subKey, "Language"));
+        }
     }
 }

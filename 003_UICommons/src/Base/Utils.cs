@@ -19,7 +19,7 @@ namespace UICommons.Base
         private static ILog log = LogManager.GetLogger(typeof(Utils).Name);
 
         /// <summary>
-        /// Returns the value as a string, or null when the key or the value is missing.
+        /// Returns the value as a string, or an empty string when the key or the value is missing.
         /// </summary>
         public static string ReadRegedit(RegistryKey root, string subKey, string name)
         {
@@ -27,13 +27,13 @@ namespace UICommons.Base
             {
                 using (RegistryKey key = root.OpenSubKey(subKey))
                 {
-                    return key?.GetValue(name)?.ToString();
+                    return key?.GetValue(name)?.ToString() ?? string.Empty;
                 }
             }
             catch (Exception ex)
             {
                 log.Error("ReadRegedit, ex", ex);
-                return null;
+                return string.Empty;
             }
         }
 
