@@ -43,7 +43,7 @@ namespace VellaLix.Module.RestAPI
         public int autoMute { get; set; }
         public string onlyScheduledCall { get; set; }
         public string disableUserUpdateOnlyScheduledCall { get; set; }
-        public Configs configs { get; set; }
-        public ConfigDisplays configDisplays { get; set; }
+        public Configs configs { get; set; } = new Configs();
+        public ConfigDisplays configDisplays { get; set; } = new ConfigDisplays();
     }
 }
