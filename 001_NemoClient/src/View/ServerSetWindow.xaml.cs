@@ -149,8 +149,9 @@ namespace NemoClient.View
                 addressInfoDefault.hadReplaceDomain = AppUIState.getIntance().AddressInfo.hadReplaceDomain;
 
                 // These hosts, or a custom app on a custom server other than the zone host, keep
-                // the business host as server address; otherwise mServerAddress is left unset here
-                // and the zone domain is requested for the current login user name.
+                // the business host as server address; otherwise the business host is applied
+                // first, so the zone domain for the current login user name is asked of it and its
+                // reply lands in the new address.
                 if (businessHost.Equals("dev.videoconf.example")
                     || businessHost.Equals("testdev.videoconf.example")
                     //客户端使用服务器地址显示，企业版 使用异或平台地址显示
@@ -161,6 +162,9 @@ namespace NemoClient.View
                 }
                 else
                 {
+                    addressInfoDefault.mServerAddress = businessHost;
+                    AppUIState.getIntance().AddressInfo = addressInfoDefault;
+                    NemoServiceFactory.getNemoService()?.setServerAddress(addressInfoDefault);
                     AppUIState.getIntance().GetRestZoneDomain(ViewModelLocator.Instance.LoginVM.UserName,false);
                 }
 

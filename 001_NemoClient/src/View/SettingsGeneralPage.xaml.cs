@@ -502,14 +502,17 @@ namespace NemoClient.View
             // lose it.
             addressInfo.hadReplaceDomain = AppUIState.getIntance().AddressInfo.hadReplaceDomain;
             // The dev and test hosts, and custom servers other than the zone host, connect
-            // directly to the business host. All others leave the server address unset here and
-            // ask the REST API for the zone domain.
+            // directly to the business host. All others apply the business host first and then
+            // ask it for the zone domain, whose reply lands in the new address.
             if (server.Equals("dev.torrera.com") || server.Equals("testdev.torrera.com") || (ServerManager.IsCustomApp() && ServerManager.GetManager().IsCustomServer && server != "zone.torrera.com"))
             {
                 addressInfo.mServerAddress = server;
             }
             else
             {
+                addressInfo.mServerAddress = server;
+                AppUIState.getIntance().AddressInfo = addressInfo;
+                VellaLix.Service.NemoServiceFactory.getNemoService()?.setServerAddress(addressInfo);
                 var vm = ViewModelLocator.Instance.LoginVM;
                 AppUIState.getIntance().GetRestZoneDomain(vm.UserName, false);
             }
