@@ -261,10 +261,10 @@ namespace NemoClient.View.MainWindows
                     timer.Stop();
                 });
                 string tempCallNumber = string.Empty;
-                // An empty argument means the number comes from the page: the selected history
-                // entry wins over the typed text, and whitespace is removed before the empty
-                // check.
-                if (scheduleCallNumber.Equals(""))
+                // An empty or missing argument means the number comes from the page: the selected
+                // history entry wins over the typed text, and whitespace is removed before the
+                // empty check.
+                if (string.IsNullOrEmpty(scheduleCallNumber))
                 {
                     if ((this.DataContext as DataManager)?.SelectHistory != null)
                     {
