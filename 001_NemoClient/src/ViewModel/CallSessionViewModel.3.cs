@@ -327,8 +327,8 @@ namespace NemoClient.ViewModel
 
         /// <summary>
         /// The call window has loaded: its named controls are taken over, the video grid, the layout cells, the
-        /// window's controls for the call mode, the call, record and mic level timers and the speaker volume are set
-        /// up, and the window's messages reach WindowProc. UnLoadedCommand undoes it.
+        /// window's controls for the call mode, the call, record, record icon and mic level timers and the speaker
+        /// volume are set up, and the window's messages reach WindowProc. UnLoadedCommand undoes it.
         /// </summary>
         private void OnWindowLoaded(Window win)
         {
@@ -338,6 +338,7 @@ namespace NemoClient.ViewModel
             initCallSessionInfo();
             initTimer();
             initRecordTimer();
+            initRecordIconTimer();
             initAudioInputTimer();
             initSpeakerVolume();
             initRecrod();
