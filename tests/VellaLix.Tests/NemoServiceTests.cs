@@ -63,6 +63,29 @@ namespace VellaLix.Tests
             Assert.Equal(RestAPIResults.NoError, result[1]);
         }
 
+        // A login fills the user's own identity: the call URI "{profile id}@DESK", and from the number lookup it
+        // starts, the provision id and the user id that the log upload carries.
+        [Fact]
+        public void RestLogin_FillsTheUsersOwnIdentity()
+        {
+            NemoService service = Start(r => r.Path == API + "/login" ? (200, LOGIN_REPLY)
+                : r.Path == API + "/device/number" ? (200, "9001") : (404, string.Empty));
+
+            service.restLogin("alice", "secret", null);
+
+            mObserver.Next("onRestUserProfileChanged");
+            mObserver.Next("onRestLoginResult");
+            Assert.Equal("9001", mObserver.Next("onRestNemoNumberChanged")[0]);
+            Assert.Equal("42@DESK", service.restGetProvision().uri);
+            Assert.Equal("9001", service.restGetProvision().id);
+            service.restUploadLog(null);
+            TestHttpServer.Request upload;
+            while ((upload = mServer.Next()).Path != API + "/log/upload")
+            {
+            }
+            Assert.Equal("9001", upload.Query["userId"]);
+        }
+
         // A refused login hands on the reply with its result: a 401 is a wrong password (an expired session for a
         // cached one), a numbered error code its own result.
         [Theory]

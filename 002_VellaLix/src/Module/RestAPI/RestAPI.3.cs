@@ -98,9 +98,11 @@ namespace VellaLix.Module.RestAPI
                     return;
                 }
                 mUris.securityKey = resp.data.securityKey;
+                mProvision.uri = resp.data.userProfile.id + "@DESK";
                 mCallbacks.onRestUserProfileChanged(resp.data.userProfile, resp.data.userInEnterprise, resp.data.userDevice, resp.data.securityKey, false, true);
                 mCallbacks.onRestLoginResult(resp, RestAPIResults.NoError);
                 getSessionConfig(null);
+                getGalvelioNumber();
             });
         }
 
@@ -218,14 +220,17 @@ namespace VellaLix.Module.RestAPI
 
         /// <summary>
         /// The session key goes with every later request; the profile is reported before the login result, then
-        /// the session's configuration is fetched (the server config only when no reply of it is at hand).
+        /// the session's configuration is fetched (the server config only when no reply of it is at hand), then the
+        /// user's number.
         /// </summary>
         private void onLoginSucceeded(LoginResponse resp, HttpResponse serverConfigReply = null)
         {
             mUris.securityKey = resp.securityKey;
+            mProvision.uri = resp.userProfile.id + "@DESK";
             mCallbacks.onRestUserProfileChanged(resp.userProfile, resp.userInEnterprise, resp.userDevice, resp.securityKey, resp.enterpriseAdmin);
             mCallbacks.onRestLoginResult(resp, RestAPIResults.NoError);
             getSessionConfig(serverConfigReply);
+            getGalvelioNumber();
         }
 
         private void getSessionConfig(HttpResponse serverConfigReply)
