@@ -104,6 +104,26 @@ namespace VellaLix.Tests
             Assert.False(mObserver.HasMore(300));
         }
 
+        // In the re-login window after a session expired (its key still set), a wrong password is a wrong password,
+        // not the session gone once more.
+        [Fact]
+        public void RestLogin_WrongPasswordAfterAnExpiredSession_IsAWrongPassword()
+        {
+            int logins = 0;
+            NemoService service = Start(r => r.Path == API + "/login" ? (++logins == 1 ? (200, LOGIN_REPLY) : (401, "{\"errorCode\":1}"))
+                : r.Path == API + "/device/number" ? (401, string.Empty) : (404, string.Empty));
+            service.restLogin("alice", "secret", null);
+            mObserver.Next("onRestUserProfileChanged");
+            mObserver.Next("onRestLoginResult");
+            mObserver.Next("onRestResponseWith401Error");
+            mObserver.Next("onRestNemoNumberChanged");
+
+            service.restLogin("alice", "wrong", null);
+
+            Assert.Equal(RestAPIResults.E_RESULT_USER_PASSWORD_ERROR, mObserver.Next("onRestLoginResult")[1]);
+            Assert.False(mObserver.HasMore(300));
+        }
+
         // A cached session is taken again once the server takes its key (the reply is the session's server config);
         // a later 401 reports the session as gone.
         [Fact]

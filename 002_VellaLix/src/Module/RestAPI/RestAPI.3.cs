@@ -40,6 +40,8 @@ namespace VellaLix.Module.RestAPI
                 });
                 return;
             }
+            // a login goes without an old session's key: a 401 to it is a wrong password, not an expired session
+            mUris.securityKey = null;
             HttpRequest req = new HttpPost(mUris.getLoginUrl());
             req.setData(JsonUtil.toJson(new { account, password, deviceType = mUris.deviceType() }));
             HttpConnector.postExecute(req, handleLoginResponse);
