@@ -130,6 +130,23 @@ namespace VellaLix.Tests
             }
         }
 
+        // A logout ends the access server connection of the user who logs out.
+        [Fact]
+        public void Logout_EndsTheAccessServerConnection()
+        {
+            using (TestWebSocketServer server = new TestWebSocketServer())
+            using (TestHttpServer rest = new TestHttpServer(r => (200, string.Empty)))
+            {
+                Start(rest.BaseUrl).accessServerConnect(server.BaseUrl + "/access");
+                server.Accept();
+                Assert.True(((WSConnectionStatus)mObserver.Next("onAccessServerConnChanged")[0]).IsConnected);
+
+                mService.restLogout("9001");
+
+                Assert.True(server.WaitForClose());
+            }
+        }
+
         // Messages that name no callback or are no JSON are dropped; a string parameter takes an object's JSON, a
         // byte array its Base64, a missing parameter its default.
         [Fact]

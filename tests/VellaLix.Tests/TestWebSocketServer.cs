@@ -94,6 +94,22 @@ namespace VellaLix.Tests
             }
         }
 
+        /// <summary>Whether the client ends the connection within ten seconds (what it sends before is skipped).</summary>
+        public bool WaitForClose()
+        {
+            try
+            {
+                while (mStream.Read(new byte[256], 0, 256) > 0)
+                {
+                }
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+        }
+
         private void SendFrame(int opcode, byte[] payload)
         {
             MemoryStream frame = new MemoryStream();

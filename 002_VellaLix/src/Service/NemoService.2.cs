@@ -56,11 +56,13 @@ namespace VellaLix.Service
 
         public void restLogout(string userNumber)
         {
+            mAccessMgr.disconnect();
             mRestAPI.logout(userNumber);
         }
 
         public void restAnonymousLogout()
         {
+            mAccessMgr.disconnect();
             mRestAPI.logout(string.Empty);
         }
 
