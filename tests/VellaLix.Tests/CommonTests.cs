@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 using VellaLix.Utils.Common;
 using Xunit;
@@ -13,7 +14,7 @@ namespace VellaLix.Tests
             string password = "pässwörd 密码";
             string stored = PasswordProtection.protect(password);
 
-            Assert.NotEqual(password, stored);
+            Assert.NotEqual(Encoding.UTF8.GetBytes(password), Convert.FromBase64String(stored));
             Assert.Equal(password, PasswordProtection.unprotect(stored));
         }
 
