@@ -63,6 +63,29 @@ namespace VellaLix.Tests
             Assert.Equal(RestAPIResults.NoError, result[1]);
         }
 
+        // A login fills the user's own identity: the call URI "{profile id}@DESK", and from the number lookup it
+        // starts, the provision id and the user id that the log upload carries.
+        [Fact]
+        public void RestLogin_FillsTheUsersOwnIdentity()
+        {
+            NemoService service = Start(r => r.Path == API + "/login" ? (200, LOGIN_REPLY)
+                : r.Path == API + "/device/number" ? (200, "9001") : (404, string.Empty));
+
+            service.restLogin("alice", "secret", null);
+
+            mObserver.Next("onRestUserProfileChanged");
+            mObserver.Next("onRestLoginResult");
+            Assert.Equal("9001", mObserver.Next("onRestNemoNumberChanged")[0]);
+            Assert.Equal("42@DESK", service.restGetProvision().uri);
+            Assert.Equal("9001", service.restGetProvision().id);
+            service.restUploadLog(null);
+            TestHttpServer.Request upload;
+            while ((upload = mServer.Next()).Path != API + "/log/upload")
+            {
+            }
+            Assert.Equal("9001", upload.Query["userId"]);
+        }
+
         // A refused login hands on the reply with its result: a 401 is a wrong password (an expired session for a
         // cached one), a numbered error code its own result.
         [Theory]
@@ -78,6 +101,26 @@ namespace VellaLix.Tests
             object[] result = mObserver.Next("onRestLoginResult");
             Assert.Equal(body, System.Text.Encoding.UTF8.GetString(((HttpResponse)result[0]).Data));
             Assert.Equal(expected, result[1]);
+            Assert.False(mObserver.HasMore(300));
+        }
+
+        // In the re-login window after a session expired (its key still set), a wrong password is a wrong password,
+        // not the session gone once more.
+        [Fact]
+        public void RestLogin_WrongPasswordAfterAnExpiredSession_IsAWrongPassword()
+        {
+            int logins = 0;
+            NemoService service = Start(r => r.Path == API + "/login" ? (++logins == 1 ? (200, LOGIN_REPLY) : (401, "{\"errorCode\":1}"))
+                : r.Path == API + "/device/number" ? (401, string.Empty) : (404, string.Empty));
+            service.restLogin("alice", "secret", null);
+            mObserver.Next("onRestUserProfileChanged");
+            mObserver.Next("onRestLoginResult");
+            mObserver.Next("onRestResponseWith401Error");
+            mObserver.Next("onRestNemoNumberChanged");
+
+            service.restLogin("alice", "wrong", null);
+
+            Assert.Equal(RestAPIResults.E_RESULT_USER_PASSWORD_ERROR, mObserver.Next("onRestLoginResult")[1]);
             Assert.False(mObserver.HasMore(300));
         }
 
