@@ -70,5 +70,13 @@ namespace NemoClient.View
         {
             DialogResult = false;
         }
+
+        /// <summary>
+        /// The call window, disabled while this dialog is open, is enabled again however it closes.
+        /// </summary>
+        private void Window_Closed(object sender, System.EventArgs e)
+        {
+            AppUIState.getIntance().SetCallWindowEnableStatus(true);
+        }
     }
 }
