@@ -420,7 +420,7 @@ namespace NemoClient
                             CloseIncomingCallWindow();
                         }
 
-                        if (mCallType == ViewModel.UIDialType.AudioVideo && mCallSessionWindow != null)
+                        if (mCallType == ViewModel.UIDialType.AudioVideo && mCallSessionWindow != null && (actSession == null || callIndex == actSession.mCallIndex))
                             CloseCallSessionWindow();
 
                         // Recall data is recorded only for calls that carry a vcNumber.
