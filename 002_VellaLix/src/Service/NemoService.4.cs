@@ -20,7 +20,7 @@ namespace VellaLix.Service
         public void startCall(MakeCallInfo info)
         {
             log.Info("startCall: " + LogUtil.Base64Log(info.callee_uri) + ", mode: " + info.call_mode);
-            mSdk.startCall(info.callee_uri, (CallModeManaged)info.call_mode);
+            mSdk.startCall(info.callee_uri, (CallModeManaged)info.call_mode, JsonUtil.toJson(info));
         }
 
         public void acceptCall(AcceptCallInfo info)

@@ -25,6 +25,7 @@ namespace WinXYSDK
             public int Index;
             public string RemoteUri;
             public CallModeManaged Mode;
+            public string Info;
             public DualStreamModeManaged? SharingMode;
             public bool Recording;
         }
@@ -47,13 +48,16 @@ namespace WinXYSDK
         }
 
         #region calls
-        /// <summary>Places a call and returns its index; it reports calling-out, then connected.</summary>
-        public int startCall(string calleeUri, CallModeManaged callMode)
+        /// <summary>
+        /// Places a call and returns its index; the call keeps its info (callInfo, the caller's JSON of it: password,
+        /// extra data and the rest). It reports calling-out, then connected.
+        /// </summary>
+        public int startCall(string calleeUri, CallModeManaged callMode, string callInfo)
         {
             Call call;
             lock (mLock)
             {
-                call = new Call { Index = mNextCallIndex++, RemoteUri = calleeUri ?? string.Empty, Mode = callMode };
+                call = new Call { Index = mNextCallIndex++, RemoteUri = calleeUri ?? string.Empty, Mode = callMode, Info = callInfo };
                 mCalls[call.Index] = call;
                 mActiveCallIndex = call.Index;
             }
