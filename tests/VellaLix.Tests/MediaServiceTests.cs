@@ -45,7 +45,8 @@ namespace VellaLix.Tests
             }
         }
 
-        // A call through the facade: the engine reports calling-out, then connected; a hang-up disconnects it.
+        // A call through the facade: the engine reports calling-out, then connected, with the conference number
+        // dialled as its number and its meeting's; a hang-up disconnects it.
         [Fact]
         public void StartCall_IsConnected_AndHangupEndsIt()
         {
@@ -56,6 +57,7 @@ namespace VellaLix.Tests
             CallStateChangedInfoManaged callingOut = (CallStateChangedInfoManaged)mObserver.Next("onCallStateUpdated")[0];
             Assert.Equal(CallStateManaged.CALL_STATE_CALLING_OUT, callingOut.state);
             Assert.Equal("12345", callingOut.vcnumber);
+            Assert.Equal("12345", callingOut.meetingId);
             Assert.Equal(CallStateManaged.CALL_STATE_CONNECTED, ((CallStateChangedInfoManaged)mObserver.Next("onCallStateUpdated")[0]).state);
             mObserver.Next("onConfInfoChanged");
             Assert.Equal(callingOut.callIndex, service.getActiveCallIndex());

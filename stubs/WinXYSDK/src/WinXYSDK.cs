@@ -200,7 +200,7 @@ namespace WinXYSDK
                 reason = reason,
                 remoteURI = call.RemoteUri,
                 vcnumber = ConferenceNumber(call.RemoteUri),
-                meetingId = string.Empty,
+                meetingId = ConferenceNumber(call.RemoteUri),
                 commonStr = string.Empty,
             });
         }
