@@ -155,9 +155,10 @@ namespace VellaLix.Tests
         }
 
         // An annotation line goes to the access server in pieces: its first point carries the colour and width,
-        // its last one width 0 and the line's id; a line of the others comes back to its callback.
+        // its last one width 0 and the line's id; a line of the others comes back to its callback. A whiteboard line
+        // and a clear go under the whiteboard's names, and come back to the whiteboard's callbacks.
         [Fact]
-        public void AnnotationLines_GoThroughTheAccessServer()
+        public void AnnotationAndWhiteboardLines_GoThroughTheAccessServer()
         {
             using (TestWebSocketServer server = new TestWebSocketServer())
             {
@@ -181,6 +182,19 @@ namespace VellaLix.Tests
 
                 server.SendText(last.ToString());
                 Assert.Equal("line-1", ((VellaLix.Module.WebSocket.DrawLineResponseData)mObserver.Next("onAnnotationLineDrawed")[0]).cid);
+
+                mService.drawWhiteboardLine("#181818ff", 3, new List<Point> { new Point(1, 2), new Point(3, 4) });
+                mService.clearWhiteboard();
+                JObject board = JObject.Parse(server.ReceiveText());
+                Assert.Equal("WhiteboardLineDrawed", (string)board["type"]);
+                Assert.Equal(3, (int)board["content"]["data"]["p"][0]["w"]);
+                Assert.Equal(0, (int)board["content"]["data"]["p"][1]["w"]);
+                JObject clear = JObject.Parse(server.ReceiveText());
+                Assert.Equal("WhiteboardAllLinesCleared", (string)clear["type"]);
+                server.SendText(board.ToString());
+                server.SendText(clear.ToString());
+                Assert.Equal(2, ((VellaLix.Module.WebSocket.DrawLineResponseData)mObserver.Next("onWhiteboardLineDrawed")[0]).p.Count);
+                mObserver.Next("onWhiteboardAllLinesCleared");
             }
         }
 

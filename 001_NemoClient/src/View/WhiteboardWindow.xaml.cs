@@ -113,14 +113,13 @@ namespace NemoClient.View
             {
                 return;
             }
-            NemoServiceFactory.getNemoService()?.startAnnotationDrawing("#181818ff", mLineWidth, points.Take(1).ToList(), "");
-            NemoServiceFactory.getNemoService()?.continueAnnotationDrawing(points.Skip(1).ToList(), true, "");
+            NemoServiceFactory.getNemoService()?.drawWhiteboardLine("#181818ff", mLineWidth, points);
         }
 
         private void Clear_Click(object sender, RoutedEventArgs e)
         {
             mInkCanvas.Strokes.Clear();
-            NemoServiceFactory.getNemoService()?.clearAnnotation();
+            NemoServiceFactory.getNemoService()?.clearWhiteboard();
         }
 
         private void StopShare_Click(object sender, RoutedEventArgs e)

@@ -44,6 +44,19 @@ namespace VellaLix.Service
             mWhiteboardMgr.startWhiteboard(callIndex, type);
         }
 
+        /// <summary>
+        /// A whole line drawn on the whiteboard, for the others.
+        /// </summary>
+        public void drawWhiteboardLine(string rgbaColor, int width, List<Point> points)
+        {
+            mWhiteboardMgr.drawLine(rgbaColor, width, points);
+        }
+
+        public void clearWhiteboard()
+        {
+            mWhiteboardMgr.clearLines();
+        }
+
         public void SetStartAnnotationWithClear(bool clear)
         {
             mAnnotationMgr.SetStartAnnotationWithClear(clear);

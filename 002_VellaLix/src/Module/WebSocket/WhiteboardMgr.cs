@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
 using log4net;
 
 namespace VellaLix.Module.WebSocket
@@ -5,8 +8,9 @@ namespace VellaLix.Module.WebSocket
     /// <summary>
     /// The whiteboard of the call. The engine shares it and reports its state; opening it here opens it for the
     /// others too (a WhiteboardOpened message through the access server, with the address of its page), and when
-    /// its content stops it is closed here and for the others (WhiteboardClosed). The others' lines come back
-    /// through the access server.
+    /// its content stops it is closed here and for the others (WhiteboardClosed). The lines drawn here go to the
+    /// others, and theirs come back, through the access server as WhiteboardLineDrawed messages (a line's first point
+    /// carries its colour and width, its last one width 0); a clear goes as WhiteboardAllLinesCleared.
     /// </summary>
     public class WhiteboardMgr
     {
@@ -57,6 +61,20 @@ namespace VellaLix.Module.WebSocket
             mOpen = false;
             mAccessMgr.send("WhiteboardClosed", null);
             mCallbacks?.onWhiteboardClosed();
+        }
+
+        public void drawLine(string rgbaColor, int width, List<Point> points)
+        {
+            List<WhiteboardPoint> line = points.Select(p => new WhiteboardPoint { x = p.X, y = p.Y }).ToList();
+            line[0].c = rgbaColor;
+            line[0].w = width;
+            line[line.Count - 1].w = 0;
+            mAccessMgr.send("WhiteboardLineDrawed", new { data = new DrawLineResponseData { p = line } });
+        }
+
+        public void clearLines()
+        {
+            mAccessMgr.send("WhiteboardAllLinesCleared", null);
         }
     }
 }
