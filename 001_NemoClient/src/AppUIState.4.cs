@@ -865,8 +865,7 @@ namespace NemoClient
             NemoClient.ViewModel.DataManager.GetInstance().ShowCalendar = uiCfg.showCalendar;
             NemoClient.ViewModel.DataManager.GetInstance().ShowRecordInCall = uiCfg.showRecordInCall;
             NemoClient.ViewModel.DataManager.GetInstance().ShowInviteCall = uiCfg.showInviteCall;
-            // ShowWhiteboard is taken from showInviteCall.
-            NemoClient.ViewModel.DataManager.GetInstance().ShowWhiteboard = uiCfg.showInviteCall;
+            NemoClient.ViewModel.DataManager.GetInstance().ShowWhiteboard = uiCfg.showWhiteboard;
             NemoClient.ViewModel.DataManager.GetInstance().ShowImageShare = uiCfg.showImageShare;
 
             NemoClient.ViewModel.DataManager.GetInstance().ShowUserName = uiCfg.showUserName;
