@@ -174,7 +174,7 @@ namespace NemoClient.View.CallWindows
             if(AppUIState.getIntance().voteQuizStatus == VoteQuizStatus.quizPublish ||
                 AppUIState.getIntance().voteQuizStatus == VoteQuizStatus.startQuiz)
             {
-                AppUIState.getIntance().ShowSignAnswerPop();
+                AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.UNKNOW);
             }
         }
 

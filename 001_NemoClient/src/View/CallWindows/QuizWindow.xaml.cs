@@ -65,7 +65,7 @@ namespace NemoClient.View.CallWindows
                 if (e.Uri.Scheme.Equals("obnerex-close"))
                 {
                     AppUIState.getIntance().CloseQuizWindow();
-                    AppUIState.getIntance().ShowSignAnswerPop();
+                    AppUIState.getIntance().ShowSignAnswerPop(VellaLix.Module.RestAPI.VoteQuizStatus.UNKNOW);
                     e.Cancel = true;
                 }
             }
@@ -89,7 +89,7 @@ namespace NemoClient.View.CallWindows
         {
             // Hides rather than closes, unlike the obnerex-close path, which closes the window.
             AppUIState.getIntance().HideQuizWindow();
-            AppUIState.getIntance().ShowSignAnswerPop();
+            AppUIState.getIntance().ShowSignAnswerPop(VellaLix.Module.RestAPI.VoteQuizStatus.UNKNOW);
         }
     }
 }

@@ -3,6 +3,7 @@ namespace VellaLix.Module.RestAPI
     /// <summary>
     /// Where the meeting's sign-in, quiz or course evaluation stands; AppUIState.ShowSignAnswerPop picks its notice by it.
     /// none is -1, ShowSignAnswerPop's default: called without a status, it closes the notice.
+    /// UNKNOW names no status of its own: ShowSignAnswerPop shows the notice again for the status kept.
     /// </summary>
     public enum VoteQuizStatus
     {
@@ -15,6 +16,7 @@ namespace VellaLix.Module.RestAPI
         quizPublish,
         rateStart,
         rateEnd,
-        rateCommitted
+        rateCommitted,
+        UNKNOW
     }
 }
