@@ -492,7 +492,7 @@ namespace NemoClient
             {
                 // The evaluation status is set before the empty-url check, so it changes even when
                 // no window is opened.
-                getIntance().voteQuizStatus = VoteQuizStatus.rateCommitted;
+                getIntance().voteQuizStatus = VoteQuizStatus.rateStart;
 
                 log.Info("OpenWebCourseEvaluateWin ,url is " + url);
                 if (string.IsNullOrWhiteSpace(url))
