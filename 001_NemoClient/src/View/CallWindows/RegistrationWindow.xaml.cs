@@ -171,7 +171,7 @@ namespace NemoClient.View.CallWindows {
         }
 
         private void HintCloseBtn_OnClick(object sender, RoutedEventArgs e) {
-            AppUIState.getIntance().ShowSignAnswerPop();
+            AppUIState.getIntance().ShowSignAnswerPop(VoteQuizStatus.UNKNOW);
             this.Hide();
         }
     }
