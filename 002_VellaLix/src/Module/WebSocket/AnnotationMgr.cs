@@ -103,7 +103,7 @@ namespace VellaLix.Module.WebSocket
             }
         }
 
-        private static List<WhiteboardPoint> toLine(List<Point> points)
+        internal static List<WhiteboardPoint> toLine(List<Point> points)
         {
             return (points ?? new List<Point>()).Select(p => new WhiteboardPoint { x = p.X, y = p.Y }).ToList();
         }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using log4net;
 
@@ -65,7 +64,7 @@ namespace VellaLix.Module.WebSocket
 
         public void drawLine(string rgbaColor, int width, List<Point> points)
         {
-            List<WhiteboardPoint> line = points.Select(p => new WhiteboardPoint { x = p.X, y = p.Y }).ToList();
+            List<WhiteboardPoint> line = AnnotationMgr.toLine(points);
             line[0].c = rgbaColor;
             line[0].w = width;
             line[line.Count - 1].w = 0;
