@@ -253,8 +253,16 @@ namespace NemoClient
 
             if (url.StartsWith("torrera://wxworklocal"))
             {
-                var paramStr = Encoding.UTF8.GetString(Convert.FromBase64String(nvc.Get("param")));
-                LinkTokenLogin t = JsonUtil.toObject<LinkTokenLogin>(paramStr);
+                LinkTokenLogin t = null;
+                try
+                {
+                    var paramStr = Encoding.UTF8.GetString(Convert.FromBase64String(nvc.Get("param")));
+                    t = JsonUtil.toObject<LinkTokenLogin>(paramStr);
+                }
+                catch (Exception ex)
+                {
+                    log.Error($"IsTokenLogin, e:{ex.Message}");
+                }
                 if (t != null)
                 {
                     loginToken = t.loginToken;
