@@ -214,7 +214,7 @@ namespace NemoClient
                 string vcNumber = DataManager.GetInstance().ActiveCallSession?.mCallInfoManaged?.vcNumber;
                 if (string.IsNullOrEmpty(vcNumber))
                 {
-                    vcNumber = DataManager.GetInstance().ActiveCallSession.mCallInfoManaged.remoteURI;
+                    vcNumber = DataManager.GetInstance().ActiveCallSession?.mCallInfoManaged?.remoteURI;
                 }
                 else
                 {
