@@ -267,7 +267,7 @@ namespace NemoClient
                 Ping ping = new Ping();
                 PingReply pingReply = ping.Send(strIP, 1000);
 
-                return true;
+                return pingReply != null && pingReply.Status == IPStatus.Success;
             }
             catch
             {
@@ -428,7 +428,13 @@ namespace NemoClient
 
         private void SetRemoteHeaderUserImage(string key, string url)
         {
-            BitmapImage imgSrc = PortraitMgr.getInstance().getPortait(url, onUserIamgeDownloadCompleted, true);
+            BitmapImage imgSrc = PortraitMgr.getInstance().getPortait(url, (downloadUrl, localFileName) =>
+            {
+                App.Current.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    setMeetingUserImage(key, decodeImage(localFileName));
+                }));
+            }, true);
             setMeetingUserImage(key, imgSrc);
         }
 
@@ -624,6 +630,7 @@ namespace NemoClient
             mSyncRemoteVolumeTimer.AutoReset = true;
             mSyncRemoteVolumeTimer.Interval = 500; //500ms
             mSyncRemoteVolumeTimer.Enabled = true;
+            mSyncRemoteVolumeTimer.Elapsed -= onHandleSyncRemoteVolume;
             mSyncRemoteVolumeTimer.Elapsed += onHandleSyncRemoteVolume;
             mSyncRemoteVolumeTimer.Start();
         }
