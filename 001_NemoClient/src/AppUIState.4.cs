@@ -830,7 +830,7 @@ namespace NemoClient
                 }
                 // The null-conditional makes the comparison false when entranceList or entrance is
                 // null, so the update is skipped.
-                if (config.entranceList?.entrance.Count > 0)
+                if (config.entranceList?.entrance?.Count > 0)
                 {
                     UpdateEntranceList(config.entranceList.entrance);
                 }
