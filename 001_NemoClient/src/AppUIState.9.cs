@@ -328,7 +328,7 @@ namespace NemoClient
 
         public void AnonymousCallNotify(string anonStr)
         {
-            log.Info("AnonymousCallNotify anonStr: " + anonStr);
+            log.Info("AnonymousCallNotify anonStr: " + MaskUrlPassword(anonStr));
 
 
             Application.Current.Dispatcher.BeginInvoke(
