@@ -180,6 +180,8 @@ namespace NemoClient.Controls.UserControl
             System.Windows.Controls.Grid.SetColumn(ResumeRecordBtn, 6);
             c5.Width = new System.Windows.GridLength(0, System.Windows.GridUnitType.Pixel);
             c6.Width = new System.Windows.GridLength(0, System.Windows.GridUnitType.Pixel);
+            if (AppUIState.getIntance().mAnonymousLogin)
+                c4.Width = new System.Windows.GridLength(1, System.Windows.GridUnitType.Star);
             UnMute.Visibility = System.Windows.Visibility.Hidden;
             Mute.Visibility = System.Windows.Visibility.Hidden;
 
@@ -195,6 +197,8 @@ namespace NemoClient.Controls.UserControl
             c0.Width = new System.Windows.GridLength(1, System.Windows.GridUnitType.Star);
             c5.Width = new System.Windows.GridLength(1, System.Windows.GridUnitType.Star);
             c6.Width = new System.Windows.GridLength(1, System.Windows.GridUnitType.Star);
+            if (AppUIState.getIntance().mAnonymousLogin)
+                c4.Width = new System.Windows.GridLength(0);
             System.Windows.Controls.Grid.SetColumn(morebtn, 0);
             System.Windows.Controls.Grid.SetColumn(grid_MsgCount, 0);
             System.Windows.Controls.Grid.SetColumn(btn_anotation, 1);
