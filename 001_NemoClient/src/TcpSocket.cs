@@ -70,6 +70,10 @@ namespace NemoClient
 
             if (mDataSocket != null)
             {
+                if (!mServerMode)
+                {
+                    mDataSocket?.Close();
+                }
                 acceptEvent.Set();
             }
 
