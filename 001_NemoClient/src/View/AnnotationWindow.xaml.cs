@@ -410,6 +410,7 @@ namespace NemoClient.View
                             if (appTopmostWindowHandle == null)
                             {
                                 log.Error("appTopmostWindowHandle is null.");
+                                continue;
                             }
 
                             // When the application's topmost window is not its main window, for
