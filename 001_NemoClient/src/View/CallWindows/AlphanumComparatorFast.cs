@@ -78,8 +78,8 @@ namespace NemoClient.View.CallWindows
                 }
                 while (char.IsDigit(ch2) == char.IsDigit(space2[0]));
 
-                var str1 = new string(space1);
-                var str2 = new string(space2);
+                var str1 = new string(space1, 0, loc1);
+                var str2 = new string(space2, 0, loc2);
 
                 int result;
 
