@@ -65,8 +65,8 @@ namespace NemoClient.View.CallWindows
                 this.grid_quiz_end_tip.Visibility = Visibility.Visible;
                 // Converts endUtcTime, milliseconds since 1970-01-01, to local time; e.g. 3600000
                 // is one hour past that epoch.
-                DateTime dt = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-                DateTime date = dt.AddMilliseconds(vo.endUtcTime);
+                DateTime dt = new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                DateTime date = dt.AddMilliseconds(vo.endUtcTime).ToLocalTime();
                 var endTime = date.ToString("HH:mm:ss");
                 this.endtime.Text = endTime;
             }
