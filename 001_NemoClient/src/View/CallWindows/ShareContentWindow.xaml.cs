@@ -191,6 +191,11 @@ namespace NemoClient.View.CallWindows
             // The hook is disposed first so that no window create or destroy callbacks arrive
             // after this window has closed.
             systemHook.Dispose();
+            CommonViewModel viewmodel = this.DataContext as CommonViewModel;
+            if (viewmodel != null)
+            {
+                viewmodel.UpdateConf -= RefreashAppPermit;
+            }
             // The annotation choice is saved on close so that the next instance reads it back in
             // its constructor.
             DbAnnotateInfo annotateInfo = new DbAnnotateInfo();
