@@ -75,11 +75,12 @@ namespace NemoClient.View
             if (parent != null)
             {
                 box.Owner = parent;
-                // Closing the owner cancels the box, so CancelAction runs even when the user never
-                // answered.
+                // Closing the owner cancels a box that is still open, so CancelAction runs though
+                // the user never answered.
                 parent.Closed += (object sender, EventArgs args) =>
                 {
-                    box.Cancel_Button_Click(null, null);
+                    if (!box.IsClosed)
+                        box.Cancel_Button_Click(null, null);
                 };
                 box.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             }
@@ -104,7 +105,8 @@ namespace NemoClient.View
                 box.Owner = parent;
                 parent.Closed += (object sender, EventArgs args) =>
                 {
-                    box.Cancel_Button_Click(null, null);
+                    if (!box.IsClosed)
+                        box.Cancel_Button_Click(null, null);
                 };
                 box.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             }
