@@ -203,17 +203,14 @@ namespace NemoClient.View
             Window parentWindow = Window.GetWindow(comboUserHistoryTemplate);
             if (parentWindow != null)
             {
-                parentWindow.LocationChanged += (senderr, args) =>
+                if (myPopup != null)
                 {
-                    if (myPopup != null)
-                    {
-                        var offset = myPopup.HorizontalOffset;
-                        // move a little to implement the move
-                        myPopup.HorizontalOffset = offset + 1;
-                        // and then back
-                        myPopup.HorizontalOffset = offset;
-                    }
-                };
+                    var offset = myPopup.HorizontalOffset;
+                    // move a little to implement the move
+                    myPopup.HorizontalOffset = offset + 1;
+                    // and then back
+                    myPopup.HorizontalOffset = offset;
+                }
             }
         }
         private bool TryCreateShortcut()
@@ -405,13 +402,20 @@ namespace NemoClient.View
             string retAddr = StringHandle.AnalysisCommon(AppUIState.getIntance().mAnonFulllStr, "addr=");
             if (retAddr != null && retAddr.Length > 0)
             {
-                byte[] bytes = Convert.FromBase64String(retAddr);
-                UTF8Encoding utf8Decode = new UTF8Encoding(false);
-                string str = utf8Decode.GetString(bytes);
-                AppUIState.getIntance().AddressInfo.mServerAddress = str;
+                try
+                {
+                    byte[] bytes = Convert.FromBase64String(retAddr);
+                    UTF8Encoding utf8Decode = new UTF8Encoding(false);
+                    string str = utf8Decode.GetString(bytes);
+                    AppUIState.getIntance().AddressInfo.mServerAddress = str;
 
-                INemoService _nemoService = NemoServiceFactory.getNemoService();
-                _nemoService?.setServerAddress(AppUIState.getIntance().AddressInfo);
+                    INemoService _nemoService = NemoServiceFactory.getNemoService();
+                    _nemoService?.setServerAddress(AppUIState.getIntance().AddressInfo);
+                }
+                catch (FormatException ex)
+                {
+                    log.Warn("AnonymousCallNotify invalid addr: " + ex.Message);
+                }
             }
             if (AppUIState.getIntance().mAnonFulllStr.IndexOf("code=") > -1)
             {
@@ -1135,6 +1139,7 @@ namespace NemoClient.View
 
         private void comboPlatformName_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (e.AddedItems.Count == 0) return;
             ThirdPlatform item = e.AddedItems[0] as ThirdPlatform;
 
             (DataContext as LoginViewModel).UpdateCurrentPlatformInfo(item);
