@@ -49,6 +49,7 @@ namespace NemoClient.View
 
         public bool exitAppOnClosed = true;
         private bool mBKickout = false;
+        private bool mClosedHandled = false;
         public bool mIsShow = false;
         public bool mIsClosed = false;
         private WebBrowserOverlay mWebBrowserOverlay = null;
@@ -727,6 +728,11 @@ namespace NemoClient.View
         #endregion
         private void Window_Closed(object sender, EventArgs e)
         {
+            if (mClosedHandled)
+            {
+                return;
+            }
+            mClosedHandled = true;
             conferencePage.ClosePage();
             if (timer != null)
             {
@@ -754,7 +760,10 @@ namespace NemoClient.View
             else
             {
                 
-                Close();
+                if (sender == null)
+                {
+                    Close();
+                }
                 AppUIState.getIntance().Logout();
             }
         }
