@@ -74,11 +74,9 @@ namespace NemoClient.View.MainWindows
                     return;
                 }
                 log.Info("HostMeeting_Click--Share Number:" + number);
-                // This encoded value goes to HostMeeting, which encodes it again, so the number
-                // reaches prepareMeetingMgrCall GB2312-encoded twice.
-                string urlemcode = HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
-
-                HostMeeting(urlemcode);
+                // HostMeeting does the GB2312 encoding itself, so the raw number is passed to it
+                // and reaches prepareMeetingMgrCall encoded once.
+                HostMeeting(number);
             }
         }
 
