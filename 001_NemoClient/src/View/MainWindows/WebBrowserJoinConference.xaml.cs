@@ -247,6 +247,7 @@ namespace NemoClient.View.MainWindows
         /// </summary>
         private void joinMeetingStart(string scheduleCallNumber = "")
         {
+            if (scheduleCallNumber == null) return;
             if (!haveClick)
             {
                 DispatcherTimer timer = new DispatcherTimer()
