@@ -85,13 +85,13 @@ namespace NemoClient.View
         }
 
         /// <summary>
-        /// Treats d as milliseconds since 1970-01-01. The epoch is first moved to local time, so
-        /// the result is local. For example, 3,600,000 gives 01:00 UTC on 1970-01-01 in local time.
+        /// Treats d as milliseconds since 1970-01-01 UTC. The UTC result is moved to local time for
+        /// that date, so the result is local. For example, 3,600,000 gives 01:00 UTC on 1970-01-01 in local time.
         /// </summary>
         private DateTime ConvertIntDateTime(double d)
         {
             DateTime dt = DateTime.MinValue;
-            dt = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1)).AddMilliseconds(d);
+            dt = new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(d).ToLocalTime();
             return dt;
         }
 
