@@ -277,11 +277,10 @@ namespace NemoClient.View
             }
 
             videoDeviceComboBox.SelectedIndex = 0;
-            // j indexes videoInDeviceList, but SelectedIndex indexes the filtered combo box items.
-            // The two only line up when no camera was skipped.
-            for (int j = 0; j < videoInDeviceList.Length; j++)
+            // j indexes the combo box items, which leave out the shared camera.
+            for (int j = 0; j < videoDeviceComboBox.Items.Count; j++)
             {
-                if (videoInDeviceList[j].symbolicLink.Equals(AppUIState.getIntance().AppSettingsInfo.videoInID))
+                if (((CameraListItem)videoDeviceComboBox.Items[j]).devinfo.symbolicLink.Equals(AppUIState.getIntance().AppSettingsInfo.videoInID))
                 {
                     videoDeviceComboBox.SelectedIndex = j;
                     return;
@@ -290,9 +289,9 @@ namespace NemoClient.View
 
             // Cameras have no communications-role fallback. If neither ID matches, index 0 is
             // shown and nothing is saved.
-            for (int j = 0; j < videoInDeviceList.Length; j++)
+            for (int j = 0; j < videoDeviceComboBox.Items.Count; j++)
             {
-                if (videoInDeviceList[j].symbolicLink.Equals(AppUIState.getIntance().AppsettingsHistory.videoInID))
+                if (((CameraListItem)videoDeviceComboBox.Items[j]).devinfo.symbolicLink.Equals(AppUIState.getIntance().AppsettingsHistory.videoInID))
                 {
                     videoDeviceComboBox.SelectedIndex = j;
                     AppUIState.getIntance().AppSettingsInfo.videoInID = AppUIState.getIntance().AppsettingsHistory.videoInID;
@@ -361,9 +360,8 @@ namespace NemoClient.View
             }
 
             AppUIState.getIntance().AppsettingsHistory.videoInID = AppUIState.getIntance().AppSettingsInfo.videoInID;
-            // Uses the combo box index on the unfiltered array, so a skipped shared camera can
-            // shift which device is chosen.
-            AppUIState.getIntance().AppSettingsInfo.videoInID = videoInDeviceList[selectedVideoInIndex].symbolicLink;
+            // The selected item is read, not the index: the combo box leaves out the shared camera.
+            AppUIState.getIntance().AppSettingsInfo.videoInID = ((CameraListItem)videoDeviceComboBox.SelectedItem).devinfo.symbolicLink;
             SetAppSetting();
         }
 
