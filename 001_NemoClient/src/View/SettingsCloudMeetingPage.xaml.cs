@@ -28,6 +28,7 @@ namespace NemoClient.View
         private bool mHostMeetingPasswordInvaild = false;
         private List<string> list = null;
         private string mediaEncryptType = "AUTO";
+        private bool mRefillingCallInList = false;
 
         public SettingsCloudMeetingPage()
         {
@@ -54,8 +55,8 @@ namespace NemoClient.View
                 buySP.Visibility = Visibility.Visible;
             }
             NemoServiceFactory.getNemoService()?.getCloudMeetingList(-1);
-            NemoServiceFactory.getNemoService()?.restGetcloudMeetingNum(mCloudMeetingRoom.meetingNumber);
-            NemoServiceFactory.getNemoService()?.restGetOnlyScheduledCall(mCloudMeetingRoom.meetingNumber);
+            NemoServiceFactory.getNemoService()?.restGetcloudMeetingNum(AppUIState.getIntance().CloudMeetingRoom.meetingNumber);
+            NemoServiceFactory.getNemoService()?.restGetOnlyScheduledCall(AppUIState.getIntance().CloudMeetingRoom.meetingNumber);
             InitSettingPage();
         }
 
@@ -77,7 +78,9 @@ namespace NemoClient.View
                 list.Add((string)Application.Current.FindResource("cloudMeetingSetAllowCallInAllContacts"));
             }
             list.Add((string)Application.Current.FindResource("cloudMeetingSetAllowCallInNonAnonymous"));
+            mRefillingCallInList = true;
             AllowCallInCB.ItemsSource = list;
+            mRefillingCallInList = false;
 
             mCloudMeetingRoom = AppUIState.getIntance().CloudMeetingRoom;
             tbCloudMeetingName.Text = mCloudMeetingRoom.displayName;
@@ -129,7 +132,7 @@ namespace NemoClient.View
             // unmute.
             MuteModeCB.SelectedIndex = mCloudMeetingRoom.autoMute;
             // An empty or missing scope is shown as "all". Any number other than 1 or 2 is shown
-            // at index 2; for a non-enterprise user that index is outside the two-item list.
+            // as the last entry, non-anonymous.
             if(!string.IsNullOrEmpty(mCloudMeetingRoom.configs.allowCallScope)){
                 if(int.Parse(mCloudMeetingRoom.configs.allowCallScope) == 1){
                     AllowCallInCB.SelectedIndex = 0;
@@ -143,7 +146,7 @@ namespace NemoClient.View
                         AllowCallInCB.SelectedIndex = 1;
                     }
                 }else{
-                    AllowCallInCB.SelectedIndex = 2;
+                    AllowCallInCB.SelectedIndex = list.Count - 1;
                 }
             }else{
                 AllowCallInCB.SelectedIndex = 0;
@@ -242,7 +245,7 @@ namespace NemoClient.View
             // Guards against saves triggered while controls are being filled before the page is
             // shown. The SelectionChanged raised by setting AllowCallInCB.SelectedIndex would
             // otherwise send a modify request with half-filled values.
-            if (!this.IsLoaded)
+            if (!this.IsLoaded || mRefillingCallInList)
             {
                 return;
             }
@@ -262,7 +265,7 @@ namespace NemoClient.View
                 mCloudMeetingRoom.configs.inoutReminder = cbShowReminder.IsChecked == true ? "true" : "false";
                 // Transcription and subtitle are written only when defaultDisplay is set;
                 // otherwise the previous server values are sent back untouched.
-                if (mCloudMeetingRoom.configDisplays.defaultDisplay)
+                if (mCloudMeetingRoom.configDisplays?.defaultDisplay == true)
                 {
                     mCloudMeetingRoom.configs.transcription = cb_transcription.IsChecked == true ? "true" : "false";
                     mCloudMeetingRoom.configs.subtitle = cb_subtitle.IsChecked == true ? "true" : "false";
