@@ -603,8 +603,9 @@ namespace NemoClient.View
             AppUIState.getIntance().SetMainWindowShadow(0.3);
             ProxySetWindow proxySetWindow = AppUIState.getIntance().ProxySetWindow;
             proxySetWindow.Owner = AppUIState.getIntance().MainControlWindow;
-            // The proxy window comes from shared state, so each click adds another handler.
-            // Confirming the dialog then raises LogoutClicked once for each handler added.
+            // The proxy window comes from shared state, so any earlier handler is removed first.
+            // Confirming the dialog then raises LogoutClicked once.
+            proxySetWindow.YesClicked -= LogoutDlgYesClicked;
             proxySetWindow.YesClicked += LogoutDlgYesClicked;
             AppUIState.getIntance().OpenProxySetWindow();
         }
