@@ -563,18 +563,21 @@ namespace NemoClient.ViewModel
 
         void OnTimedFailureCleanCallBack(object sender, System.Timers.ElapsedEventArgs e)
         {
-            // Setting State back to eCallInit makes the next failure count as a change, so the
-            // setter runs its failure branch again.
-            State = CallSessionState.eCallInit;
-            AppUIState.getIntance().onCallErrorClean();
-
-            // 主备线路场景下CallSessionVm.State通知后，此时还没有收到IsOnlineStartup的消息，导致无法退出。
-            if (!AppUIState.getIntance().IsOnlineStartup 
-                && AppUIState.getIntance().mQuitWhenCallFinish
-                && !AppUIState.getIntance().IsSchemeCallAutoLogin)
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                Application.Current.Shutdown();
-            }
+                // Setting State back to eCallInit makes the next failure count as a change, so the
+                // setter runs its failure branch again.
+                State = CallSessionState.eCallInit;
+                AppUIState.getIntance().onCallErrorClean();
+
+                // 主备线路场景下CallSessionVm.State通知后，此时还没有收到IsOnlineStartup的消息，导致无法退出。
+                if (!AppUIState.getIntance().IsOnlineStartup 
+                    && AppUIState.getIntance().mQuitWhenCallFinish
+                    && !AppUIState.getIntance().IsSchemeCallAutoLogin)
+                {
+                    Application.Current.Shutdown();
+                }
+            }));
         }
 
         void OnPasswordFailureCleanCallback()
