@@ -92,6 +92,7 @@ namespace NemoClient.ViewModel
                         {
                             aiParam = DataManager.GetInstance().FindAiParam("LocalPreview");
                             UpdateFacePopWin(aiParam, ref oldList);
+                            need_open_localFD = true;
                         }
                         else
                         {
@@ -191,9 +192,9 @@ namespace NemoClient.ViewModel
         private void UpdateFacePopWin(AIParamManaged aiParam, ref List<AiDisplayPopWin> oldList)
         {
             
-            // An empty face list returns before oldList is cleared, so the caller's list is left
+            // A missing result returns before oldList is cleared, so the caller's list is left
             // as it was.
-            if (aiParam == null || aiParam.positionVec.Length == 0)
+            if (aiParam == null)
             {
                 return;
             }
