@@ -487,7 +487,14 @@ namespace NemoClient.ViewModel
 			else
 			{
 				captioContent.StrokeThickness = 0;
-				object background = ColorConverter.ConvertFromString(caption.backgroundRGB);
+				object background = null;
+				try
+				{
+					background = ColorConverter.ConvertFromString(caption.backgroundRGB);
+				}
+				catch (FormatException)
+				{
+				}
 				if (background == null)
 				{
 					log.Warn("parse caption background rgb:" + caption.backgroundRGB);
