@@ -494,8 +494,8 @@ namespace NemoClient.ViewModel
                             mDelayCloseWinTimer.Interval = FAILURE_CLEAN_INTERVAL;//5000;
                             mDelayCloseWinTimer.Enabled = true;
                             // Elapsed runs on a thread-pool thread, not the UI thread.
-                            // OnTimedFailureCleanCallBack therefore sets State and calls Shutdown
-                            // off the dispatcher.
+                            // OnTimedFailureCleanCallBack therefore moves its work onto the
+                            // dispatcher.
                             mDelayCloseWinTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedFailureCleanCallBack);
                         }
                         mDelayCloseWinTimer.Start();
@@ -827,18 +827,21 @@ namespace NemoClient.ViewModel
         /// </summary>  
         private void OnTimedFailureCleanCallBack(object sender, System.Timers.ElapsedEventArgs e)
         {
-            // Going back to eCallInit lets a later failure change State again and restart the
-            // timer.
-            State = CallSessionState.eCallInit;
-            AppUIState.getIntance().onCallErrorClean() ;        
-
-            //在线时一直保持界面窗口打开状态
-            if (!AppUIState.getIntance().IsOnlineStartup &&
-                AppUIState.getIntance().mQuitWhenCallFinish &&
-                !AppUIState.getIntance().IsSchemeCallAutoLogin)
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                Application.Current.Shutdown();
-            }
+                // Going back to eCallInit lets a later failure change State again and restart the
+                // timer.
+                State = CallSessionState.eCallInit;
+                AppUIState.getIntance().onCallErrorClean() ;        
+
+                //在线时一直保持界面窗口打开状态
+                if (!AppUIState.getIntance().IsOnlineStartup &&
+                    AppUIState.getIntance().mQuitWhenCallFinish &&
+                    !AppUIState.getIntance().IsSchemeCallAutoLogin)
+                {
+                    Application.Current.Shutdown();
+                }
+            }));
         }/// <summary>
          /// 退出验证密码界面之后状态回调，不做恢复需求
          /// </summary>  
