@@ -993,15 +993,15 @@ namespace NemoClient.ViewModel
                 {
                     mBusinessName = value;
                     // An empty name falls back to the title resource for "TorreRaClient". Other
-                    // keys reload it from AppUIManager, which sets this property again; if that
-                    // name is also empty, the two keep calling each other.
+                    // keys reload it from AppUIManager, which sets this property again; an empty
+                    // name there is kept, so the two don't call each other.
                     if(String.IsNullOrEmpty(value))
                     {
                         if (VersionUtil.CustomerizedKey == "TorreRaClient")
                         {
                             mBusinessName = System.Windows.Application.Current.FindResource("UserWindowTitle") as string;
                         }
-                        else
+                        else if (!String.IsNullOrEmpty(AppUIManager.GetManager().BusinessName))
                         {
                             GetBusunessName();
                         }
@@ -1760,11 +1760,17 @@ namespace NemoClient.ViewModel
                 if (mProxySocks5TestBtnCmd == null)
                     mProxySocks5TestBtnCmd = new RelayCommand(() =>
                     {
+                        int port;
+                        if (!int.TryParse(Socks5Port, out port))
+                        {
+                            log.Warn("invalid socks5 port");
+                            return;
+                        }
                         AppUIState.getIntance().ProxySetWindow.BeginLoading();
 
-                        // Convert.ToInt32 throws on a non-numeric port. The button is enabled only
+                        // A non-numeric or out-of-range port is not tested. The button is enabled only
                         // when both host and port are non-empty.
-                        NemoServiceFactory.getNemoService()?.validateSocksProxy(Socks5Host.Trim(), Convert.ToInt32(Socks5Port), Socks5Username, Socks5Password);
+                        NemoServiceFactory.getNemoService()?.validateSocksProxy(Socks5Host.Trim(), port, Socks5Username, Socks5Password);
                     });
                 return mProxySocks5TestBtnCmd;
             }
@@ -3557,17 +3563,19 @@ namespace NemoClient.ViewModel
                 else
                 {
                     // Rows with a null displayName or number are left out of both passes and keep
-                    // their visibility. If nothing is hidden, the pass that shows matches is
-                    // skipped as well.
+                    // their visibility. The pass that shows matches runs even when nothing is
+                    // hidden.
                     var tempValue = CallHistoryInfo?.Where(r => r.displayName != null && !r.displayName.Contains(tempNumber) && r.number != null && !r.number.Contains(tempNumber))?.ToList();
                     if (tempValue == null || tempValue?.Count <= 0)
                     {
                         log.Warn("tempValue is null");
-                        return;
                     }
-                    foreach (CallHistoryData data in tempValue)
+                    else
                     {
-                        data.HistoryVisiablity = false;
+                        foreach (CallHistoryData data in tempValue)
+                        {
+                            data.HistoryVisiablity = false;
+                        }
                     }
                     // && binds tighter than ||, so a row matches on either its name or its number.
                     var tempInvalue = CallHistoryInfo?.Where(r => r.displayName != null && r.displayName.Contains(tempNumber) || r.number != null && r.number.Contains(tempNumber))?.ToList();
