@@ -1345,8 +1345,8 @@ namespace NemoClient.ViewModel
 
         /// <summary>
         /// The server gives the account as "code-number", for example "+86-138..."; the two parts
-        /// fill the country picker and the phone field. The code must be in CountryCodeList, or
-        /// FindCountryCode throws.
+        /// fill the country picker and the phone field. A code missing from CountryCodeList falls
+        /// back to the first entry.
         /// </summary>
         private void HandleErrorCodeTwoStepVerify(RestAPIExecptionResponse execptionResponse)
         {
@@ -1814,8 +1814,8 @@ namespace NemoClient.ViewModel
 
         public CountryCode FindCountryCode(string code)
         {
-            // First throws when no entry has that code.
-            return CountryCodeList.First(tempCountry => tempCountry.Code.Equals(code));
+            // A code no entry has gives the first entry.
+            return CountryCodeList.FirstOrDefault(tempCountry => tempCountry.Code.Equals(code)) ?? CountryCodeList[0];
         }
 
         private CountryCode mSelectedCountryCode = new CountryCode();
@@ -2370,13 +2370,15 @@ namespace NemoClient.ViewModel
             catch (Exception)
             {
                 log.Error("ThirdLogin---------- parseUrl error - url : " + url);
+                LoginState = ELoginState.E_LOGIN_INIT;
+                return;
             }
 
             string platformCode = string.Empty;
             string code = string.Empty;
             string personId = string.Empty;
 
-            // If ParseUrl threw, nvc still holds the previous value, or is null on the first call.
+            // Reached only when ParseUrl succeeded, so nvc holds the values of this url.
             platformCode = nvc.Get("type");
             code = nvc.Get("code");
             personId = nvc.Get("personId");
