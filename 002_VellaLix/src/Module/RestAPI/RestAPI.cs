@@ -406,9 +406,9 @@ namespace VellaLix.Module.RestAPI
 			log.Info ("<--validate callee password-->, number=" + number);
 			Uri uri = mUris.getValidatePwd();
 
-			// The JSON is put together by string concatenation, so the number and password go in
-			// unescaped. A quote or backslash in either one changes the body that is sent.
-			string job = "{\"number\":\"" + number + "\", " + "\"passwd\":\"" + password + "\"}";
+			// The JSON is put together by string concatenation; the number and password go in as
+			// JSON strings, quoted and escaped.
+			string job = "{\"number\":" + JsonUtil.toJson(number) + ", " + "\"passwd\":" + JsonUtil.toJson(password) + "}";
 			HttpRequest req = new HttpPut (uri);
 			req.setData (job);
 			HttpConnector.postExecute (req, handleValidatePWResponse);
@@ -636,13 +636,16 @@ namespace VellaLix.Module.RestAPI
 				string tmp = Encoding.UTF8.GetString(httpResponse.Data);
 				result = JsonUtil.toObject(tmp, typeof(ChargeStorage)) as ChargeStorage;
 			}
-			else if(responseResult != RestAPIResults.NoError)
+			else if(responseResult != RestAPIResults.NoError && httpResponse.hasData())
 			{
 				string data= Encoding.UTF8.GetString(httpResponse.Data);
 				log.Info("get developerMessage data is: " + data);
 				RestAPIExecptionResponse restExecption = JsonUtil.toObject(data, typeof(RestAPIExecptionResponse)) as RestAPIExecptionResponse;
-				result.owner = restExecption.developerMessage;
-				result.APIExecption = restExecption;
+				if (restExecption != null)
+				{
+					result.owner = restExecption.developerMessage;
+					result.APIExecption = restExecption;
+				}
 			}
 			mCallbacks.onRestChargeStorageResult(result, responseResult);
 		}
