@@ -19,7 +19,6 @@ namespace VellaLix.Utils.Common
 
         private static ILog log = LogManager.GetLogger(typeof(HttpConnector).Name);
 
-        private static byte[] buffer = new byte[1024];
         private static string mProxyHost = string.Empty;
         private static int mProxyPort = -1;
         private const int SIGN_DATA_MAX_LEN = 100;
@@ -42,7 +41,7 @@ namespace VellaLix.Utils.Common
             ServicePointManager.ServerCertificateValidationCallback += delegate(object sender, System.Security.Cryptography.X509Certificates.X509Certificate cert,
                 System.Security.Cryptography.X509Certificates.X509Chain chain, SslPolicyErrors error)
             {
-                if (error == SslPolicyErrors.None || cert.Issuer?.ToLower().IndexOf("torrera.com") >= 0 || cert.Subject?.ToLower().IndexOf("torrera.com") >= 0)
+                if (error == SslPolicyErrors.None)
                 {
                     return true;
                 }
@@ -95,6 +94,7 @@ namespace VellaLix.Utils.Common
                     strm = oRequest.GetRequestStream();
                     _ = bodyData.Position = 0;
                     int byteRead = 0;
+                    byte[] buffer = new byte[1024];
                     while ((byteRead = bodyData.Read(buffer, 0, buffer.Length)) != 0)
                     {
                         strm.Write(buffer, 0, byteRead);
