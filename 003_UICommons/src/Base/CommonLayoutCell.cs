@@ -170,9 +170,8 @@ namespace UICommons.Base
                 {
                     mPIPVideoWin = new PIPVideoWin("PIPVideoWin", this);
                 }
-                // The argument order differs from this method's own list: displayNameLeftTop is
-                // passed as isPIP and false as displayNameLeftTop.
-                mPIPVideoWin.LayoutCell?.UpdateFrameworkElement(element, displayname, nullLog, isAudioMute, false, localView, delayPopWin, hidePopWin,displayNameLeftTop,false,"");
+                // The inner cell gets false as isPIP and keeps the requested displayNameLeftTop.
+                mPIPVideoWin.LayoutCell?.UpdateFrameworkElement(element, displayname, nullLog, isAudioMute, false, localView, delayPopWin, hidePopWin,false,displayNameLeftTop,"");
                 mPIPVideoWin.Show();
             }
             else
@@ -651,7 +650,7 @@ namespace UICommons.Base
             // An empty or null text only clears the flag; the old text stays but is hidden by the
             // next UpdateShowState.
             isShowWatermark = !string.IsNullOrEmpty(watermarkText);
-            if (isShowWatermark)
+            if (isShowWatermark && watermarkTv2 != null)
             {
                 watermarkTv2.Text = watermarkText;
                 if (textSize != null)
