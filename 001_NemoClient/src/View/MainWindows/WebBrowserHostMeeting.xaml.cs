@@ -148,19 +148,16 @@ namespace NemoClient.View.MainWindows
         {
             var comboObject = this.comboCallHistory as DependencyObject;
             myPopup = AppUtils.FindChild<Popup>(this, "PopupCom").FirstOrDefault();
-            // If the page is not yet in a window, nothing is subscribed. Each call adds another
-            // handler.
+            // Called on each move of the main window; nothing is done while the page is not yet
+            // in a window.
             Window w = Window.GetWindow(comboObject);
             if (w != null)
             {
                 // A popup does not follow its owner window when it moves; nudging HorizontalOffset
                 // by 1 and back forces WPF to recompute the position.
-                w.LocationChanged += delegate
-                {
-                    var offset = myPopup.HorizontalOffset;
-                    myPopup.HorizontalOffset = offset + 1;
-                    myPopup.HorizontalOffset = offset;
-                };
+                var offset = myPopup.HorizontalOffset;
+                myPopup.HorizontalOffset = offset + 1;
+                myPopup.HorizontalOffset = offset;
             }
         }
         #endregion
