@@ -226,6 +226,33 @@ namespace VellaLix.Tests
             Assert.False(storage.available);
         }
 
+        // A refusal with no body still reaches the callback, with no owner.
+        [Fact]
+        public void CheckChargeStorage_OnAnErrorStatusWithNoBody_StillReports()
+        {
+            Start(r => (500, string.Empty));
+
+            mRest.checkChargeStorage("rec://9001");
+
+            object[] call = mCallbacks.Next("onRestChargeStorageResult");
+            Assert.NotEqual(RestAPIResults.NoError, call[1]);
+            Assert.Null(((ChargeStorage)call[0]).owner);
+        }
+
+        // A meeting password with a quote and a backslash is sent as itself, in valid JSON.
+        [Fact]
+        public void ValidateCalleePassword_SendsAQuoteInThePasswordAsItIs()
+        {
+            Start(r => (200, string.Empty));
+
+            mRest.validateCalleePassword("9001", "a\"b\\c");
+
+            JObject body = JObject.Parse(mServer.Next().Body);
+            Assert.Equal("9001", (string)body["number"]);
+            Assert.Equal("a\"b\\c", (string)body["passwd"]);
+            Assert.Equal(RestAPIResults.NoError, mCallbacks.Next("onRestValidatePasswordResult")[0]);
+        }
+
         [Fact]
         public void GetLatestVersion_HandsTheVersionOn()
         {
