@@ -12,9 +12,9 @@ namespace VellaLix.Service
 {
     /// <summary>
     /// The SDK layer's facade: the client reaches the REST jobs, the local store, the media engine, the access
-    /// server and the log upload through it. It is one partial class: NemoService.2.cs holds the REST members,
-    /// NemoService.3.cs the store's, NemoService.4.cs the calls' and media's, NemoService.5.cs the access server's,
-    /// whiteboard's, annotation's and log upload's.
+    /// server and the log upload through it. It is one partial class: NemoService.Rest.cs holds the REST
+    /// members, NemoService.LocalStore.cs the store's, NemoService.Media.cs the calls' and media's, and
+    /// NemoService.AccessServerAndLogs.cs the access server's, whiteboard's, annotation's and log upload's.
     /// </summary>
     public partial class NemoService : INemoService
     {
