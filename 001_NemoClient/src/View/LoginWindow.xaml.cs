@@ -139,7 +139,7 @@ namespace NemoClient.View
         protected void OnLoaded(object sender, RoutedEventArgs e)
         {
             log.Info(string.Format("loginWindow loaded...isPrivacing,{0}", AppUIState.isPrivacing));
-            // disable IME Y0 for BUG-40839
+            // disable IME Y0
             ControlTemplate template = this.comboUserHistory.Template;
             TextBox textBox = (TextBox)template.FindName("PART_EditableTextBox", this.comboUserHistory);
             if (textBox != null)
@@ -192,7 +192,6 @@ namespace NemoClient.View
         }
         /// <summary>
         /// implement the syncing movement between the opening popup window and the loginwindow,or the popup window will change the origin position while loginwindow is moving
-        /// <para>RTM-15046 </para>
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -276,7 +275,7 @@ namespace NemoClient.View
             log.Debug("StartAnonymousCall_Click :" + AppUIState.getIntance().mAnonCodeStr);
             if (!String.IsNullOrEmpty(AppUIState.getIntance().mAnonCodeStr))
             {
-                // disable IME Y0 for BUG-40839
+                // disable IME Y0
                 ControlTemplate template = this.comboUserHistory.Template;
                 TextBox textBox = (TextBox)template.FindName("PART_EditableTextBox", this.comboUserHistory);
                 if (textBox != null)
@@ -313,7 +312,7 @@ namespace NemoClient.View
             }
             base.Show();
         }
-        // RTM-28248 Network error interface remains after logging is successful
+        // Network error interface remains after logging is successful
         // Details: since login is called also in other views, the network error should be shown by other dependent parts
         // Aim: That login view only controls the operation effect after success and failure,
         // and other parts are responsible for the user interface displayed by each result.
