@@ -43,9 +43,9 @@ namespace NemoClient.ViewModel
             {
                 var ContentMode = DataManager.GetInstance().ContentRecvLayoutMode;
 
-                // UNINIT is laid out the same as active-priority. GetLayoutMode names both
-                // "LecturerMode_…", with C for UNINIT and A for active.
-                if (ContentMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY || ContentMode == UILayoutContentRecvMode.UNKNOWN)
+                // Content-priority is laid out with active-priority. GetLayoutMode names both
+                // "LecturerMode_…", with C for content and A for active.
+                if (ContentMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY || ContentMode == UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY)
                 {//Multi_Pic_Active_High_priority
                     switch (mLayoutNumber)
                     {
@@ -60,9 +60,6 @@ namespace NemoClient.ViewModel
                                 // 64/27 is 16:9 stretched by 4/3, matching the 840x630 main area
                                 // plus the 210-high strip under it (840 / (630 + 210) scaled).
                                 UpdateVideoGridLayout(64.0f / 27.0f);
-                                // Inside this outer branch the mode is only ever
-                                // MULTI_PIC_ACTIVE_HIGH_PRIORITY or UNINIT, so the "content mode"
-                                // side can only run if that outer condition changes.
                                 if (ContentMode == UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY) //content mode
                                 {
                                     // The two branches add the same areas in the opposite order,
@@ -569,7 +566,7 @@ namespace NemoClient.ViewModel
             {//ContentRecv Mode
                 name = "ContentRecv_";
                 var ContentMode = DataManager.GetInstance().ContentRecvLayoutMode;
-                if (ContentMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY || ContentMode == UILayoutContentRecvMode.UNKNOWN)//UILayoutContentRecvMode.MULTI_PIC
+                if (ContentMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY || ContentMode == UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY)//UILayoutContentRecvMode.MULTI_PIC
                 {
                     name = "LecturerMode_C_";
                     if (ContentMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY)
@@ -822,7 +819,7 @@ namespace NemoClient.ViewModel
             //Content
             if (mCurrentStreamInfo.layoutInfos[i].layoutState == LayoutVideoStateManaged.UILAYOUT_CONTENT)
             {
-                if (LayoutResultHelper.IsContent(mCurrentStreamInfo.layoutInfos[i]))
+                if (LayoutResultHelper.IsContent(mCurrentStreamInfo.layoutInfos[i]) && border != null)
                 {
                     mContentRecvViewBorder = border;
                     // The handlers are removed before being added, so repeated draws of the same
