@@ -500,12 +500,11 @@ namespace NemoClient.ViewModel
                         eatw.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                         eatw.ShowInTaskbar = false;
                         eatw.Show();
-
-                        // 切换模式
-                        NemoServiceFactory.getNemoService()?.changeCallMode(info.callIndex, info.callMode, mAudioMuteState, false);
-                        ToEnableCamera();
                     }
 
+                    // 切换模式
+                    NemoServiceFactory.getNemoService()?.changeCallMode(info.callIndex, info.callMode, mAudioMuteState, false);
+                    ToEnableCamera();
                 }
                 lastCallModeReason = info?.reason;
             }
