@@ -1,7 +1,9 @@
 using log4net;
 using NemoClient.ViewModel;
 using VellaLix.Utils.Common;
+using Newtonsoft.Json;
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -27,7 +29,6 @@ namespace NemoClient
         //建立同客户端连接
         Socket mToClientSocket = null;
 
-        int bufferSize = 0x100000;
         IPEndPoint localEP = null;
 
         private static volatile TcpSocket mInstance = null;
@@ -119,6 +120,7 @@ namespace NemoClient
                         mDataSocket.Listen(1);
                         mDataSocket.BeginAccept(new AsyncCallback(AcceptAsyncCallback), mDataSocket);
                         acceptEvent.WaitOne();
+                        JsonTextReader reader = MessageReader(mToClientSocket);
 
                         while (mThreadRun)
                         {
@@ -139,14 +141,11 @@ namespace NemoClient
                                 break;
                             }
 
-                            byte[] byteBuffer = new byte[bufferSize];
-                            int len = mToClientSocket.Receive(byteBuffer);
-                            if (len > 0)
+                            if (reader.Read())
                             {
-                                string tmp = System.Text.Encoding.UTF8.GetString(byteBuffer, 0, len);
-                                log.Info("---Tcp Socket---: server recv data: " + tmp);
+                                NamedPipeProtocol msg = new JsonSerializer().Deserialize<NamedPipeProtocol>(reader);
+                                log.Info("---Tcp Socket---: server recv data: " + JsonUtil.toJson(msg));
 
-                                NamedPipeProtocol msg = (NamedPipeProtocol)JsonUtil.toObject2(tmp.ToString(), typeof(NamedPipeProtocol));
                                 if (msg.type.Equals(EXIT_KAYWORD))
                                 {
                                     log.Info("---Tcp Socket---: server Exit.");
@@ -214,16 +213,14 @@ namespace NemoClient
 
                         if (mThreadRun && mDataSocket.Connected)
                         {
+                            JsonTextReader reader = MessageReader(mDataSocket);
                             while (mThreadRun && mDataSocket.Connected)
                             {
                                 //接收服务器返回的数据
-                                byte[] byteBuffer = new byte[bufferSize];
-                                int len = mDataSocket.Receive(byteBuffer);
-                                if (len > 0)
+                                if (reader.Read())
                                 {
-                                    string tmp = System.Text.Encoding.UTF8.GetString(byteBuffer, 0, len);
-                                    log.Info("---Tcp Socket---: client recv data: " + tmp);
-                                    NamedPipeProtocol msg = (NamedPipeProtocol)JsonUtil.toObject2(tmp.ToString(), typeof(NamedPipeProtocol));
+                                    NamedPipeProtocol msg = new JsonSerializer().Deserialize<NamedPipeProtocol>(reader);
+                                    log.Info("---Tcp Socket---: client recv data: " + JsonUtil.toJson(msg));
                                     if (msg.type.Equals(EXIT_KAYWORD))
                                     {
                                         log.Info("---Tcp Socket---: server Exit.");
@@ -270,6 +267,17 @@ namespace NemoClient
             {
                 log.Error($"AcceptAsyncCallback,ex:{ex}");
             }            
+        }
+
+        // The stream carries JSON messages back to back: the reader takes one whole message at a time, however
+        // the reads split or join them.
+        private static JsonTextReader MessageReader(Socket s)
+        {
+            return new JsonTextReader(new StreamReader(new NetworkStream(s), System.Text.Encoding.UTF8))
+            {
+                SupportMultipleContent = true,
+                DateParseHandling = DateParseHandling.None
+            };
         }
 
         private bool IsSocketConnected(Socket s)
